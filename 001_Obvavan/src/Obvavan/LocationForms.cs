@@ -1,0 +1,139 @@
+namespace Obvavan
+{
+    using System.Runtime.InteropServices;
+    using System.Windows.Forms;
+
+    /// <summary>
+    /// Holds six slots, indexes 0 to 5. A panel and its menu item share the same index.
+    /// </summary>
+    public class LocationForms
+    {
+        public Tracelog G_tracelog;
+
+        private  UserControl[] G_aryForms;
+        private ToolStripMenuItem[] G_aryMenuForms;
+        private  Form G_mainForm;
+
+        public LocationForms(Tracelog tracelog, Form mainForm)
+        {
+            G_tracelog = tracelog;
+
+            int i;
+            int j = 6;
+
+            G_aryForms = new UserControl[j];
+            G_aryMenuForms = new ToolStripMenuItem[j];
+            i = 0;
+
+            while (i < G_aryForms.Length)
+            {
+                G_aryForms[i]     = null;
+                G_aryMenuForms[i] = null;
+
+                ++i;
+            }
+
+            this.G_mainForm      = mainForm;
+
+            return;
+        }
+
+        /// <summary>
+        /// An id outside 0 to 5 is ignored without any error. The same rule applies in SetMenuItem
+        /// and FormVisible.
+        /// </summary>
+        public void SetForm(int id, UserControl form)
+        {
+            if (this.CheckID(id))
+            {
+                this.G_aryForms[id] = form;
+            }
+
+            return;
+        }
+
+        public  void SetMenuItem(int id, ToolStripMenuItem form)
+        {
+            if (this.CheckID(id))
+            {
+                this.G_aryMenuForms[id] = form;
+                // Tag carries the slot index, so an item can be mapped back to its panel.
+                form.Tag                = id;
+            }
+
+            return;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+		public bool CheckID(int id)
+        {
+            bool defaultbool;
+
+            if (id < 0)
+            {
+                defaultbool = false;
+            }
+            else if (id >= this.G_aryForms.Length)
+            {
+                defaultbool = false;
+            }
+            else
+            {
+                defaultbool = true;
+            }
+
+            return defaultbool;
+        }
+
+        /// <summary>
+        /// Keeps a panel's visibility and its menu tick in step. An empty slot on either side is
+        /// skipped.
+        /// </summary>
+        public void FormVisible(int id, [MarshalAs(UnmanagedType.U1)] bool f)
+        {
+            if (this.CheckID(id))
+            {
+                if (this.G_aryForms[id] != null)
+                {
+                    this.G_aryForms[id].Visible = f;
+                }
+
+                if (this.G_aryMenuForms[id] != null)
+                {
+                    this.G_aryMenuForms[id].Checked = f;
+                }
+            }
+
+            return;
+        }
+        
+        public void FormsVisibleDefault()
+        {
+            int i = 0;
+
+            while (i < this.G_aryForms.Length)
+            {
+                this.FormVisible(i, true);
+                ++i;
+            }
+            
+            return;
+        }
+
+        /// <summary>
+        /// The id must be in range and its panel must be set, because this method does no checks.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+		public bool IsFormVisible(int id)
+        {
+            bool k = this.G_aryForms[id].Visible;
+            return k;
+        }
+
+        public void UpdateLocation()
+        {
+
+            return;
+        }
+    }
+}

@@ -1,0 +1,660 @@
+using System;
+using System.Data;
+using System.Data.SQLite;
+using FastReport;
+using FastReport.Data;
+using FastReport.Utils;
+using System.Collections.Generic;
+
+namespace Obvavan
+{
+    class ReportMaster
+    {
+        private string G_dataBase;                              //Путь к БД(SQLite)
+        private string G_serviceCol, G_paramsCol;               //Путь к службебным полям и параметрам таблицы
+        private string G_mainTableSQL;                          //sql запрос к основной(полученной в результате зпроса) таблице
+        private string G_beginTime, G_endTime;                  //Начало и конец расчётов
+        private string G_bushNumber, G_wellNumber, G_SUNumber, G_enginePower, G_engineCurrent;  //Данные о СУ  
+        private string G_defenseTitle;
+        private int G_hasEvents, G_hasDefenses, G_hasDTime, G_hasKSUCode, G_hasPUPCHCode;                 //Наличие необходимых колонок
+        private int G_eventColumnNumber, G_defenseColumnNumber,G_dtimeColumnNumber, G_codeKSUColumnNumber, G_codePUPCHColumnNumber;    //Номера служебных колонок
+        private int G_pageNumber, G_residue;
+        private string[] G_aryWithChService;                    //Названия полей служ. параметров
+        private string[] G_aryWithChParams;                     //Названия полей параметров
+        private string[] G_aryWithColumnsTitle;                 //Массив заголовков полей
+        private string[] G_aryWithColumnsName;                  //Массив с именами полей для основной таблицы, сформированных по шаблону
+        private string[,] G_aryWithOptions;                     //Массив с настройками
+        private ReportPage[] G_aryWithPages;                    //Массив со страницами
+        Dictionary<string, float> G_ServiceHash;
+        private float[] G_aryWithServiceWidth;
+        private DataSet G_infoDataSet;
+        private DataTable G_tableWithColumnsName;
+        private DataTable G_tableMain;
+        private DataTable G_tableWithOptions;
+        private DataTable G_tableWithImage;
+        private Report G_report;
+
+
+        /// <summary>
+        /// Column numbers are zero-based field ordinals of the main query. A has* flag is acted on
+        /// only when it equals 1.
+        /// </summary>
+        public ReportMaster(string _db, string _serviceCol, string _paramsCol, string _sqlForMain, string _beginTime, string _endTime,
+            string[] _aryWithChEvents, string[] _aryWithChParams, int _hasEvents, int _hasDefenses, int _hasDTime, int _hasKSUCode, int _hasPUPCHCode,
+            int _eventsColumnNumber, int _defensesColumnNumber, int _dtimeColumnNumber, int _codeKSUColumnNumber, int _codePUPCHColumnNumber)
+        {
+            G_dataBase = _db;
+            G_serviceCol = _serviceCol;
+            G_paramsCol = _paramsCol;
+            G_mainTableSQL = _sqlForMain;
+            G_beginTime = _beginTime;
+            G_endTime = _endTime;
+            G_aryWithChService = _aryWithChEvents;
+            G_aryWithChParams = _aryWithChParams;
+            G_hasEvents = _hasEvents;
+            G_hasDefenses = _hasDefenses;
+            G_hasDTime = _hasDTime;
+            G_hasKSUCode = _hasKSUCode;
+            G_hasPUPCHCode = _hasPUPCHCode;
+            G_eventColumnNumber = _eventsColumnNumber;
+            G_defenseColumnNumber = _defensesColumnNumber;
+            G_dtimeColumnNumber = _dtimeColumnNumber;
+            G_codeKSUColumnNumber = _codeKSUColumnNumber;
+            G_codePUPCHColumnNumber = _codePUPCHColumnNumber;
+
+            
+        }
+
+
+        /// <summary>
+        /// Call this only after CreateTableMain, CreateTableWithColumnsName and
+        /// CreateTableWithOptions. Adding a null table throws, and a second call throws because
+        /// each table already belongs to a DataSet.
+        /// </summary>
+        public void CreateDataSet()
+        {
+            G_infoDataSet = new DataSet();
+            G_infoDataSet.Tables.Add(G_tableMain);
+            G_infoDataSet.Tables.Add(G_tableWithColumnsName);
+            G_infoDataSet.Tables.Add(G_tableWithOptions);
+        }
+
+        public void CreateTableMain()
+        {
+            SQLiteDataReader sqlDataReader = null;
+            int i = 0, j, countDef=0;
+            string[] aryDefenses = null;
+            string[] aryEvents = null;
+            string getCountDef = null;
+            string[] rows = null;
+            SQLiteConnection sqlConnection = null;
+            SQLiteCommand sqlCommand = null;
+            
+            //Настойки для CALVIDEX(темплейт)
+            string[] aryOfSetting = null;
+            //Вызов функции для создания темплейта настроек CALVIDEX
+            SetAryWithSettings();
+
+            SetAryWithColumnsTitle();//Вызов функции для присвоения значений массиву служебных колонок
+
+            //Создаём таблицу MainTable
+            G_tableMain = new DataTable("MainTable");
+
+            //Получаем заголовки защит (в виде строк)
+            //Получаем количество
+            getCountDef = "SELECT count() FROM (SELECT Title FROM (SELECT ID_Defenses FROM params) AS a INNER JOIN defenses_dictionary ON a.ID_Defenses = defenses_dictionary.ID);";
+            i = 0;
+            //Открываем соединение
+            sqlConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version =3;", G_dataBase));
+            sqlConnection.Open();
+
+            //Получаем количество защит из таблицы defense_dictionary (для формирования основной таблицы)
+            sqlCommand = new SQLiteCommand(getCountDef, sqlConnection);
+            sqlDataReader = sqlCommand.ExecuteReader();
+            if (sqlDataReader.Read())
+            {
+                countDef = Convert.ToInt32(sqlDataReader[0].ToString());
+            }
+            aryDefenses = new string[countDef];
+            sqlDataReader.Close();
+
+            //Считываем Description соотв. ID защиты 
+            sqlCommand.CommandText = "SELECT Title FROM (SELECT ID_Defenses FROM params WHERE DTime >=@beginTime AND DTime <=@endTime) AS a INNER JOIN defenses_dictionary ON a.ID_Defenses = defenses_dictionary.ID";
+            SetTimeParameters(sqlCommand);
+            sqlDataReader = sqlCommand.ExecuteReader();
+            aryOfSetting = SetAryWithSettings();
+            while (sqlDataReader.Read())
+            {
+                aryDefenses[i] = sqlDataReader[0].ToString();
+                i++;
+            }
+            sqlDataReader.Close();
+            i = 0;
+
+            //заполнени темплейта настроек
+            while (i<aryDefenses.Length)
+            {
+                if (aryDefenses[i]=="")
+                {
+                    aryDefenses[i]=aryOfSetting[i];
+                }
+                i++;
+            }
+            i = 0;
+
+            //Получаем уст-ки ПА (в виде строк)
+            //Получаем количество
+            sqlCommand.CommandText = "SELECT count() FROM (SELECT Title FROM (SELECT ID_Events FROM params WHERE DTime >=@beginTime AND DTime <=@endTime) AS a INNER JOIN events_dictionary ON a.ID_Events = events_dictionary.ID);";
+            SetTimeParameters(sqlCommand);
+            sqlDataReader = sqlCommand.ExecuteReader();
+            if (sqlDataReader.Read())
+            {
+                countDef = Convert.ToInt32(sqlDataReader[0].ToString());
+            }
+            aryEvents = new string[countDef];
+            sqlDataReader.Close();
+
+            //Считываем Title соотв. ID уст-ки 
+            sqlCommand.CommandText = "SELECT Title FROM (SELECT ID_Events FROM params WHERE DTime >=@beginTime AND DTime <=@endTime) AS a INNER JOIN events_dictionary ON a.ID_Events = events_dictionary.ID;";
+            SetTimeParameters(sqlCommand);
+            sqlDataReader = sqlCommand.ExecuteReader();
+            while (sqlDataReader.Read())
+            {
+                aryEvents[i] = sqlDataReader[0].ToString();
+                i++;
+            }
+            sqlDataReader.Close();
+            i = 0;
+
+            //Получаем выборку из базы данных по запрошенным параметрам
+            sqlCommand.CommandText = G_mainTableSQL + " WHERE DTime >=@beginTime AND DTime <=@endTime";
+            SetTimeParameters(sqlCommand);
+            sqlDataReader = sqlCommand.ExecuteReader();
+            int fieldCount = sqlDataReader.FieldCount;
+            // One buffer is reused for every row. DataTable.Rows.Add copies the values into a new
+            // DataRow, so later rows do not change earlier ones. The reader must return no more
+            // fields than MainTable has columns, or Rows.Add throws.
+            rows = new string[fieldCount];
+
+            //Создаём колонки в таблице MainTable
+            for (i = 0; i < G_aryWithChService.Length; i++)
+            {
+                G_tableMain.Columns.Add(G_aryWithChService[i]);
+            }
+
+            for (i = 0; i < G_aryWithChParams.Length; i++)
+            {
+                G_tableMain.Columns.Add(G_aryWithChParams[i]);
+            }
+
+            //Заполняем MainTable
+            j = 0;
+            i = 0;
+            while (sqlDataReader.Read())
+            {
+                // The event and defense title lists are used strictly in order, one entry per row
+                // that has the matching column, so entry k goes to the k-th row the main query
+                // returns. Their queries must keep the same time range and row order as
+                // G_mainTableSQL, or the titles land on the wrong rows.
+                for (int n = 0; n < sqlDataReader.FieldCount; n++)
+                {
+                    //Событие
+                    if ((n == G_eventColumnNumber) && (G_hasEvents == 1))
+                    {
+                        rows[n] = aryEvents[j];
+                        j++;
+                    }
+                    else
+                    { rows[n] = sqlDataReader[n].ToString(); }
+
+                    //Защиты
+                    if ((n == G_defenseColumnNumber) && (G_hasDefenses == 1))
+                    {
+                        rows[n] = aryDefenses[i];
+                        i++;
+                    }
+                    else if (n != G_eventColumnNumber)
+                        { rows[n] = sqlDataReader[n].ToString(); }
+                }
+                G_tableMain.Rows.Add(rows);
+            }
+
+            sqlConnection.Close();
+        }
+
+        public void CreateTableWithColumnsName()
+        {
+            SetAryWithColumnsTitle();
+            G_tableWithColumnsName = new DataTable("ColumnsName");
+            // The columns are Title_0 to Title_(n-1), one for each main-table column. A shorter
+            // title array leaves the last cells null.
+            for (int i = 0; i < GetColumnsCount(); i++)
+            {
+                int j = i;
+                G_tableWithColumnsName.Columns.Add("Title_" + j);
+            }
+            G_tableWithColumnsName.Rows.Add(G_aryWithColumnsTitle);
+        }
+
+        public void CreateTableWithOptions()
+        {
+            string[] aryWithTables = null;
+            SQLiteDataReader sqlDataReader=null;
+            string[,] _aryWithOptions = null;            
+            int i, j;
+            SQLiteCommand sqlCommand= null;
+            string[] row=null;
+            SQLiteConnection sqlConnection = null;
+
+            // The first five entries come from the settings names below. Slots 5 and 6 are filled
+            // with the report start and end time.
+            aryWithTables = new string[5];
+            _aryWithOptions = new string[7,2];
+            row = new string[7];
+            
+            G_tableWithOptions = new DataTable("Options");
+            G_tableWithOptions.Columns.Add("bushNumber");
+            G_tableWithOptions.Columns.Add("wellNumber");
+            G_tableWithOptions.Columns.Add("SUNumber");
+            G_tableWithOptions.Columns.Add("enginePower");
+            G_tableWithOptions.Columns.Add("engineCurrent");
+            G_tableWithOptions.Columns.Add("startTime");
+            G_tableWithOptions.Columns.Add("endTime");
+
+            aryWithTables[0] = "NBush_";
+            aryWithTables[1] = "NWell_";
+            aryWithTables[2] = "SUNumber_";
+            aryWithTables[3] = "NominalEDPower_";
+            aryWithTables[4] = "ust_ED_INominal";
+
+            sqlConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3;", G_dataBase));
+            sqlConnection.Open();
+
+            sqlCommand = new SQLiteCommand(sqlConnection);
+            for (i = 0; i < aryWithTables.Length; i++)
+            {
+                sqlCommand.CommandText = "SELECT ID FROM settings_dictionary WHERE Name = '" + aryWithTables[i] + "';";
+                sqlDataReader = sqlCommand.ExecuteReader();
+                if (sqlDataReader.Read())
+                {
+                    _aryWithOptions[i, 0] = sqlDataReader[0].ToString();
+                }
+                sqlDataReader.Close();
+            }                        
+
+            for (i = 0; i < aryWithTables.Length; i++)
+            {
+                // Settings columns are named "p" plus the settings_dictionary ID. The row with the
+                // largest ID is read as the current settings.
+                sqlCommand.CommandText = "SELECT  p" + _aryWithOptions[i, 0] + " FROM settings WHERE ID = (SELECT MAX(ID) FROM settings);";
+                sqlDataReader = sqlCommand.ExecuteReader();
+                if (sqlDataReader.Read())
+                {
+                    _aryWithOptions[i, 1] = sqlDataReader[0].ToString();
+                }
+                sqlDataReader.Close();
+            }
+
+            _aryWithOptions[5, 1] = G_beginTime;
+            _aryWithOptions[6, 1] = G_endTime;
+
+            // The values go in the same order as the columns added above: the five station values
+            // first, then the start and end time.
+            for (j = 0; j < row.Length; j++)
+            {
+                row[j] = _aryWithOptions[j,1];
+            }
+            G_tableWithOptions.Rows.Add(row);
+
+            
+        }
+        public void SetAryWithColumnsName()
+        {
+            G_aryWithColumnsName = new string[GetColumnsCount()];
+            int i;
+            for (int k = 0; k < G_aryWithChService.Length; k++)
+            {
+                G_aryWithColumnsName[k] = G_aryWithChService[k];
+            }
+
+            // Service names come first, then params, which matches the column order of MainTable
+            // and the titles.
+            for (i = G_aryWithChService.Length; i < G_aryWithColumnsName.Length; i++)
+            {
+                G_aryWithColumnsName[i] = G_aryWithChParams[i-G_aryWithChService.Length];
+            }
+        }
+        /// <summary>
+        /// Количество страниц отчёта
+        /// </summary>
+        public void SetPageNumber()
+        {
+            int countOfCol,col,tmpo;
+            countOfCol = GetColumnsCount();
+            col = 7;
+            // Seven columns fit on one page, and a remainder needs one more page. For example, 16
+            // columns give 2 full pages plus a remainder of 2, so 3 pages; 14 columns give exactly
+            // 2 pages.
+            tmpo = countOfCol / col;
+            //Остаток
+            G_residue = countOfCol % col;
+            if (G_residue !=0)
+            {
+                G_pageNumber = tmpo + 1;
+            }
+            else
+            {
+                G_pageNumber = tmpo;
+            }
+        }
+
+        /// <summary>
+        /// Хеш ширины служебных полей
+        /// </summary>
+        public void SetServiceHash()
+        {
+            int i;
+            float width = 0;
+
+            G_aryWithServiceWidth = new float[G_aryWithChService.Length];
+            G_ServiceHash = new Dictionary<string, float>();
+
+            G_ServiceHash.Add("DTime", 2.2f * Units.Centimeters);
+            // "DTime " with a trailing space is a separate key from "DTime", so both spellings get
+            // a width.
+            G_ServiceHash.Add("DTime ", 2.2f * Units.Centimeters);
+            G_ServiceHash.Add("ID_Events", 2.2f * Units.Centimeters);
+            G_ServiceHash.Add("KOD_KSU", 3.2f * Units.Centimeters);
+            G_ServiceHash.Add("KOD_PUPCH", 2.5f * Units.Centimeters);
+            G_ServiceHash.Add("ID_Defenses", 3.5f * Units.Centimeters);
+
+            for (i = 0; i < G_aryWithServiceWidth.Length; i++)
+            {
+                // TryGetValue sets width to 0 for a name not in the table, so an unknown service
+                // column gets zero width.
+                G_ServiceHash.TryGetValue(G_aryWithChService[i], out width);
+                G_aryWithServiceWidth[i] = width;
+            }
+        }
+        
+        /// <summary>
+        /// Функция для определния заголовка защиты(из БД) для последующего его замаены в выводимых табличных данных(для вкладок с параметрами)
+        /// </summary>
+        private void SetDefenseTitle()
+        {
+            SQLiteConnection sqlConnection = null;
+            SQLiteDataReader sqlDataReader = null;
+            SQLiteCommand sqlCommand = null;
+
+            sqlConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3;", G_dataBase));
+            sqlConnection.Open();
+
+            sqlCommand=new SQLiteCommand(sqlConnection);
+            sqlCommand.CommandText = "SELECT Title FROM params_service WHERE Nicname = 'ID_Defenses';";
+            sqlDataReader = sqlCommand.ExecuteReader();
+
+            if (sqlDataReader.Read())
+            {
+                G_defenseTitle = sqlDataReader[0].ToString();
+            }
+            sqlDataReader.Close();
+            sqlConnection.Close();
+        }
+
+        /// <summary>
+        /// Функция для настройки ширины страницы.
+        /// </summary>
+        /// <returns>Float - Ширина страницы отчёта</returns>
+        private float SetPaperWidth()
+        {
+            Dictionary<string, float> hashWithSPInfo = null;
+
+            float pWidth = 0;
+            float[] aryWithServiceWidth;
+            int i;
+            float j = 0;
+
+            aryWithServiceWidth = new float[G_aryWithChService.Length];
+            hashWithSPInfo = new Dictionary<string, float>();
+
+            // These are the widths from SetServiceHash times ten, which puts them in millimetres.
+            hashWithSPInfo.Add("DTime", 22f);
+            hashWithSPInfo.Add("DTime ", 22f);
+            hashWithSPInfo.Add("ID_Events", 22f);
+            hashWithSPInfo.Add("KOD_KSU", 32f);
+            hashWithSPInfo.Add("KOD_PUPCH", 25f);
+            hashWithSPInfo.Add("ID_Defenses", 35f);
+
+            for (i = 0; i < aryWithServiceWidth.Length; i++)
+            {
+                hashWithSPInfo.TryGetValue(G_aryWithChService[i], out j);
+                pWidth += j;
+            }
+
+            // Each param column adds 10, plus 20 more. For example, DTime, ID_Events and
+            // ID_Defenses with 5 params give 22+22+35+70 = 149.
+            pWidth += ((G_aryWithChParams.Length +2) * 10);
+            return pWidth;
+        }
+        /// <summary>
+        /// Функция для получения количества колонок в основной таблице.
+        /// </summary>
+        /// <returns>Int - Количество колонок в таблице</returns>
+        private int GetColumnsCount()
+        {
+            int n = G_aryWithChService.Length + G_aryWithChParams.Length;
+            return n;
+        }
+        /// <summary>
+        /// Функция для присвоения названий колонок.
+        /// </summary>
+        private void SetAryWithColumnsTitle()
+        {
+            SQLiteDataReader sqlDataReader = null;
+            int i, j;
+            string sqlCommand = null;
+            SQLiteCommand sqlCommandd = null;
+            SQLiteConnection sqlConnection = null;
+
+            SetDefenseTitle();
+            G_aryWithColumnsTitle = new string[0];
+            sqlCommand = "SELECT Title FROM params_service WHERE Nicname = ";
+
+            // The WHERE clause needs at least one service name. With an empty G_aryWithChService
+            // it ends in "Nicname = " and the query fails.
+            for (i = 0; i < G_aryWithChService.Length; i++)
+            {
+                if (i == (G_aryWithChService.Length - 1))
+                {
+                    sqlCommand += "@nicname" + i;
+                }
+                else { sqlCommand += "@nicname" + i + " OR Nicname = "; }
+            }
+
+            sqlConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version =3;", G_dataBase));
+            sqlConnection.Open();
+
+            sqlCommandd = new SQLiteCommand(sqlCommand, sqlConnection);
+            for (i = 0; i < G_aryWithChService.Length; i++)
+            {
+                sqlCommandd.Parameters.AddWithValue("@nicname" + i, G_aryWithChService[i]);
+            }
+            sqlDataReader = sqlCommandd.ExecuteReader();
+
+            //Получение имён полей с русскими заголовками
+            j = 0;
+            // Titles are appended in the order the query returns them. A service name with no
+            // params_service row adds no title, so every later title moves one place to the left.
+            while (sqlDataReader.Read())
+            {
+                Array.Resize(ref G_aryWithColumnsTitle, G_aryWithColumnsTitle.Length + 1);
+                G_aryWithColumnsTitle[j] = sqlDataReader[0].ToString();
+                j++;
+            }
+            sqlDataReader.Close();
+
+            //Получение имён полей параметров 
+            for (i = 0; i < G_aryWithChParams.Length; i++)
+            {                
+                sqlCommandd.CommandText = "SELECT Title FROM params_dictionary WHERE id = @id";
+                sqlCommandd.Parameters.Clear();
+                // Param column names are "p" followed by the dictionary ID, for example "p12"
+                // gives the ID "12".
+                sqlCommandd.Parameters.AddWithValue("@id", G_aryWithChParams[i].TrimStart('p'));
+                sqlDataReader = sqlCommandd.ExecuteReader();
+                if (sqlDataReader.Read())
+                {
+                    Array.Resize(ref G_aryWithColumnsTitle, G_aryWithColumnsTitle.Length + 1);
+                    G_aryWithColumnsTitle[j] = sqlDataReader[0].ToString();
+                    j++;
+                }
+                sqlDataReader.Close();
+            }
+            // Only the first title equal to the defense column's title is renamed, because that
+            // column also carries setting comments. If params_service has no ID_Defenses row,
+            // G_defenseTitle stays null and nothing is renamed.
+            for (i = 0; i < G_aryWithColumnsTitle.Length; i++)
+            {
+                if (G_aryWithColumnsTitle[i] == G_defenseTitle)
+                {
+                    G_aryWithColumnsTitle[i] = "Комментарий";
+                    break;
+                }
+            }
+            sqlConnection.Close();
+        }
+
+        /// <summary>
+        /// Функция которая формирует шаблон настройки СУ для отображения в столбце комментарий.(Поведение аналогично защитам)
+        /// </summary>
+        /// <returns>Возвращает массив с настройками CALVIDEX для последующего избирательного вывода в столбце комментарий!</returns>
+        private string[] SetAryWithSettings()
+        {
+            string[] _retArr=null;
+            SQLiteConnection sqlConnection = null;
+            SQLiteDataReader sqlDataReader = null;
+            SQLiteCommand sqlCommand = null;
+            string[,] x=null;
+            int idEvent=0,count, i=0,countOfColumn=0;
+            string outputValueDefenses="";
+
+            sqlConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3;", G_dataBase));
+            sqlConnection.Open();
+            sqlCommand = new SQLiteCommand(sqlConnection);
+
+            //Получим ID события "Обновления настройки"
+            sqlCommand.CommandText= "SELECT id FROM events_dictionary WHERE Name = 'SettingUpd';";
+            sqlDataReader=sqlCommand.ExecuteReader();
+            if(sqlDataReader.Read())
+            {
+                idEvent=Convert.ToInt32(sqlDataReader[0]);
+            }
+            sqlDataReader.Close();
+
+            //Получим количество записей дефов.из таблицы params по заданному диапазону
+            sqlCommand.CommandText="SELECT count() FROM (SELECT ID ,ID_Events FROM params WHERE DTime >=@beginTime AND DTime <=@endTime);";
+            SetTimeParameters(sqlCommand);
+            sqlDataReader=sqlCommand.ExecuteReader();
+            if(sqlDataReader.Read())
+            {
+                countOfColumn=Convert.ToInt32(sqlDataReader[0]);
+            }
+            x=new string[countOfColumn,2];
+            sqlDataReader.Close();
+
+
+            //Запись ID в результурующий массив параметров
+            sqlCommand.CommandText="SELECT ID, ID_Events FROM params WHERE DTime >= @beginTime AND DTime <= @endTime;";
+            SetTimeParameters(sqlCommand);
+            sqlDataReader=sqlCommand.ExecuteReader();
+            while(sqlDataReader.Read())
+            {
+                // Only SettingUpd rows keep their params ID. All other rows get an empty ID, so
+                // every row in the range still holds one slot and positions line up with the row
+                // order of the other range queries. If no SettingUpd entry exists, idEvent stays
+                // 0.
+                if (sqlDataReader[1].ToString()==idEvent.ToString())
+                {
+                    x[i, 0] = sqlDataReader[1].ToString();
+                    x[i, 1] = sqlDataReader[0].ToString();
+                    i++;
+                }
+                else
+                {
+                    x[i, 0] = sqlDataReader[1].ToString();
+                    x[i, 1] = "";
+                    i++;
+                }
+            }
+            sqlDataReader.Close();
+
+
+            //Получим наименование настройки и её новое и старое значение и запишем в результурующий массив
+            count=0;
+            // x is an [n,2] array, so x.Length / 2 gives n rows. For example, 10 params rows give
+            // Length 20, which leads to 10 result entries.
+            _retArr=new string[x.Length/2];
+
+            for (int j = 0; j < x.Length/2;j++ )
+            {
+                outputValueDefenses = "";
+                if (x[j, 0] == idEvent.ToString())
+                {
+                    //ID_Settings_Dic
+                    sqlCommand.CommandText = "SELECT id_settings_dic FROM settings WHERE id = @id";
+                    sqlCommand.Parameters.Clear();
+                    sqlCommand.Parameters.AddWithValue("@id", x[j, 1]);
+                    sqlDataReader = sqlCommand.ExecuteReader();
+                    if (sqlDataReader.Read())
+                    {
+                        count = Convert.ToInt32(sqlDataReader[0]);
+                    }
+                    sqlDataReader.Close();
+
+                    //Наименование настройки
+                    sqlCommand.CommandText = "SELECT Title FROM settings_dictionary WHERE id = " + count;
+                    sqlCommand.Parameters.Clear();
+                    sqlDataReader = sqlCommand.ExecuteReader();
+                    if (sqlDataReader.Read())
+                    {
+                        outputValueDefenses = sqlDataReader[0].ToString() + " ";
+                    }
+                    sqlDataReader.Close();
+
+                    //Старое и новое значение
+                    sqlCommand.CommandText = "SELECT Value_old, Value_new FROM settings WHERE id = @id";
+                    sqlCommand.Parameters.AddWithValue("@id", x[j, 1]);
+                    sqlDataReader = sqlCommand.ExecuteReader();
+                    if (sqlDataReader.Read())
+                    {
+                        outputValueDefenses +=  sqlDataReader[0].ToString() +"->"+ sqlDataReader[1].ToString();
+                    }
+                    sqlDataReader.Close();                    
+
+                    // Each entry is "<setting title> <old>-><new>", for example "Title 5->7". The
+                    // title part is missing if settings_dictionary has no row for the ID.
+                    _retArr[j] = outputValueDefenses;
+                }
+                else
+                {
+                    _retArr[j] = "";
+                }
+            }
+           
+            
+            return _retArr;
+        }
+
+        /// <summary>
+        /// Параметры начала и конца расчётов для запроса
+        /// </summary>
+        private void SetTimeParameters(SQLiteCommand sqlCommand)
+        {
+            // Earlier parameters are cleared, so each query is bound only to the two time bounds.
+            // Both bounds are inclusive.
+            sqlCommand.Parameters.Clear();
+            sqlCommand.Parameters.AddWithValue("@beginTime", G_beginTime);
+            sqlCommand.Parameters.AddWithValue("@endTime", G_endTime);
+        }
+    }
+}
