@@ -292,7 +292,7 @@ internal class ExcelFile
             paramsdic_date = new BigDictionary();
 
             int creatOk = paramsdic_date.LoadData(connectdic, "settings_dictionary", "params_dictionary", "events_dictionary");
-            rowsCount = (int)paramsdic_date.CountRows((uint)ListsPackParam._LST_PARAMS);
+            rowsCount = (int)paramsdic_date.CountRows((uint)DictList.dictList_T.type_params);
 
             SqlMaster databaseCommands = new SqlMaster(G_tracelog);
 
@@ -318,7 +318,7 @@ internal class ExcelFile
             for (int n = 0; n < alen; n++)
             {
                 Array.Resize(ref NameFields, NameFields.Length + 1);
-                NameFields[NameFields.Length - 1] = paramsdic_date.PrtRowByID((uint)ListsPackParam._LST_PARAMS, (uint)System.Convert.ToInt32(IDDic[n])).Title;
+                NameFields[NameFields.Length - 1] = paramsdic_date.PrtRowByID((uint)DictList.dictList_T.type_params, (uint)System.Convert.ToInt32(IDDic[n])).Title;
 
             }
 
@@ -328,7 +328,7 @@ internal class ExcelFile
             for (int n = 0; n < alen; n++)
             {
                 Array.Resize(ref IdFields, IdFields.Length + 1);
-                IdFields[IdFields.Length - 1] = paramsdic_date.PrtRowByID((uint)ListsPackParam._LST_PARAMS, (uint)System.Convert.ToInt32(IDDic[n])).Units;
+                IdFields[IdFields.Length - 1] = paramsdic_date.PrtRowByID((uint)DictList.dictList_T.type_params, (uint)System.Convert.ToInt32(IDDic[n])).Units;
 
             }
 
@@ -440,7 +440,7 @@ internal class ExcelFile
             paramsdic_date = new BigDictionary();
 
             int creatOk = paramsdic_date.LoadData(connectdic, "settings_dictionary", "params_dictionary", "events_dictionary");
-            rowsCount = (int)paramsdic_date.CountRows((uint)ListsPackParam._LST_PARAMS);
+            rowsCount = (int)paramsdic_date.CountRows((uint)DictList.dictList_T.type_params);
 
             SqlMaster databaseCommands = new SqlMaster(G_tracelog);
 
@@ -462,7 +462,7 @@ internal class ExcelFile
             for (int n = 0; n < alen; n++)
             {
                 Array.Resize(ref NameFields, NameFields.Length + 1);
-                NameFields[NameFields.Length - 1] = paramsdic_date.PrtRowByID((uint)ListsPackParam._LST_PARAMS, (uint)System.Convert.ToInt32(IDDic[n])).Title;
+                NameFields[NameFields.Length - 1] = paramsdic_date.PrtRowByID((uint)DictList.dictList_T.type_params, (uint)System.Convert.ToInt32(IDDic[n])).Title;
 
             }
 
@@ -472,7 +472,7 @@ internal class ExcelFile
             for (int n = 0; n < alen; n++)
             {
                 Array.Resize(ref IdFields, IdFields.Length + 1);
-                IdFields[IdFields.Length - 1] = paramsdic_date.PrtRowByID((uint)ListsPackParam._LST_PARAMS, (uint)System.Convert.ToInt32(IDDic[n])).Units;
+                IdFields[IdFields.Length - 1] = paramsdic_date.PrtRowByID((uint)DictList.dictList_T.type_params, (uint)System.Convert.ToInt32(IDDic[n])).Units;
 
             }
 
@@ -578,7 +578,7 @@ internal class ExcelFile
             setdic = new BigDictionary();
 
             int creatOk = setdic.LoadData(connectdic, "settings_dictionary", "params_dictionary", "events_dictionary");
-            rowsCount = (int)setdic.CountRows((uint)ListsPackParam._LST_PARAMS);
+            rowsCount = (int)setdic.CountRows((uint)DictList.dictList_T.type_params);
 
             SqlMaster databaseCommands = new SqlMaster(G_tracelog);
 
@@ -600,7 +600,7 @@ internal class ExcelFile
             for (int n = 0; n < alen; n++)
             {
                 Array.Resize(ref NameFields, NameFields.Length + 1);
-                NameFields[NameFields.Length - 1] = setdic.PrtRowByID((uint)ListsPackParam._LST_SETTINGS, (uint)System.Convert.ToInt32(IDDic[n])).Title;
+                NameFields[NameFields.Length - 1] = setdic.PrtRowByID((uint)DictList.dictList_T.type_settings, (uint)System.Convert.ToInt32(IDDic[n])).Title;
 
             }
 
@@ -614,7 +614,7 @@ internal class ExcelFile
             for (int n = 0; n < alen; n++)
             {
                 Array.Resize(ref IdFields, IdFields.Length + 1);
-                IdFields[IdFields.Length - 1] = setdic.PrtRowByID((uint)ListsPackParam._LST_SETTINGS, (uint)System.Convert.ToInt32(IDDic[n])).Units;
+                IdFields[IdFields.Length - 1] = setdic.PrtRowByID((uint)DictList.dictList_T.type_settings, (uint)System.Convert.ToInt32(IDDic[n])).Units;
 
             }
 

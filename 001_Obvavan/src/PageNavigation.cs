@@ -3,6 +3,8 @@ using System.Xml.Serialization;
 using System.Windows.Forms.DataVisualization.Charting;
 using Obvavan;
 
+    public delegate void DelegateDoParam();
+
     /// <summary>
     /// Holds the whole-range bounds and the user's window inside them, as row numbers and as date
     /// strings. Execute runs the callback passed to the constructor.

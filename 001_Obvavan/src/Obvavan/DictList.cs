@@ -507,6 +507,16 @@ namespace Obvavan
             GC.SuppressFinalize(this);
         }
     }
+    public static class DictList
+    {
+        public enum dictList_T { type_settings = 0, type_params = 1, type_events = 2 }
+    }
+
+    public class InterfaceStage
+    {
+        public enum eStage_T { eStage_First, eStage_Second }
+    }
+
     public class Tracelog
     {
         //Вывод сообщений в консоль VS

@@ -8,6 +8,14 @@ namespace Obvavan
     /// </summary>
     public class LocationForms
     {
+        /// <summary>
+        /// Slot indexes, in the order of the Окна menu.
+        /// </summary>
+        public static class eform_t
+        {
+            public const int eform_chart = 0, eform_params = 1, eform_ustav = 2, eform_tree = 3, eform_now = 4, eform_stats = 5;
+        }
+
         public Tracelog G_tracelog;
 
         private  UserControl[] G_aryForms;

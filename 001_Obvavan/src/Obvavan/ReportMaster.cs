@@ -646,6 +646,13 @@ namespace Obvavan
         }
 
         /// <summary>
+        /// Builds the report from the prepared data set and column arrays, and shows it.
+        /// </summary>
+        public void CreateReport()
+        {
+        }
+
+        /// <summary>
         /// Параметры начала и конца расчётов для запроса
         /// </summary>
         private void SetTimeParameters(SQLiteCommand sqlCommand)

@@ -27,14 +27,14 @@ namespace Obvavan
         private string G_sFilePath = "";
         private string G_sStringNum = "";
         private string G_sStrSetNum = "";
-        private TracelogNS.Tracelog G_tracelog = null;
+        private Tracelog G_tracelog = null;
         private LocationForms G_location = null;
         private UcontrolCurr G_fmCurr = null;
         /// <summary>
         /// Any failure during setup disposes the half-built control and rethrows, so the caller
         /// never receives a partly initialized panel.
         /// </summary>
-        public UcontrolNow(TracelogNS.Tracelog tracelog, LocationForms location, string path)
+        public UcontrolNow(Tracelog tracelog, LocationForms location, string path)
         {
             try
             {

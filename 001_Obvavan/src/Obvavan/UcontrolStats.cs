@@ -9,7 +9,6 @@ using System.Security.Permissions;
 using System.Drawing.Design;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using System.Data.SQLite.Linq;
 using System.Linq;
 using System.Windows.Forms.DataVisualization.Charting;
 
@@ -744,7 +743,7 @@ private System.ComponentModel.Container components;
   /// </summary>
   private void FormStats_FormClosing(object sender, FormClosingEventArgs e)
   {
-      G_location.FormVisible((int)FormType.Stats, false);
+      G_location.FormVisible(LocationForms.eform_t.eform_stats, false);
       e.Cancel = true;
   }
   /// <summary>

@@ -7,7 +7,6 @@ using System.Xml.Serialization; //для сериализации и десер�
 using System.Reflection; // - для получения метаданных
 using System.Xml; // - для работы с XML
 using System.Data.SQLite;
-using System.Data.SQLite.Linq;
  
 
 namespace Obvavan
@@ -22,7 +21,7 @@ namespace Obvavan
         private System.ComponentModel.Container components = null;
         private System.Windows.Forms.BindingSource G_BindingSource = null;
         private ReadSqlite G_readSqliteUstav = null;
-        private TracelogNS.Tracelog G_tracelog = null;
+        private Tracelog G_tracelog = null;
         private LocationForms G_location = null;
         private UInt32 amtRowsSethist; //количество записей уставок
         private string G_fileHistory;
@@ -33,7 +32,7 @@ namespace Obvavan
         private DelegateDoParam delegateParams = null;
         PageNavigation G_pageNavParams = null;
 
-        public UcontrolUstav(TracelogNS.Tracelog tracelog, LocationForms location, UcontrolNow fmNow)
+        public UcontrolUstav(Tracelog tracelog, LocationForms location, UcontrolNow fmNow)
         {
             try
             {

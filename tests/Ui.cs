@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Obvavan;
+
+/// <summary>
+/// Drives the program's forms the way a user would: menu clicks, modal dialogs answered or closed.
+/// </summary>
+internal static class Ui
+{
+    private const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+    static Ui()
+    {
+        // An exception in an event handler fails the test instead of opening an error dialog.
+        Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException);
+    }
+
+    public static FormMain NewMain(string arg = "")
+    {
+        FormMain form = new FormMain(arg);
+        form.Show();
+        Application.DoEvents();
+        return form;
+    }
+
+    public static T Get<T>(object target, string field)
+    {
+        return (T)target.GetType().GetField(field, All).GetValue(target);
+    }
+
+    public static object Call(object target, string method, params object[] args)
+    {
+        return target.GetType().GetMethod(method, All).Invoke(target, args);
+    }
+
+    public static void Click(object target, string menuField)
+    {
+        Get<ToolStripItem>(target, menuField).PerformClick();
+        Application.DoEvents();
+    }
+
+    /// <summary>Pumps messages until the condition holds or the time runs out.</summary>
+    public static bool WaitFor(Func<bool> condition, int milliseconds = 20000)
+    {
+        DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+        while (!condition())
+        {
+            if (DateTime.Now > end) return false;
+            Application.DoEvents();
+            System.Threading.Thread.Sleep(20);
+        }
+        return true;
+    }
+}
+
+/// <summary>
+/// While alive, every modal window that opens is recorded (caption, texts of its controls and
+/// string fields, so a message box's text too) and handed to Answer; a window Answer leaves open
+/// is closed.
+/// </summary>
+internal sealed class Dialogs : IDisposable
+{
+    public readonly List<string> Seen = new List<string>();
+    public Func<Form, bool> Answer;
+    private readonly Timer timer = new Timer { Interval = 100 };
+
+    public Dialogs(Func<Form, bool> answer = null)
+    {
+        Answer = answer;
+        timer.Tick += delegate
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+            {
+                Seen.Add(Describe(form));
+                if (Answer == null || !Answer(form)) form.Close();
+            }
+        };
+        timer.Start();
+    }
+
+    public string All { get { return string.Join("\n", Seen); } }
+
+    private static string Describe(Form form)
+    {
+        List<string> texts = new List<string> { form.GetType().Name, form.Text };
+        Stack<Control> open = new Stack<Control>(form.Controls.Cast<Control>());
+        while (open.Count > 0)
+        {
+            Control c = open.Pop();
+            texts.Add(c.Text);
+            foreach (Control child in c.Controls) open.Push(child);
+        }
+        foreach (FieldInfo f in form.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+        {
+            if (f.FieldType == typeof(string)) texts.Add((string)f.GetValue(form));
+        }
+        return string.Join(" | ", texts.Where(t => !string.IsNullOrEmpty(t)));
+    }
+
+    public void Dispose()
+    {
+        timer.Dispose();
+    }
+}
