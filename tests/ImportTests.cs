@@ -1,0 +1,75 @@
+using System.Data;
+using System.Data.SQLite;
+using System.IO;
+using Obvavan;
+using Xunit;
+
+public class ImportTests
+{
+    private static DataTable Query(string his, string sql)
+    {
+        using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + his + "; Version=3;"))
+        using (SQLiteDataAdapter adapter = new SQLiteDataAdapter(sql, connection))
+        {
+            DataTable table = new DataTable();
+            adapter.Fill(table);
+            return table;
+        }
+    }
+
+    [Fact]
+    public void LogConvertorFillsTheThreeTables()
+    {
+        string his = SampleLog.MakeHis(SampleLog.NewDir());
+
+        DataTable p = Query(his, "SELECT ID, DTime, ID_Events, KOD_KSU, ID_Defenses, p1, p2, p3, KODI_KSU FROM params ORDER BY ID");
+        Assert.Equal(12, p.Rows.Count);
+        Assert.Equal(new object[] { 4L, "2014.03.01 10:30:00", 3L, 0L, 2L, 12.0, 384.0, 2.54, "Отсутствуют" }, p.Rows[3].ItemArray);
+
+        DataTable s = Query(his, "SELECT ID, Id_settings_dic, Value_old, Value_new, p1, p2 FROM settings ORDER BY rowid");
+        Assert.Equal(new object[] { 3L, 1L, 10.0, 12.0, 12.0, 5.0 }, s.Rows[0].ItemArray);
+        Assert.Equal(new object[] { 7L, 2L, 5.0, 7.0, 12.0, 7.0 }, s.Rows[1].ItemArray);
+
+        DataTable e = Query(his, "SELECT ID, DTime, ParNum, NewPar FROM erhistset ORDER BY ID");
+        Assert.Equal(new object[] { 2L, "2014.03.01 10:40:30", 3L, 2.75 }, e.Rows[1].ItemArray);
+        Assert.NotEqual(0L, Query(his, "SELECT count(*) FROM erhist").Rows[0][0]);
+    }
+
+    [Fact]
+    public void DamagedParhistLeavesParamsEmpty()
+    {
+        string dir = SampleLog.NewDir();
+        string xml = SampleLog.Write(dir);
+        string parhist = Path.ChangeExtension(xml, ".parhist");
+        File.WriteAllBytes(parhist, new byte[4 * 9 * 2 + 4]);
+        string his = Path.ChangeExtension(xml, ".his");
+        LogConvertor convertor = new LogConvertor(new Tracelog());
+        Assert.Equal(0, convertor.LogToDb(xml, his));
+        using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + his + "; Version=3;"))
+        {
+            connection.Open();
+            Assert.Equal(-1, convertor.ImportParhist(parhist, connection));
+        }
+        Assert.Equal(0L, Query(his, "SELECT count(*) FROM params").Rows[0][0]);
+    }
+
+    [Fact]
+    public void MissingErhistKeepsParamsAndSettings()
+    {
+        string dir = SampleLog.NewDir();
+        string xml = SampleLog.Write(dir);
+        File.Delete(Path.ChangeExtension(xml, ".erhist"));
+        string his = Path.ChangeExtension(xml, ".his");
+        LogConvertor convertor = new LogConvertor(new Tracelog());
+        convertor.LogToDb(xml, his);
+        using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + his + "; Version=3;"))
+        {
+            connection.Open();
+            Assert.Equal(0, convertor.ImportParhist(Path.ChangeExtension(xml, ".parhist"), connection));
+            Assert.Equal(0, convertor.ImportSethist(Path.ChangeExtension(xml, ".sethist"), connection));
+            Assert.Equal(-1, convertor.ImportErhist(Path.ChangeExtension(xml, ".erhist"), connection));
+        }
+        Assert.Equal(12L, Query(his, "SELECT count(*) FROM params").Rows[0][0]);
+        Assert.Equal(2L, Query(his, "SELECT count(*) FROM settings").Rows[0][0]);
+    }
+}
