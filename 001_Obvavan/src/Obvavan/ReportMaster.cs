@@ -5,6 +5,9 @@ using FastReport;
 using FastReport.Data;
 using FastReport.Utils;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Windows.Forms;
 
 namespace Obvavan
 {
@@ -284,6 +287,11 @@ namespace Obvavan
 
             for (i = 0; i < aryWithTables.Length; i++)
             {
+                // A setting missing from settings_dictionary leaves its value empty.
+                if (_aryWithOptions[i, 0] == null)
+                {
+                    continue;
+                }
                 // Settings columns are named "p" plus the settings_dictionary ID. The row with the
                 // largest ID is read as the current settings.
                 sqlCommand.CommandText = "SELECT  p" + _aryWithOptions[i, 0] + " FROM settings WHERE ID = (SELECT MAX(ID) FROM settings);";
@@ -650,6 +658,120 @@ namespace Obvavan
         /// </summary>
         public void CreateReport()
         {
+            ReportPage page = null;
+            DataBand dataBand = null;
+            string[] aryWithOptionsText = null;
+            int i, k, column, columnsOnPage;
+            float left, width, rowHeight;
+
+            // Шапка отчёта: данные о СУ в одну строку, под ними период
+            aryWithOptionsText = new string[5];
+            aryWithOptionsText[0] = "Куст [Options.bushNumber]";
+            aryWithOptionsText[1] = "Скважина [Options.wellNumber]";
+            aryWithOptionsText[2] = "№ СУ [Options.SUNumber]";
+            aryWithOptionsText[3] = "Мощность ПЭД [Options.enginePower]";
+            aryWithOptionsText[4] = "Ном. ток ПЭД [Options.engineCurrent]";
+            rowHeight = 0.6f * Units.Centimeters;
+
+            try
+            {
+                G_report = new Report();
+                G_report.RegisterData(G_infoDataSet, "InfoDataSet");
+                G_report.GetDataSource("MainTable").Enabled = true;
+                G_report.GetDataSource("ColumnsName").Enabled = true;
+                G_report.GetDataSource("Options").Enabled = true;
+
+                // Страница p содержит колонки 7p...7p+6, последняя - остаток G_residue (если он не 0)
+                G_aryWithPages = new ReportPage[G_pageNumber];
+                for (i = 0; i < G_pageNumber; i++)
+                {
+                    columnsOnPage = 7;
+                    if ((i == (G_pageNumber - 1)) && (G_residue != 0))
+                    {
+                        columnsOnPage = G_residue;
+                    }
+
+                    page = new ReportPage();
+                    page.Name = "Page" + (i + 1);
+                    page.Landscape = true;
+                    G_report.Pages.Add(page);
+                    G_aryWithPages[i] = page;
+
+                    //Заголовок отчёта
+                    page.ReportTitle = new ReportTitleBand();
+                    page.ReportTitle.Height = 2 * rowHeight;
+                    for (k = 0; k < aryWithOptionsText.Length; k++)
+                    {
+                        AddText(page.ReportTitle, aryWithOptionsText[k], k * 5f * Units.Centimeters, 0, 5f * Units.Centimeters, rowHeight);
+                    }
+                    AddText(page.ReportTitle, "Период: [Options.startTime] – [Options.endTime]", 0, rowHeight, 10f * Units.Centimeters, rowHeight);
+
+                    //Заголовки колонок и строки основной таблицы
+                    page.PageHeader = new PageHeaderBand();
+                    page.PageHeader.Height = rowHeight;
+                    dataBand = new DataBand();
+                    dataBand.Height = rowHeight;
+                    dataBand.DataSource = G_report.GetDataSource("MainTable");
+                    left = 0;
+                    for (k = 0; k < columnsOnPage; k++)
+                    {
+                        column = 7 * i + k;
+                        width = GetColumnWidth(column);
+                        AddText(page.PageHeader, "[ColumnsName.Title_" + column + "]", left, 0, width, rowHeight);
+                        AddText(dataBand, "[MainTable." + G_aryWithColumnsName[column] + "]", left, 0, width, rowHeight);
+                        left += width;
+                    }
+                    page.Bands.Add(dataBand);
+                }
+
+                G_report.Show();
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine("ReportMaster.CreateReport: " + ex);
+                MessageBox.Show("Не удалось сформировать отчёт", "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+            finally
+            {
+                if (G_report != null)
+                {
+                    G_report.Dispose();
+                }
+                G_report = null;
+            }
+        }
+
+        /// <summary>
+        /// Ширина колонки отчёта: служебная - из G_aryWithServiceWidth (2.2 см, если там 0), параметр - 1 см.
+        /// </summary>
+        private float GetColumnWidth(int column)
+        {
+            float width;
+            if (column < G_aryWithChService.Length)
+            {
+                width = G_aryWithServiceWidth[column];
+                if (width == 0)
+                {
+                    width = 2.2f * Units.Centimeters;
+                }
+            }
+            else
+            {
+                width = 1f * Units.Centimeters;
+            }
+            return width;
+        }
+
+        /// <summary>
+        /// Добавляет в полосу текст в рамке.
+        /// </summary>
+        private void AddText(BandBase band, string text, float left, float top, float width, float height)
+        {
+            TextObject textObject = new TextObject();
+            textObject.Text = text;
+            textObject.Bounds = new RectangleF(left, top, width, height);
+            textObject.Border.Lines = BorderLines.All;
+            textObject.Parent = band;
         }
 
         /// <summary>

@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Obvavan;
+using Xunit;
+
+public class ReportTests
+{
+    private const string Head = "Куст \tСкважина \t№ СУ \tМощность ПЭД \tНом. ток ПЭД \nПериод: 2014.03.01 10:20:00 – 2014.03.01 10:40:00\n";
+
+    [Fact]
+    public void PrintShowsThePeriodsRowsOfTheCheckedColumnsSevenToAPage()
+    {
+        using (FormMain form = Ui.NewMain(SampleLog.MakeHis(SampleLog.NewDir())))
+        using (Dialogs dialogs = new Dialogs())
+        {
+            Assert.True(Ui.WaitFor(() => Ui.Get<object>(form, "G_fmWait") == null && Ui.Get<ToolStripMenuItem>(form, "mPrint").Enabled));
+            UcontrolParams prm = Ui.Get<UcontrolParams>(form, "G_fmParams");
+            // The period as FormPeriod's OK leaves it: records 3 to 5.
+            prm.G_beginTime = SampleLog.Time(3);
+            prm.G_endTime = SampleLog.Time(5);
+            Func<string> print = () =>
+            {
+                dialogs.Seen.Clear();
+                Ui.Click(form, "mPrint");
+                return Assert.Single(dialogs.Seen).Replace("\r\n", "\n");
+            };
+
+            // All 8 columns: 7 on Page1, the last one on Page2.
+            string report = print();
+            Assert.Contains("=== Page1 ===\n" + Head
+                + "Дата и время\tСобытие\tКоды КСУ\tКоды ПУ-ПЧ\tКомментарий\tТок фазы A\tНапряжение\n"
+                + "2014.03.01 10:20:00\tРабота\t1\t0\tНет\t11.5\t383\n"
+                + "2014.03.01 10:30:00\tРабота\t0\t0\tПерегруз\t12\t384\n"
+                + "2014.03.01 10:40:00\tРабота\t1\t0\tНет\t12.5\t385\n"
+                + "=== Page2 ===\n" + Head + "Давление на приеме\n2.53\n2.54\n2.55\n", report);
+
+            // Unchecking "Коды ПУ-ПЧ" in "Отображать столбцы", as a click there does, leaves 7: one page.
+            CheckedListBox fields = Ui.Get<CheckedListBox>(prm, "checkedFields");
+            fields.SelectedIndex = 4;
+            Ui.Call(prm, "checkedParams_Click", fields, EventArgs.Empty);
+            fields.SetItemChecked(4, false);
+            report = print();
+            Assert.Contains("=== Page1 ===\n" + Head
+                + "Дата и время\tСобытие\tКоды КСУ\tКомментарий\tТок фазы A\tНапряжение\tДавление на приеме\n"
+                + "2014.03.01 10:20:00\tРабота\t1\tНет\t11.5\t383\t2.53\n", report);
+            Assert.DoesNotContain("Page2", report);
+            Assert.Equal(3, report.Split('\n').Count(l => l.StartsWith("2014.")));
+        }
+    }
+}
