@@ -6,7 +6,7 @@ using Xunit;
 
 public class ReportTests
 {
-    private const string Head = "Куст \tСкважина \t№ СУ \tМощность ПЭД \tНом. ток ПЭД \nПериод: 2014.03.01 10:20:00 – 2014.03.01 10:40:00\n";
+    private const string Head = "Куст 12\tСкважина 345\t№ СУ 678\tМощность ПЭД 90\tНом. ток ПЭД 25.5\nПериод: 2014.03.01 10:20:00 – 2014.03.01 10:40:00\n";
 
     [Fact]
     public void PrintShowsThePeriodsRowsOfTheCheckedColumnsSevenToAPage()

@@ -16,6 +16,11 @@ internal static class SampleLog
   <settings_dictionary>
     <item ID=""1"" Name=""I_max"" Title=""Уставка тока"" Units=""А"" Range_min=""0"" Range_max=""999"" Def=""10"" Degree=""1"" Transcript=""0"" />
     <item ID=""2"" Name=""T_delay"" Title=""Задержка пуска"" Units=""с"" Range_min=""0"" Range_max=""999"" Def=""5"" Degree=""0"" Transcript=""0"" />
+    <item ID=""3"" Name=""NBush_"" Title=""Номер куста"" Units="""" Range_min=""0"" Range_max=""9999"" Def=""0"" Degree=""0"" Transcript=""0"" />
+    <item ID=""4"" Name=""NWell_"" Title=""Номер скважины"" Units="""" Range_min=""0"" Range_max=""9999"" Def=""0"" Degree=""0"" Transcript=""0"" />
+    <item ID=""5"" Name=""SUNumber_"" Title=""Номер СУ"" Units="""" Range_min=""0"" Range_max=""9999"" Def=""0"" Degree=""0"" Transcript=""0"" />
+    <item ID=""6"" Name=""NominalEDPower_"" Title=""Мощность ПЭД"" Units=""кВт"" Range_min=""0"" Range_max=""9999"" Def=""0"" Degree=""0"" Transcript=""0"" />
+    <item ID=""7"" Name=""ust_ED_INominal"" Title=""Номинальный ток ПЭД"" Units=""А"" Range_min=""0"" Range_max=""9999"" Def=""0"" Degree=""1"" Transcript=""0"" />
   </settings_dictionary>
   <events_dictionary>
     <item ID=""1"" Name=""start"" Title=""Пуск"" />
@@ -107,7 +112,8 @@ internal static class SampleLog
     /// Writes name.xml, .parhist, .sethist and .erhist into dir and returns the .xml path.
     /// params record i: event Пуск first, Останов last, Работа between; defence Перегруз on
     /// record 4; I_A = (100 + 5i) / 10, U_in = 380 + i, P_in = (250 + i) / 100. Settings change
-    /// I_max 10.0 → 12.0 at record 3 and T_delay 5 → 7 at record 7; erhist has I_A = 15.0 after
+    /// I_max 10.0 → 12.0 at record 3 and T_delay 5 → 7 at record 7 (куст 12, скважина 345,
+    /// СУ 678, 90 кВт, 25.5 А); erhist has I_A = 15.0 after
     /// record 2 and P_in = 2.75 after record 5.
     /// </summary>
     public static string Write(string dir, string name = "sample", int rows = 12)
@@ -124,8 +130,8 @@ internal static class SampleLog
         }
         using (BinaryWriter w = new BinaryWriter(File.Create(Path.ChangeExtension(xml, ".sethist"))))
         {
-            Put(w, 3, 1, 2, 1, 100, 120, 120, 5);
-            Put(w, 7, 1, 2, 2, 5, 7, 120, 7);
+            Put(w, 3, 1, 2, 1, 100, 120, 120, 5, 12, 345, 678, 90, 255);
+            Put(w, 7, 1, 2, 2, 5, 7, 120, 7, 12, 345, 678, 90, 255);
         }
         using (BinaryWriter w = new BinaryWriter(File.Create(Path.ChangeExtension(xml, ".erhist"))))
         {

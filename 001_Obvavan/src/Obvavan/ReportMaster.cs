@@ -287,11 +287,6 @@ namespace Obvavan
 
             for (i = 0; i < aryWithTables.Length; i++)
             {
-                // A setting missing from settings_dictionary leaves its value empty.
-                if (_aryWithOptions[i, 0] == null)
-                {
-                    continue;
-                }
                 // Settings columns are named "p" plus the settings_dictionary ID. The row with the
                 // largest ID is read as the current settings.
                 sqlCommand.CommandText = "SELECT  p" + _aryWithOptions[i, 0] + " FROM settings WHERE ID = (SELECT MAX(ID) FROM settings);";
