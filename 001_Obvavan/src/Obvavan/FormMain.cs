@@ -1133,7 +1133,9 @@ namespace Obvavan
 			{
 				sizeAfterExit = sizeAfterExit + 1;
 			}
-			errorCode = process.ExitCode;
+			// Under Mono on Linux an exit code arrives as its low byte (-9 reads 247); the cast
+			// gives the negative codes back and leaves Windows' values as they are.
+			errorCode = (sbyte)process.ExitCode;
 			HtrToOisShowResult(errorCode);
 			if (errorCode == 0)
 			{

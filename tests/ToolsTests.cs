@@ -1,0 +1,109 @@
+using System;
+using System.Data.SQLite;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Obvavan;
+using Xunit;
+
+public class ToolsTests
+{
+    /// <summary>FormMain runs 7z.exe and htr2ois.exe from Application.StartupPath: here the xunit runner's folder.</summary>
+    private static void ProgramsAtStartupPath()
+    {
+        string from = AppDomain.CurrentDomain.BaseDirectory;
+        if (Path.GetFullPath(from).TrimEnd('/') == Application.StartupPath) return;
+        foreach (string name in new[] { "7z.exe", "htr2ois.exe", "System.Data.SQLite.dll", "System.Data.SQLite.dll.config" })
+        {
+            File.Copy(Path.Combine(from, name), Path.Combine(Application.StartupPath, name), true);
+        }
+    }
+
+    private static void Pack(string dir, string archive, params string[] files)
+    {
+        ProcessStartInfo info = new ProcessStartInfo("7z", "a " + archive + " " + string.Join(" ", files));
+        info.WorkingDirectory = dir;
+        info.UseShellExecute = false;
+        Process.Start(info).WaitForExit();
+    }
+
+    [Fact]
+    public void HtrFromTheStartCommandIsImportedAndOpened()
+    {
+        // The start command's setting: FormMain names its temp folder and the extracted log with '\'.
+        Assert.Equal("all", Environment.GetEnvironmentVariable("MONO_IOMAP"));
+        ProgramsAtStartupPath();
+        string dir = SampleLog.NewDir();
+        SampleLog.Write(dir, "station");
+        Pack(dir, "inner.7z", "station.xml", "station.parhist", "station.sethist", "station.erhist");
+        foreach (string f in Directory.GetFiles(dir, "station.*")) File.Delete(f);
+        File.Move(Path.Combine(dir, "inner.7z"), Path.Combine(dir, "station"));
+        Pack(dir, "station.htr", "station");
+        File.Delete(Path.Combine(dir, "station"));
+        string htr = Path.Combine(dir, "station.htr");
+        using (Dialogs dialogs = new Dialogs())
+        using (FormMain form = Ui.NewMain(htr))
+        {
+            Assert.True(Ui.WaitFor(() => !File.Exists(htr)), dialogs.All);
+            Assert.Equal(Path.Combine(dir, "station.his"), Ui.Call(form, "GetFilePath"));
+            Assert.Equal(SampleLog.Time(12), Ui.Get<UcontrolParams>(form, "G_fmParams").G_endTime);
+            Assert.Empty(dialogs.Seen);
+        }
+    }
+
+    /// <summary>Opens the sample log with four OIS settings, sets the period, exports to output; returns the messages.</summary>
+    private static string ExportToOis(string output)
+    {
+        ProgramsAtStartupPath();
+        string his = SampleLog.MakeHis(SampleLog.NewDir());
+        using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + his + "; Version=3;"))
+        using (SQLiteCommand command = new SQLiteCommand("INSERT INTO oilinfosystem VALUES (2, 'a', 0, 1), (3, 'b', 0, 2), (4, 'c', 0, 1), (5, 'd', 0, 2);", connection))
+        {
+            connection.Open();
+            command.ExecuteNonQuery();
+        }
+        using (FormMain form = Ui.NewMain(his))
+        using (Dialogs dialogs = new Dialogs(f => SaveAs(f, output)))
+        {
+            Assert.True(Ui.WaitFor(() => Ui.Get<Control>(form, "menuMain").Enabled));
+            UcontrolParams table = Ui.Get<UcontrolParams>(form, "G_fmParams");
+            table.G_beginTime = SampleLog.Time(3);
+            table.G_endTime = SampleLog.Time(8);
+            Ui.Click(form, "mExportToOis");
+            return dialogs.All;
+        }
+    }
+
+    /// <summary>Types the path into Mono's save dialog and presses its save button.</summary>
+    private static bool SaveAs(Form form, string path)
+    {
+        FieldInfo owner = form.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic);
+        FileDialog dialog = owner == null ? null : owner.GetValue(form) as SaveFileDialog;
+        if (dialog == null) return false;
+        Func<string, Control> get = name => (Control)typeof(FileDialog).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+        get("fileNameComboBox").Text = path;
+        ((Button)get("openSaveButton")).PerformClick();
+        return true;
+    }
+
+    [Fact]
+    public void OisExportWritesThePeriodsRows()
+    {
+        string output = Path.Combine(SampleLog.NewDir(), "ois.xml");
+        Assert.Contains("Экспорт прошел успешно!", ExportToOis(output));
+        XElement history = XElement.Load(output);
+        Assert.Equal(new[] { "3", "4", "5", "6", "7", "8" }, history.Elements("row").Select(r => (string)r.Attribute("ID")));
+        Assert.Equal("11.5", (string)history.Element("row").Attribute("p1"));
+    }
+
+    [Fact]
+    public void OisExportIntoAMissingFolderSaysSo()
+    {
+        string output = Path.Combine(SampleLog.NewDir(), "gone", "ois.xml");
+        Assert.Contains("не удается найти указанный путь", ExportToOis(output));
+        Assert.False(File.Exists(output));
+    }
+}
