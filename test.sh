@@ -3,5 +3,9 @@
 set -e
 cd "$(dirname "$0")"
 dotnet build tests/Obvavan.Tests.csproj -nologo -v q
+# The runner is copied beside the tests, so that Application.StartupPath is the folder that holds
+# the program's helper programs (7z.exe, htr2ois.exe), as it is for Obvavan.exe.
 PACKAGES=$(dotnet nuget locals global-packages --list | sed 's/^[^/]*//')
-xvfb-run -a -s "-screen 0 1280x1024x24" mono "$PACKAGES/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" tests/bin/Obvavan.Tests.dll -parallel none "$@"
+cp "$PACKAGES"/xunit.runner.console/2.9.3/tools/net472/* tests/bin/
+export MONO_IOMAP=all
+xvfb-run -a -s "-screen 0 1280x1024x24" mono tests/bin/xunit.console.exe tests/bin/Obvavan.Tests.dll -parallel none "$@"

@@ -91,6 +91,10 @@ internal static class SampleLog
   </chart>
   <oilinfosystem>
     <item ID=""1"" Name=""I_A"" dic=""1"" id_dictionary=""1"" />
+    <item ID=""2"" Name=""NBush"" dic=""0"" id_dictionary=""3"" />
+    <item ID=""3"" Name=""NWell"" dic=""0"" id_dictionary=""4"" />
+    <item ID=""4"" Name=""SUNumber"" dic=""0"" id_dictionary=""5"" />
+    <item ID=""5"" Name=""NominalEDPower"" dic=""0"" id_dictionary=""6"" />
   </oilinfosystem>
 </log>
 ";

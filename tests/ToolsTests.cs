@@ -1,5 +1,4 @@
 using System;
-using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -11,17 +10,6 @@ using Xunit;
 
 public class ToolsTests
 {
-    /// <summary>FormMain runs 7z.exe and htr2ois.exe from Application.StartupPath: here the xunit runner's folder.</summary>
-    private static void ProgramsAtStartupPath()
-    {
-        string from = AppDomain.CurrentDomain.BaseDirectory;
-        if (Path.GetFullPath(from).TrimEnd('/') == Application.StartupPath) return;
-        foreach (string name in new[] { "7z.exe", "htr2ois.exe", "System.Data.SQLite.dll", "System.Data.SQLite.dll.config" })
-        {
-            File.Copy(Path.Combine(from, name), Path.Combine(Application.StartupPath, name), true);
-        }
-    }
-
     private static void Pack(string dir, string archive, params string[] files)
     {
         ProcessStartInfo info = new ProcessStartInfo("7z", "a " + archive + " " + string.Join(" ", files));
@@ -35,7 +23,6 @@ public class ToolsTests
     {
         // The start command's setting: FormMain names its temp folder and the extracted log with '\'.
         Assert.Equal("all", Environment.GetEnvironmentVariable("MONO_IOMAP"));
-        ProgramsAtStartupPath();
         string dir = SampleLog.NewDir();
         SampleLog.Write(dir, "station");
         Pack(dir, "inner.7z", "station.xml", "station.parhist", "station.sethist", "station.erhist");
@@ -54,17 +41,10 @@ public class ToolsTests
         }
     }
 
-    /// <summary>Opens the sample log with four OIS settings, sets the period, exports to output; returns the messages.</summary>
+    /// <summary>Opens the sample log, sets the period, exports to output; returns the messages.</summary>
     private static string ExportToOis(string output)
     {
-        ProgramsAtStartupPath();
         string his = SampleLog.MakeHis(SampleLog.NewDir());
-        using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + his + "; Version=3;"))
-        using (SQLiteCommand command = new SQLiteCommand("INSERT INTO oilinfosystem VALUES (2, 'a', 0, 1), (3, 'b', 0, 2), (4, 'c', 0, 1), (5, 'd', 0, 2);", connection))
-        {
-            connection.Open();
-            command.ExecuteNonQuery();
-        }
         using (FormMain form = Ui.NewMain(his))
         using (Dialogs dialogs = new Dialogs(f => SaveAs(f, output)))
         {
