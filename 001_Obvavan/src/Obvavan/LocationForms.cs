@@ -138,8 +138,20 @@ namespace Obvavan
             return k;
         }
 
+        /// <summary>
+        /// Puts every registered panel back into its slot: docked to fill it and in front of
+        /// anything else there, such as the panels of a file opened before.
+        /// </summary>
         public void UpdateLocation()
         {
+            foreach (UserControl form in this.G_aryForms)
+            {
+                if (form != null)
+                {
+                    form.Dock = DockStyle.Fill;
+                    form.BringToFront();
+                }
+            }
 
             return;
         }
