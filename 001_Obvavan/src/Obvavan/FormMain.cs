@@ -905,6 +905,7 @@ namespace Obvavan
 			G_fmParams.Dock = DockStyle.Fill;
 			splitContainerMain.Panel2.Controls.Add(tabControl);
 			tabPageChart.Controls.Add(G_fmChart);
+			G_fmChart.BringToFront();
 			G_fmChart.Dock = DockStyle.Fill;
 			G_fmChart.TabIndex = 3;
 			splitContainerMain.Panel2.Controls.Add(tabControl);
@@ -914,6 +915,7 @@ namespace Obvavan
 			G_fmUstav.Dock = DockStyle.Fill;
 			G_fmUstav.TabIndex = 4;
 			panelForCurr.Controls.Add(G_fmCurr);
+			G_fmCurr.BringToFront();
 			G_fmCurr.Dock = DockStyle.Fill;
 			G_fmCurr.TabIndex = 5;
 			G_fmStats.Dock = DockStyle.Fill;
@@ -1296,7 +1298,14 @@ namespace Obvavan
 			// Controls are rebuilt for every file. _InitForms needs GetFilePath to be set already,
 			// because the Now, Stats and Curr controls and G_connection take the path at
 			// construction.
-			_InitForms();
+			try
+			{
+				_InitForms();
+			}
+			catch (SQLiteException)
+			{
+				// Not a history database: the worker's G_fmTree.FileOpen gives -1 and closes.
+			}
 			_InitLocationForms();
 			// SetDataDimension and G_fileStatus run right after the worker starts. They do not
 			// wait for the load to finish.
@@ -2338,15 +2347,17 @@ namespace Obvavan
 
 		/// <summary>
 		/// Progress codes map to steps on the UI thread: 1 updates the title, 2 enables the menus,
-		/// and 0 finishes wiring the controls. ReportProgress(0) is sent even after FileOpen fails
-		/// and _FileClose has run.
+		/// and 0 finishes wiring the controls. When FileOpen fails, only -1 is sent: it closes the
+		/// file and ends the wait.
 		/// </summary>
 		private void backgroundWorker_Open_DoWork(object sender, DoWorkEventArgs e)
 		{
 			backgroundWorker_Open.ReportProgress(1);
 			if (G_fmTree.FileOpen(G_fileHistory) == -1)
 			{
-				_FileClose();
+				// The close disposes controls, so it runs on the UI thread (-1 below).
+				backgroundWorker_Open.ReportProgress(-1);
+				return;
 			}
 
 			backgroundWorker_Open.ReportProgress(2);
@@ -2362,6 +2373,13 @@ namespace Obvavan
 			if (e.ProgressPercentage == 2)
 			{
 				_SetInterface(InterfaceStage.eStage_T.eStage_Second);
+			}
+			if (e.ProgressPercentage == -1)
+			{
+				_FileClose();
+				menuMain.Enabled = true;
+				G_fmWait.Dispose();
+				G_fmWait = null;
 			}
 			// This runs the same wiring sequence as _FileOpenFromImport. Keep the two in step.
 			// SetShowTables must come before _SetTableParams(0), because the row counts are set
