@@ -66,6 +66,7 @@ internal sealed class Dialogs : IDisposable
     public readonly List<string> Seen = new List<string>();
     public Func<Form, bool> Answer;
     private readonly Timer timer = new Timer { Interval = 100 };
+    private readonly List<Form> forms = new List<Form>();
 
     public Dialogs(Func<Form, bool> answer = null)
     {
@@ -75,6 +76,7 @@ internal sealed class Dialogs : IDisposable
             foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
             {
                 Seen.Add(Describe(form));
+                forms.Add(form);
                 if (Answer == null || !Answer(form)) form.Close();
             }
         };
@@ -100,8 +102,11 @@ internal sealed class Dialogs : IDisposable
         return string.Join(" | ", texts.Where(t => !string.IsNullOrEmpty(t)));
     }
 
+    /// <summary>Also disposes the windows seen, which a closed modal form is not by itself:
+    /// Mono's finalizer of a form fails at the end of the test run.</summary>
     public void Dispose()
     {
         timer.Dispose();
+        foreach (Form form in forms) form.Dispose();
     }
 }
