@@ -138,6 +138,7 @@ internal class StatusMaker
         e = null;
         m_dbConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3;", this.G_FilePath));
         command = new SQLiteCommand(m_dbConnection);
+        m_dbConnection.Open();
 
         command.CommandText = "select * from erhist";
         try
@@ -149,6 +150,7 @@ internal class StatusMaker
         {
             havecolumn = false;
         }
+        m_dbConnection.Close();
 
         try
         {
@@ -518,6 +520,7 @@ internal class StatusMaker
 
         m_dbConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3;", this.G_FilePath));
         command = new SQLiteCommand(m_dbConnection);
+        m_dbConnection.Open();
 
         command.CommandText = "select * from erhist";
         try
@@ -529,8 +532,6 @@ internal class StatusMaker
         {
             havecolumn = false;
         }
-
-        m_dbConnection.Open();
 
         try
         {

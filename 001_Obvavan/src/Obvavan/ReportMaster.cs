@@ -103,9 +103,13 @@ namespace Obvavan
             //Создаём таблицу MainTable
             G_tableMain = new DataTable("MainTable");
 
+            // Titles are read from the table the main query reads (params or erhist), the last
+            // word of G_mainTableSQL.
+            string table = G_mainTableSQL.Substring(G_mainTableSQL.LastIndexOf(' ') + 1);
+
             //Получаем заголовки защит (в виде строк)
             //Получаем количество
-            getCountDef = "SELECT count() FROM (SELECT Title FROM (SELECT ID_Defenses FROM params) AS a INNER JOIN defenses_dictionary ON a.ID_Defenses = defenses_dictionary.ID);";
+            getCountDef = "SELECT count() FROM (SELECT Title FROM (SELECT ID_Defenses FROM " + table + ") AS a INNER JOIN defenses_dictionary ON a.ID_Defenses = defenses_dictionary.ID);";
             i = 0;
             //Открываем соединение
             sqlConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version =3;", G_dataBase));
@@ -122,7 +126,7 @@ namespace Obvavan
             sqlDataReader.Close();
 
             //Считываем Description соотв. ID защиты 
-            sqlCommand.CommandText = "SELECT Title FROM (SELECT ID_Defenses FROM params WHERE DTime >=@beginTime AND DTime <=@endTime) AS a INNER JOIN defenses_dictionary ON a.ID_Defenses = defenses_dictionary.ID";
+            sqlCommand.CommandText = "SELECT Title FROM (SELECT ID_Defenses FROM " + table + " WHERE DTime >=@beginTime AND DTime <=@endTime) AS a INNER JOIN defenses_dictionary ON a.ID_Defenses = defenses_dictionary.ID";
             SetTimeParameters(sqlCommand);
             sqlDataReader = sqlCommand.ExecuteReader();
             aryOfSetting = SetAryWithSettings();
@@ -147,7 +151,7 @@ namespace Obvavan
 
             //Получаем уст-ки ПА (в виде строк)
             //Получаем количество
-            sqlCommand.CommandText = "SELECT count() FROM (SELECT Title FROM (SELECT ID_Events FROM params WHERE DTime >=@beginTime AND DTime <=@endTime) AS a INNER JOIN events_dictionary ON a.ID_Events = events_dictionary.ID);";
+            sqlCommand.CommandText = "SELECT count() FROM (SELECT Title FROM (SELECT ID_Events FROM " + table + " WHERE DTime >=@beginTime AND DTime <=@endTime) AS a INNER JOIN events_dictionary ON a.ID_Events = events_dictionary.ID);";
             SetTimeParameters(sqlCommand);
             sqlDataReader = sqlCommand.ExecuteReader();
             if (sqlDataReader.Read())
@@ -158,7 +162,7 @@ namespace Obvavan
             sqlDataReader.Close();
 
             //Считываем Title соотв. ID уст-ки 
-            sqlCommand.CommandText = "SELECT Title FROM (SELECT ID_Events FROM params WHERE DTime >=@beginTime AND DTime <=@endTime) AS a INNER JOIN events_dictionary ON a.ID_Events = events_dictionary.ID;";
+            sqlCommand.CommandText = "SELECT Title FROM (SELECT ID_Events FROM " + table + " WHERE DTime >=@beginTime AND DTime <=@endTime) AS a INNER JOIN events_dictionary ON a.ID_Events = events_dictionary.ID;";
             SetTimeParameters(sqlCommand);
             sqlDataReader = sqlCommand.ExecuteReader();
             while (sqlDataReader.Read())

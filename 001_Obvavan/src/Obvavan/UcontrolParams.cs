@@ -2260,12 +2260,10 @@ namespace Obvavan
                 G_fmCurr.UparmsBox[1] = id;
                 G_fmCurr.UparmsBox[2] = strset;
                 G_fmCurr.UparmsBox[3] = nowID;
-                // The reader is read again after the if block. If no settings record was found,
-                // reading the column throws here.
                 if (((G_fmCurr.ReadMomentFlag != 1) &&
-                    (((object)reader[0]).ToString() != "")) && (this.SelectedTabIndex == 3))
+                    (strset != "")) && (this.SelectedTabIndex == 3))
                 {
-                    this.G_fmCurr.ShowData(connection, GetTableParams(), id, ((object)reader[0]).ToString());
+                    this.G_fmCurr.ShowData(connection, GetTableParams(), id, strset);
                     this.G_fmCurr.ReLabel(nowID);
                 }
                 this.G_fmUstav.SetCursor(id);
@@ -2310,7 +2308,7 @@ namespace Obvavan
                 }
                 rd.Close();
 
-                msgErr = "Select p.ID From params as p, events_dictionary as e, defenses_dictionary as d Where p.ID_Events = e.ID and p.ID_Defenses = d.id";
+                msgErr = "Select p.ID From " + G_tableParams + " as p, events_dictionary as e, defenses_dictionary as d Where p.ID_Events = e.ID and p.ID_Defenses = d.id";
                 if (this.G_filterDateTime != "")
                 {
                     msgErr = msgErr + " and " + this.G_filterDateTime;
@@ -2319,16 +2317,27 @@ namespace Obvavan
                 {
                     msgErr = msgErr + " and " + this.G_filterEvents;
                 }
-                msgFilterID = " and p.ID ";
+                // Settings IDs are params IDs. The rows of another table (erhist) are matched by the
+                // time of the params rows with those IDs.
+                string column = "p.ID", from = "@idUstav", to = "@nextUstav";
+                if (G_tableParams != "params")
+                {
+                    column = "p.DTime";
+                    from = "(Select DTime From params Where id = @idUstav)";
+                    to = "(Select DTime From params Where id = @nextUstav)";
+                }
+                cn.Parameters.AddWithValue("@idUstav", curIdUst);
+                cn.Parameters.AddWithValue("@nextUstav", minimaUst);
+                msgFilterID = " and " + column + " ";
                 if (minimaUst != "")
                 {
-                    msgFilterID = msgFilterID + ">= " + Convert.ToString(curIdUst) + " and p.ID < " + minimaUst;
+                    msgFilterID = msgFilterID + ">= " + from + " and " + column + " < " + to;
                 }
                 else
                 {
-                    // For the last settings record there is no next ID, so only the exact ID is
-                    // matched.
-                    msgFilterID = msgFilterID + "= " + Convert.ToString(curIdUst);
+                    // For the last settings record there is no next ID, so only the exact ID (or
+                    // its time) is matched.
+                    msgFilterID = msgFilterID + "= " + from;
                 }
                 msgMaxID = msgErr + msgFilterID;
                 cn.CommandText = "Select * From (" + msgMaxID + ") order by id asc;";
@@ -2458,8 +2467,9 @@ namespace Obvavan
                         btToStart.Enabled = false;
                     }
                     // The end button is disabled when the page start already equals the start of
-                    // the last full-size page. For example, 250 rows at 100 per page gives 200.
-                    if ((AmtRows / amUser) * amUser != m)
+                    // the last page. For example, 250 rows at 100 per page gives 200, and 200 rows
+                    // gives 100.
+                    if (((AmtRows - 1) / amUser) * amUser != m)
                     {
                         btToEnd.Enabled = true;
                     }
@@ -2656,17 +2666,16 @@ namespace Obvavan
                 int m = this.G_pageNavigation.GetUserStart();
                 userAmtRows = this.G_pageNavigation.GetUserAmtRows();
                 int absAmtRow = (int)this.G_pageNavigation.GetAbsAmtRows();
-                // i is the page count, not a row offset, yet it is compared with the row offset m.
-                // The start is then set to i times the page size. For example, 250 rows at 100 per
-                // page gives a start of 200.
-                i = absAmtRow / userAmtRows;
+                // i is the row offset of the last page. For example, 250 rows at 100 per page
+                // gives a start of 200, and 200 rows gives 100.
+                i = ((absAmtRow - 1) / userAmtRows) * userAmtRows;
                 int pos = this.G_pageNavigation.GetUserStart();
 
                 if (m == i)
                 {
                     return;
                 }
-                this.G_pageNavigation.SetUserStart(i * userAmtRows);
+                this.G_pageNavigation.SetUserStart(i);
                 this.G_pageNavigation.SetPosition(0);
                 this.SetTable();
                 this.GetNav();

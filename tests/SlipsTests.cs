@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Obvavan;
+using Xunit;
+
+public class SlipsTests
+{
+    private static FormMain Open(string his)
+    {
+        FormMain form = Ui.NewMain(his);
+        Assert.True(Ui.WaitFor(() => Ui.Get<object>(form, "G_fmWait") == null && Ui.Get<ToolStripMenuItem>(form, "mPrint").Enabled));
+        return form;
+    }
+
+    private static void Press(UcontrolParams prm, string button)
+    {
+        Ui.Get<Button>(prm, button).PerformClick();
+        Application.DoEvents();
+    }
+
+    [Fact]
+    public void LastPageButtonShowsTheLastRowsOfAnExactMultiple()
+    {
+        using (FormMain form = Open(SampleLog.MakeHis(SampleLog.NewDir(), "sample", 200)))
+        {
+            UcontrolParams prm = Ui.Get<UcontrolParams>(form, "G_fmParams");
+            Press(prm, "btToEnd");
+            Assert.Equal("c 100 по 199", Ui.Get<Label>(prm, "lbFromTo").Text);
+            Assert.False(Ui.Get<Button>(prm, "btToEnd").Enabled);
+            // From a start that is not a page boundary too.
+            Ui.Get<TextBox>(prm, "tbLine").Text = "1";
+            Press(prm, "btUpdate");
+            Press(prm, "btToEnd");
+            Assert.Equal("c 100 по 199", Ui.Get<Label>(prm, "lbFromTo").Text);
+        }
+    }
+
+    [Fact]
+    public void SelectedRowModeAcceptsARowBeforeTheFirstSettingsChange()
+    {
+        using (FormMain form = Open(SampleLog.MakeHis(SampleLog.NewDir())))
+        {
+            UcontrolParams prm = Ui.Get<UcontrolParams>(form, "G_fmParams");
+            Ui.Get<TabControl>(form, "tabControl").SelectedIndex = 3;
+            for (int i = 0; i < 3; i++) Press(prm, "btNext");
+            Ui.Get<RadioButton>(Ui.Get<UcontrolCurr>(form, "G_fmCurr"), "radioButton2").PerformClick();
+            Press(prm, "btToStart");
+            Assert.Equal("1", Ui.Get<TextBox>(prm, "tbCurNumb").Text);
+        }
+    }
+
+    [Fact]
+    public void CriticalHistoryFollowsSetpointClicksAndPrintsItsOwnTitles()
+    {
+        using (FormMain form = Open(SampleLog.MakeHis(SampleLog.NewDir())))
+        using (Dialogs dialogs = new Dialogs())
+        {
+            Ui.Click(form, "mHistoryErhist");
+            UcontrolUstav ustav = Ui.Get<UcontrolUstav>(form, "G_fmUstav");
+            DataGridView setpoints = Ui.Get<DataGridView>(ustav, "GridUstavki");
+            // I_max changed at record 3 (10:20); the first critical record after it is at 10:40:30.
+            setpoints.CurrentCell = setpoints.Rows[0].Cells[0];
+            Ui.Call(ustav, "GridUstavki_CellMouseClick", setpoints, new DataGridViewCellMouseEventArgs(0, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
+            DataGridView grid = Ui.Get<DataGridView>(Ui.Get<UcontrolParams>(form, "G_fmParams"), "GridHistory");
+            Assert.Equal("2014.03.01 10:40:30", grid.RowCount > 0 ? grid.Rows[0].Cells["DTime"].Value : null);
+
+            // Both critical records copy record 2, which has no defence.
+            Ui.Click(form, "mPrint");
+            Assert.Contains("2014.03.01 10:40:30\tРабота\t0\t0\tНет\t", dialogs.All.Replace("\r\n", "\n"));
+        }
+    }
+
+    [Fact]
+    public void XmlImportCountsTheCriticalHistorysStatusCodes()
+    {
+        string xml = SampleLog.Write(SampleLog.NewDir());
+        // One critical record after record 3, so it carries that record's КСУ code 1.
+        using (BinaryWriter w = new BinaryWriter(File.Create(Path.ChangeExtension(xml, ".erhist"))))
+        {
+            foreach (int f in new[] { 1, (int)(SampleLog.Start.AddMinutes(20) - new DateTime(1970, 1, 1)).TotalSeconds + 30, 1, 150 }) w.Write(f);
+        }
+        using (FormMain form = Ui.NewMain())
+        using (Dialogs dialogs = new Dialogs(f => OpenIn(f, xml)))
+        {
+            Ui.Click(form, "mImport");
+            Assert.True(Ui.WaitFor(() => !File.Exists(xml) && Ui.Get<object>(form, "G_fmWait") == null), dialogs.All);
+            Ui.Click(form, "mHistoryErhist");
+            DataGridView ksu = Ui.Get<DataGridView>(Ui.Get<UcontrolStats>(form, "G_fmStats"), "DataGridKSU");
+            Assert.Equal("1", ksu.RowCount > 0 ? ksu.Rows[0].Cells[2].Value.ToString() : "");
+        }
+    }
+
+    /// <summary>Types the path into Mono's open dialog and presses its open button.</summary>
+    private static bool OpenIn(Form form, string path)
+    {
+        FieldInfo owner = form.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic);
+        FileDialog dialog = owner == null ? null : owner.GetValue(form) as FileDialog;
+        if (dialog == null) return false;
+        Func<string, Control> get = name => (Control)typeof(FileDialog).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+        get("fileNameComboBox").Text = path;
+        ((Button)get("openSaveButton")).PerformClick();
+        return true;
+    }
+}
