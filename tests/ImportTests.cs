@@ -1,6 +1,7 @@
 using System.Data;
 using System.Data.SQLite;
 using System.IO;
+using System.Windows.Forms;
 using Obvavan;
 using Xunit;
 
@@ -14,6 +15,23 @@ public class ImportTests
             DataTable table = new DataTable();
             adapter.Fill(table);
             return table;
+        }
+    }
+
+    [Fact]
+    public void MenuImportOpensTheNewHisAndRemovesTheLog()
+    {
+        string xml = SampleLog.Write(SampleLog.NewDir());
+        using (FormMain form = Ui.NewMain())
+        using (Dialogs dialogs = new Dialogs(f => Ui.AnswerFileDialog(f, xml)))
+        {
+            Ui.Click(form, "mImport");
+            Assert.True(Ui.WaitFor(() => Ui.Get<object>(form, "G_fmWait") == null && Ui.Get<ToolStripMenuItem>(form, "mPrint").Enabled), dialogs.All);
+            Assert.Equal(Path.ChangeExtension(xml, ".his"), Ui.Call(form, "GetFilePath"));
+            Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(xml), "sample.*parhist"));
+            DataGridView grid = Ui.Get<DataGridView>(Ui.Get<UcontrolParams>(form, "G_fmParams"), "GridHistory");
+            Assert.Equal(12, grid.RowCount);
+            Assert.Equal("Дата и время", grid.Columns[1].HeaderText);
         }
     }
 

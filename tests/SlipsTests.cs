@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using Obvavan;
 using Xunit;
@@ -82,7 +81,7 @@ public class SlipsTests
             foreach (int f in new[] { 1, (int)(SampleLog.Start.AddMinutes(20) - new DateTime(1970, 1, 1)).TotalSeconds + 30, 1, 150 }) w.Write(f);
         }
         using (FormMain form = Ui.NewMain())
-        using (Dialogs dialogs = new Dialogs(f => OpenIn(f, xml)))
+        using (Dialogs dialogs = new Dialogs(f => Ui.AnswerFileDialog(f, xml)))
         {
             Ui.Click(form, "mImport");
             Assert.True(Ui.WaitFor(() => !File.Exists(xml) && Ui.Get<object>(form, "G_fmWait") == null), dialogs.All);
@@ -92,15 +91,4 @@ public class SlipsTests
         }
     }
 
-    /// <summary>Types the path into Mono's open dialog and presses its open button.</summary>
-    private static bool OpenIn(Form form, string path)
-    {
-        FieldInfo owner = form.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic);
-        FileDialog dialog = owner == null ? null : owner.GetValue(form) as FileDialog;
-        if (dialog == null) return false;
-        Func<string, Control> get = name => (Control)typeof(FileDialog).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
-        get("fileNameComboBox").Text = path;
-        ((Button)get("openSaveButton")).PerformClick();
-        return true;
-    }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Obvavan;
@@ -46,7 +45,7 @@ public class ToolsTests
     {
         string his = SampleLog.MakeHis(SampleLog.NewDir());
         using (FormMain form = Ui.NewMain(his))
-        using (Dialogs dialogs = new Dialogs(f => SaveAs(f, output)))
+        using (Dialogs dialogs = new Dialogs(f => Ui.AnswerFileDialog(f, output)))
         {
             Assert.True(Ui.WaitFor(() => Ui.Get<Control>(form, "menuMain").Enabled));
             UcontrolParams table = Ui.Get<UcontrolParams>(form, "G_fmParams");
@@ -55,18 +54,6 @@ public class ToolsTests
             Ui.Click(form, "mExportToOis");
             return dialogs.All;
         }
-    }
-
-    /// <summary>Types the path into Mono's save dialog and presses its save button.</summary>
-    private static bool SaveAs(Form form, string path)
-    {
-        FieldInfo owner = form.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic);
-        FileDialog dialog = owner == null ? null : owner.GetValue(form) as SaveFileDialog;
-        if (dialog == null) return false;
-        Func<string, Control> get = name => (Control)typeof(FileDialog).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
-        get("fileNameComboBox").Text = path;
-        ((Button)get("openSaveButton")).PerformClick();
-        return true;
     }
 
     [Fact]

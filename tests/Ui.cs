@@ -42,6 +42,18 @@ internal static class Ui
         Application.DoEvents();
     }
 
+    /// <summary>Types the path into Mono's open or save dialog and presses its button; false for another window.</summary>
+    public static bool AnswerFileDialog(Form form, string path)
+    {
+        FieldInfo owner = form.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic);
+        FileDialog dialog = owner == null ? null : owner.GetValue(form) as FileDialog;
+        if (dialog == null) return false;
+        Func<string, Control> get = name => (Control)typeof(FileDialog).GetField(name, All).GetValue(dialog);
+        get("fileNameComboBox").Text = path;
+        ((Button)get("openSaveButton")).PerformClick();
+        return true;
+    }
+
     /// <summary>Pumps messages until the condition holds or the time runs out.</summary>
     public static bool WaitFor(Func<bool> condition, int milliseconds = 20000)
     {

@@ -1434,6 +1434,7 @@ namespace Obvavan
 			}
 			else
 			{
+				_SetInterface(InterfaceStage.eStage_T.eStage_Second);
 				SetShowTables(_filename);
 				G_fmUstav.Initialization();
 				G_fmUstav.SetFilePath(_filename);
@@ -1449,7 +1450,6 @@ namespace Obvavan
 				G_fmParams.SetFormCurr(G_fmCurr);
 				G_fmParams.Initialization();
 				_SetTableParams(0);
-				_SetInterface(InterfaceStage.eStage_T.eStage_Second);
 				_ShowFormsDefault();
 				_SetFormsPosition();
 				SetDataDimension();
