@@ -386,54 +386,35 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public string Name { get; set; }
     }
 
-    public class ChartAreaCollection
+    public class ChartNamedElementCollection<T>
     {
-        internal readonly List<ChartArea> Items = new List<ChartArea>();
+        internal readonly List<T> Items = new List<T>();
         private readonly Chart owner;
 
-        internal ChartAreaCollection(Chart chart)
+        internal ChartNamedElementCollection(Chart chart)
         {
             owner = chart;
         }
 
-        public void Add(ChartArea area)
+        public void Add(T item)
         {
-            Items.Add(area);
+            Items.Add(item);
             owner.Changed();
         }
     }
 
-    public class SeriesCollection
+    public class ChartAreaCollection : ChartNamedElementCollection<ChartArea>
     {
-        internal readonly List<Series> Items = new List<Series>();
-        private readonly Chart owner;
-
-        internal SeriesCollection(Chart chart)
-        {
-            owner = chart;
-        }
-
-        public void Add(Series s)
-        {
-            Items.Add(s);
-            owner.Changed();
-        }
+        internal ChartAreaCollection(Chart chart) : base(chart) { }
     }
 
-    public class LegendCollection
+    public class SeriesCollection : ChartNamedElementCollection<Series>
     {
-        internal readonly List<Legend> Items = new List<Legend>();
-        private readonly Chart owner;
+        internal SeriesCollection(Chart chart) : base(chart) { }
+    }
 
-        internal LegendCollection(Chart chart)
-        {
-            owner = chart;
-        }
-
-        public void Add(Legend legend)
-        {
-            Items.Add(legend);
-            owner.Changed();
-        }
+    public class LegendCollection : ChartNamedElementCollection<Legend>
+    {
+        internal LegendCollection(Chart chart) : base(chart) { }
     }
 }
