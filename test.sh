@@ -8,4 +8,5 @@ dotnet build tests/Obvavan.Tests.csproj -nologo -v q
 PACKAGES=$(dotnet nuget locals global-packages --list | sed 's/^[^/]*//')
 cp "$PACKAGES"/xunit.runner.console/2.9.3/tools/net472/* tests/bin/
 export MONO_IOMAP=all
-xvfb-run -a -s "-screen 0 1280x1024x24" mono tests/bin/xunit.console.exe tests/bin/Obvavan.Tests.dll -parallel none "$@"
+# A fresh home: no registry or file-dialog settings (last folder) left from an earlier run.
+HOME=$(mktemp -d) xvfb-run -a -s "-screen 0 1280x1024x24" mono tests/bin/xunit.console.exe tests/bin/Obvavan.Tests.dll -parallel none "$@"

@@ -42,15 +42,23 @@ internal static class Ui
         Application.DoEvents();
     }
 
+    private static readonly HashSet<Form> Answered = new HashSet<Form>();
+
     /// <summary>Types the path into Mono's open or save dialog and presses its button; false for another window.</summary>
     public static bool AnswerFileDialog(Form form, string path)
     {
         FieldInfo owner = form.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic);
         FileDialog dialog = owner == null ? null : owner.GetValue(form) as FileDialog;
         if (dialog == null) return false;
+        if (!Answered.Add(form)) return true;
         Func<string, Control> get = name => (Control)typeof(FileDialog).GetField(name, All).GetValue(dialog);
-        get("fileNameComboBox").Text = path;
-        ((Button)get("openSaveButton")).PerformClick();
+        // Typed and pressed after this tick, once the dialog has settled, so that a message box
+        // it opens is seen and closed too.
+        form.BeginInvoke(new Action(() =>
+        {
+            get("fileNameComboBox").Text = path;
+            ((Button)get("openSaveButton")).PerformClick();
+        }));
         return true;
     }
 
