@@ -11,7 +11,6 @@ namespace Obvavan
         [STAThread]
         private static void Main(string[] args)
         {
-            Application.EnableVisualStyles();
             Application.Run(new FormMain(args.Length > 0 ? args[0] : ""));
         }
     }
