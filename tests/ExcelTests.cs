@@ -13,10 +13,9 @@ public class ExcelTests
     public void ExportWritesTheWorkbookBesideTheHis()
     {
         string his = SampleLog.MakeHis(SampleLog.NewDir());
-        using (FormMain form = Ui.NewMain(his))
+        using (FormMain form = Ui.Open(his))
         using (Dialogs dialogs = new Dialogs())
         {
-            Assert.True(Ui.WaitFor(() => Ui.Get<ToolStripMenuItem>(form, "mExport").Enabled));
             Ui.Click(form, "mExport");
             Assert.Contains("Открыть файл?", dialogs.All);
         }

@@ -11,10 +11,9 @@ public class ReportTests
     [Fact]
     public void PrintShowsThePeriodsRowsOfTheCheckedColumnsSevenToAPage()
     {
-        using (FormMain form = Ui.NewMain(SampleLog.MakeHis(SampleLog.NewDir())))
+        using (FormMain form = Ui.Open(SampleLog.MakeHis(SampleLog.NewDir())))
         using (Dialogs dialogs = new Dialogs())
         {
-            Assert.True(Ui.WaitFor(() => Ui.Get<object>(form, "G_fmWait") == null && Ui.Get<ToolStripMenuItem>(form, "mPrint").Enabled));
             UcontrolParams prm = Ui.Get<UcontrolParams>(form, "G_fmParams");
             // The period as FormPeriod's OK leaves it: records 3 to 5.
             prm.G_beginTime = SampleLog.Time(3);

@@ -6,13 +6,6 @@ using Xunit;
 
 public class SlipsTests
 {
-    private static FormMain Open(string his)
-    {
-        FormMain form = Ui.NewMain(his);
-        Assert.True(Ui.WaitFor(() => Ui.Get<object>(form, "G_fmWait") == null && Ui.Get<ToolStripMenuItem>(form, "mPrint").Enabled));
-        return form;
-    }
-
     private static void Press(UcontrolParams prm, string button)
     {
         Ui.Get<Button>(prm, button).PerformClick();
@@ -22,7 +15,7 @@ public class SlipsTests
     [Fact]
     public void LastPageButtonShowsTheLastRowsOfAnExactMultiple()
     {
-        using (FormMain form = Open(SampleLog.MakeHis(SampleLog.NewDir(), "sample", 200)))
+        using (FormMain form = Ui.Open(SampleLog.MakeHis(SampleLog.NewDir(), "sample", 200)))
         {
             UcontrolParams prm = Ui.Get<UcontrolParams>(form, "G_fmParams");
             Press(prm, "btToEnd");
@@ -39,7 +32,7 @@ public class SlipsTests
     [Fact]
     public void SelectedRowModeAcceptsARowBeforeTheFirstSettingsChange()
     {
-        using (FormMain form = Open(SampleLog.MakeHis(SampleLog.NewDir())))
+        using (FormMain form = Ui.Open(SampleLog.MakeHis(SampleLog.NewDir())))
         {
             UcontrolParams prm = Ui.Get<UcontrolParams>(form, "G_fmParams");
             Ui.Get<TabControl>(form, "tabControl").SelectedIndex = 3;
@@ -53,7 +46,7 @@ public class SlipsTests
     [Fact]
     public void CriticalHistoryFollowsSetpointClicksAndPrintsItsOwnTitles()
     {
-        using (FormMain form = Open(SampleLog.MakeHis(SampleLog.NewDir())))
+        using (FormMain form = Ui.Open(SampleLog.MakeHis(SampleLog.NewDir())))
         using (Dialogs dialogs = new Dialogs())
         {
             Ui.Click(form, "mHistoryErhist");

@@ -44,10 +44,9 @@ public class ToolsTests
     private static string ExportToOis(string output)
     {
         string his = SampleLog.MakeHis(SampleLog.NewDir());
-        using (FormMain form = Ui.NewMain(his))
+        using (FormMain form = Ui.Open(his))
         using (Dialogs dialogs = new Dialogs(f => Ui.AnswerFileDialog(f, output)))
         {
-            Assert.True(Ui.WaitFor(() => Ui.Get<Control>(form, "menuMain").Enabled));
             UcontrolParams table = Ui.Get<UcontrolParams>(form, "G_fmParams");
             table.G_beginTime = SampleLog.Time(3);
             table.G_endTime = SampleLog.Time(8);

@@ -6,13 +6,6 @@ using Xunit;
 
 public class TreeTests
 {
-    private static FormMain Open(string his)
-    {
-        FormMain form = Ui.NewMain(his);
-        Assert.True(Ui.WaitFor(() => Ui.Get<object>(form, "G_fmWait") == null));
-        return form;
-    }
-
     private static string Rows(UcontrolNow now, string grid)
     {
         return string.Join(";", Ui.Get<DataGridView>(now, grid).Rows.Cast<DataGridViewRow>()
@@ -22,7 +15,7 @@ public class TreeTests
     [Fact]
     public void GroupPanelShowsTheChosenGroupAtTheCurrentRow()
     {
-        using (FormMain form = Open(SampleLog.MakeHis(SampleLog.NewDir())))
+        using (FormMain form = Ui.Open(SampleLog.MakeHis(SampleLog.NewDir())))
         {
             UcontrolTree tree = Ui.Get<UcontrolTree>(form, "G_fmTree");
             UcontrolNow now = Ui.Get<UcontrolNow>(form, "G_fmNow");
@@ -52,7 +45,7 @@ public class TreeTests
     {
         string bad = Path.Combine(SampleLog.NewDir(), "bad.his");
         File.WriteAllText(bad, "not a history database");
-        using (FormMain form = Open(bad))
+        using (FormMain form = Ui.Open(bad))
         {
             Assert.Equal("Инфо 2014", form.Text);
             Assert.Null(Ui.Get<UcontrolTree>(form, "G_fmTree"));
@@ -65,7 +58,7 @@ public class TreeTests
     public void SecondFileOpenedOverTheFirstIsInFront()
     {
         string second = SampleLog.MakeHis(SampleLog.NewDir(), "second", 20);
-        using (FormMain form = Open(SampleLog.MakeHis(SampleLog.NewDir(), "first", 12)))
+        using (FormMain form = Ui.Open(SampleLog.MakeHis(SampleLog.NewDir(), "first", 12)))
         {
             Ui.Call(form, "_FileOpen", second);
             Assert.True(Ui.WaitFor(() => Ui.Get<object>(form, "G_fmWait") == null));

@@ -26,6 +26,14 @@ internal static class Ui
         return form;
     }
 
+    /// <summary>Starts the program with a .his and waits until its open sequence has ended.</summary>
+    public static FormMain Open(string his)
+    {
+        FormMain form = NewMain(his);
+        Xunit.Assert.True(WaitFor(() => Get<object>(form, "G_fmWait") == null));
+        return form;
+    }
+
     public static T Get<T>(object target, string field)
     {
         return (T)target.GetType().GetField(field, All).GetValue(target);

@@ -60,8 +60,6 @@ namespace Obvavan
         private int G_rowCount;
         private int G_zoomPoints;
         private Button G_zoomButton;
-        private EventHandler G_syncHandler;
-        private bool G_disposed;
 
         public UcontrolChart(Tracelog tracelog, LocationForms location, int mode)
         {
@@ -71,8 +69,7 @@ namespace Obvavan
 
             InitializeComponent();
 
-            G_syncHandler = new EventHandler(this.SyncChanged);
-            G_syncChanged += G_syncHandler;
+            G_syncChanged += this.SyncChanged;
         }
 
         private void InitializeComponent()
@@ -539,15 +536,11 @@ namespace Obvavan
         }
 
         /// <summary>
-        /// May run twice and off the UI thread (FormMain closes a file from its worker).
+        /// May run twice and off the UI thread; removing the handler a second time does nothing.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            if (this.G_disposed == false)
-            {
-                this.G_disposed = true;
-                G_syncChanged -= this.G_syncHandler;
-            }
+            G_syncChanged -= this.SyncChanged;
             base.Dispose(disposing);
         }
     }

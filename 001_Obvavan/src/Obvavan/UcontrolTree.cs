@@ -1,7 +1,6 @@
 namespace Obvavan
 {
     using System;
-    using System.Collections.Generic;
     using System.Data.SQLite;
     using System.IO;
     using System.Windows.Forms;
@@ -23,7 +22,7 @@ namespace Obvavan
         /// Titles read by FileOpen and not yet shown; SetTableParams moves them into the tree on
         /// the UI thread and clears this to null.
         /// </summary>
-        private List<string> G_listTitles;
+        private string[] G_listTitles;
 
         public UcontrolTree(Tracelog tracelog, LocationForms location)
         {
@@ -62,7 +61,7 @@ namespace Obvavan
         /// </summary>
         public int FileOpen(string path)
         {
-            List<string> titles = new List<string>();
+            string[] titles;
 
             if (String.IsNullOrEmpty(path) || !File.Exists(path))
             {
@@ -74,14 +73,7 @@ namespace Obvavan
                 using (SQLiteConnection connection = new SQLiteConnection(String.Format("Data Source={0}; Version=3;", path)))
                 {
                     connection.Open();
-                    using (SQLiteCommand command = new SQLiteCommand("SELECT Title FROM bookmarks_list", connection))
-                    using (SQLiteDataReader reader = command.ExecuteReader())
-                    {
-                        while (reader.Read())
-                        {
-                            titles.Add(reader[0].ToString());
-                        }
-                    }
+                    titles = new SqlMaster(G_tracelog).ReadField(connection, "bookmarks_list", "Title");
                 }
             }
             catch (Exception ex)
@@ -116,7 +108,7 @@ namespace Obvavan
             {
                 treeGroups.BeginUpdate();
                 treeGroups.Nodes.Clear();
-                for (int i = 0; i < G_listTitles.Count; ++i)
+                for (int i = 0; i < G_listTitles.Length; ++i)
                 {
                     TreeNode node = new TreeNode(G_listTitles[i]);
                     node.Tag = i;
