@@ -1,4 +1,5 @@
 using System;
+using System.Data.SQLite;
 using System.IO;
 using System.Windows.Forms;
 using Obvavan;
@@ -46,7 +47,14 @@ public class SlipsTests
     [Fact]
     public void CriticalHistoryFollowsSetpointClicksAndPrintsItsOwnTitles()
     {
-        using (FormMain form = Ui.Open(SampleLog.MakeHis(SampleLog.NewDir())))
+        string his = SampleLog.MakeHis(SampleLog.NewDir());
+        // As on a station, no defence has an empty title, which the report fills from the settings changes.
+        using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + his + "; Version=3;"))
+        {
+            connection.Open();
+            new SQLiteCommand("UPDATE defenses_dictionary SET Title = '' WHERE ID = 1", connection).ExecuteNonQuery();
+        }
+        using (FormMain form = Ui.Open(his))
         using (Dialogs dialogs = new Dialogs())
         {
             Ui.Click(form, "mHistoryErhist");
@@ -55,12 +63,16 @@ public class SlipsTests
             // I_max changed at record 3 (10:20); the first critical record after it is at 10:40:30.
             setpoints.CurrentCell = setpoints.Rows[0].Cells[0];
             Ui.Call(ustav, "GridUstavki_CellMouseClick", setpoints, new DataGridViewCellMouseEventArgs(0, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
-            DataGridView grid = Ui.Get<DataGridView>(Ui.Get<UcontrolParams>(form, "G_fmParams"), "GridHistory");
+            UcontrolParams prm = Ui.Get<UcontrolParams>(form, "G_fmParams");
+            DataGridView grid = Ui.Get<DataGridView>(prm, "GridHistory");
             Assert.Equal("2014.03.01 10:40:30", grid.RowCount > 0 ? grid.Rows[0].Cells["DTime"].Value : null);
 
-            // Both critical records copy record 2, which has no defence.
+            // Both critical records copy record 2, which has no defence. Critical records lie
+            // seconds apart: this period holds one of them and no params record.
+            prm.G_beginTime = prm.G_endTime = "2014.03.01 10:40:30";
             Ui.Click(form, "mPrint");
-            Assert.Contains("2014.03.01 10:40:30\tРабота\t0\t0\tНет\t", dialogs.All.Replace("\r\n", "\n"));
+            Assert.Contains("Мощность ПЭД 90\tНом. ток ПЭД 25.5\nПериод: 2014.03.01 10:40:30 – 2014.03.01 10:40:30\n", dialogs.All.Replace("\r\n", "\n"));
+            Assert.Contains("\n2014.03.01 10:40:30\tРабота\t0\t0\t\t15\t", dialogs.All.Replace("\r\n", "\n"));
         }
     }
 

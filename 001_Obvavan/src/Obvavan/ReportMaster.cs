@@ -103,9 +103,7 @@ namespace Obvavan
             //Создаём таблицу MainTable
             G_tableMain = new DataTable("MainTable");
 
-            // Titles are read from the table the main query reads (params or erhist), the last
-            // word of G_mainTableSQL.
-            string table = G_mainTableSQL.Substring(G_mainTableSQL.LastIndexOf(' ') + 1);
+            string table = GetMainTableName();
 
             //Получаем заголовки защит (в виде строк)
             //Получаем количество
@@ -558,8 +556,8 @@ namespace Obvavan
             }
             sqlDataReader.Close();
 
-            //Получим количество записей дефов.из таблицы params по заданному диапазону
-            sqlCommand.CommandText="SELECT count() FROM (SELECT ID ,ID_Events FROM params WHERE DTime >=@beginTime AND DTime <=@endTime);";
+            //Получим количество записей дефов.из таблицы отчёта (params или erhist) по заданному диапазону
+            sqlCommand.CommandText="SELECT count() FROM (SELECT ID ,ID_Events FROM " + GetMainTableName() + " WHERE DTime >=@beginTime AND DTime <=@endTime);";
             SetTimeParameters(sqlCommand);
             sqlDataReader=sqlCommand.ExecuteReader();
             if(sqlDataReader.Read())
@@ -571,7 +569,7 @@ namespace Obvavan
 
 
             //Запись ID в результурующий массив параметров
-            sqlCommand.CommandText="SELECT ID, ID_Events FROM params WHERE DTime >= @beginTime AND DTime <= @endTime;";
+            sqlCommand.CommandText="SELECT ID, ID_Events FROM " + GetMainTableName() + " WHERE DTime >= @beginTime AND DTime <= @endTime;";
             SetTimeParameters(sqlCommand);
             sqlDataReader=sqlCommand.ExecuteReader();
             while(sqlDataReader.Read())
@@ -771,6 +769,15 @@ namespace Obvavan
             textObject.Bounds = new RectangleF(left, top, width, height);
             textObject.Border.Lines = BorderLines.All;
             textObject.Parent = band;
+        }
+
+        /// <summary>
+        /// The table the main query reads (params or erhist), the last word of G_mainTableSQL. The
+        /// titles and the settings template are read from it, so that they line up with its rows.
+        /// </summary>
+        private string GetMainTableName()
+        {
+            return G_mainTableSQL.Substring(G_mainTableSQL.LastIndexOf(' ') + 1);
         }
 
         /// <summary>
