@@ -9,10 +9,10 @@ public class PeriodTests
     /// <summary>
     /// Opens the sample log, clicks the period link and answers FormPeriod once: the pickers are
     /// set to rows from and to and OK is pressed; if the dialog is still open after that (and
-    /// after any message), check looks at it before it is closed.
-    /// Returns the DTime column of the grid afterwards.
+    /// after any message), check looks at it before it is closed. Then the menu item, if any, is
+    /// clicked. Returns the DTime column of the grid afterwards.
     /// </summary>
-    private static string[] Pick(int from, int to, Action<Form> check)
+    private static string[] Pick(int from, int to, Action<Form> check, string menu = null)
     {
         using (FormMain main = Ui.NewMain(SampleLog.MakeHis(SampleLog.NewDir())))
         {
@@ -40,6 +40,7 @@ public class PeriodTests
                 Ui.Call(Ui.Get<LinkLabel>(p, "labelSetPeriod"), "OnClick", EventArgs.Empty);
             }
             Assert.True(answered);
+            if (menu != null) Ui.Click(main, menu);
             return grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
                 .Select(r => r.Cells["DTime"].Value.ToString()).ToArray();
         }
@@ -67,5 +68,13 @@ public class PeriodTests
         });
         Assert.True(stayed);
         Assert.Equal(12, rows.Length);
+    }
+
+    [Fact]
+    public void SwitchingToTheCriticalHistoryDropsThePeriodOfTheFullOne()
+    {
+        // 10:30 to 11:00 holds the critical record at 10:40:30, not the one at 10:10:30.
+        string[] rows = Pick(4, 7, f => { }, "mHistoryErhist");
+        Assert.Equal(new[] { "2014.03.01 10:10:30", "2014.03.01 10:40:30" }, rows);
     }
 }

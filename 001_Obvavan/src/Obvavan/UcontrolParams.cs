@@ -2042,6 +2042,8 @@ namespace Obvavan
                 this.G_pageNavigation.SetUserAmtRows(amountRecords);
                 this.G_pageNavigation.SetUserStart(startTableParams);
                 this.G_pageNavigation.SetPosition(startTableParams);
+                // A period chosen in the other table is dropped too: the table is shown whole.
+                this.G_filterDateTime = "";
 
                 cmdMsg = "Select DTime From " + G_tableParams +
                     " Where id = (Select MAX(id) From " + G_tableParams +
