@@ -41,6 +41,21 @@ public class TreeTests
     }
 
     [Fact]
+    public void CriticalRecordShowsTheSetpointsInEffectAtItsTime()
+    {
+        using (FormMain form = Ui.Open(SampleLog.MakeHis(SampleLog.NewDir())))
+        {
+            Ui.Get<Button>(form, "Convolution_btn").PerformClick();
+            Ui.Click(form, "mHistoryErhist");
+            // Critical record 2 (10:40:30) comes after params record 5, so after I_max became 12 at record 3.
+            Ui.Get<Button>(Ui.Get<UcontrolParams>(form, "G_fmParams"), "btNext").PerformClick();
+            Assert.Equal("Уставка тока=12", Rows(Ui.Get<UcontrolNow>(form, "G_fmNow"), "DataGridSettings"));
+            DataGridView setpoints = Ui.Get<DataGridView>(Ui.Get<UcontrolUstav>(form, "G_fmUstav"), "GridUstavki");
+            Assert.Equal("3", setpoints.CurrentRow == null ? null : setpoints.CurrentRow.Cells["ID"].Value.ToString());
+        }
+    }
+
+    [Fact]
     public void TextFileNamedHisEndsInTheClosePath()
     {
         string bad = Path.Combine(SampleLog.NewDir(), "bad.his");

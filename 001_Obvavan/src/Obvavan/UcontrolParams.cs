@@ -2237,11 +2237,20 @@ namespace Obvavan
                 currentRow = dataView[indxTable];
                 id = currentRow["ID"].ToString();
                 nowID = currentRow["DTime"].ToString();
+                // Settings IDs are params IDs. A row of another table (erhist) stands for the last
+                // params row at or before its time.
+                string idParams = id;
+                if (G_tableParams != "params")
+                {
+                    command = new SQLiteCommand("select MAX(id) from params where DTime <= @dtime", connection);
+                    command.Parameters.AddWithValue("@dtime", nowID);
+                    idParams = command.ExecuteScalar().ToString();
+                }
                 // This finds the latest settings record whose ID is at or below the current params
                 // row ID.
                 query_max = "select * from settings where id  = (select MAX(id) from settings where id<= @id)";
                 command = new SQLiteCommand(query_max, connection);
-                command.Parameters.AddWithValue("@id", Convert.ToInt64(id));
+                command.Parameters.AddWithValue("@id", Convert.ToInt64(idParams));
                 reader = command.ExecuteReader();
                 if (reader.Read())
                 {
@@ -2268,7 +2277,7 @@ namespace Obvavan
                     this.G_fmCurr.ShowData(connection, GetTableParams(), id, strset);
                     this.G_fmCurr.ReLabel(nowID);
                 }
-                this.G_fmUstav.SetCursor(id);
+                this.G_fmUstav.SetCursor(idParams);
                 connection.Close();
                 disposable = connection;
                 if (disposable != null)
