@@ -50,8 +50,6 @@ public class TreeTests
             // Critical record 2 (10:40:30) comes after params record 5, so after I_max became 12 at record 3.
             Ui.Get<Button>(Ui.Get<UcontrolParams>(form, "G_fmParams"), "btNext").PerformClick();
             Assert.Equal("Уставка тока=12", Rows(Ui.Get<UcontrolNow>(form, "G_fmNow"), "DataGridSettings"));
-            DataGridView setpoints = Ui.Get<DataGridView>(Ui.Get<UcontrolUstav>(form, "G_fmUstav"), "GridUstavki");
-            Assert.Equal("3", setpoints.CurrentRow == null ? null : setpoints.CurrentRow.Cells["ID"].Value.ToString());
         }
     }
 

@@ -2277,7 +2277,7 @@ namespace Obvavan
                     this.G_fmCurr.ShowData(connection, GetTableParams(), id, strset);
                     this.G_fmCurr.ReLabel(nowID);
                 }
-                this.G_fmUstav.SetCursor(idParams);
+                this.G_fmUstav.SetCursor(id);
                 connection.Close();
                 disposable = connection;
                 if (disposable != null)

@@ -154,9 +154,9 @@ namespace Obvavan
 
         public void SetCursor(string id)
         {
-            // Only acts when history is non-empty; id is a params ID (the caller maps a row of
-            // another table to one) and must parse as an integer or Convert throws.
-            if (amtRowsSethist < 1)
+            // Only acts when the table is "params" and history is non-empty; id must parse as an
+            // integer or Convert throws.
+            if (G_tableParams != "params" || amtRowsSethist < 1)
             {
                 return;
             }
