@@ -54,6 +54,20 @@ public class ImportTests
     }
 
     [Fact]
+    public void MissingOrTruncatedXmlGivesMinusOneAndCommitsNothing()
+    {
+        string xml = SampleLog.Write(SampleLog.NewDir());
+        string his = Path.ChangeExtension(xml, ".his");
+        LogConvertor convertor = new LogConvertor(new Tracelog());
+        Assert.Equal(-1, convertor.LogToDb(Path.ChangeExtension(xml, ".missing"), his));
+        // The settings dictionary reads, the next block runs into the cut.
+        string text = File.ReadAllText(xml);
+        File.WriteAllText(xml, text.Substring(0, text.IndexOf("<params_dictionary>")));
+        Assert.Equal(-1, convertor.LogToDb(xml, his));
+        Assert.Equal(0L, Query(his, "SELECT count(*) FROM settings_dictionary").Rows[0][0]);
+    }
+
+    [Fact]
     public void DamagedParhistLeavesParamsEmpty()
     {
         string dir = SampleLog.NewDir();
@@ -89,5 +103,33 @@ public class ImportTests
         }
         Assert.Equal(12L, Query(his, "SELECT count(*) FROM params").Rows[0][0]);
         Assert.Equal(2L, Query(his, "SELECT count(*) FROM settings").Rows[0][0]);
+    }
+
+    [Fact]
+    public void FailedErhistLeavesNoTransactionOrReaderOpen()
+    {
+        string xml = SampleLog.Write(SampleLog.NewDir());
+        string erhist = Path.ChangeExtension(xml, ".erhist");
+        // The first change names parameter 9, which params_dictionary does not hold.
+        byte[] changes = File.ReadAllBytes(erhist);
+        changes[8] = 9;
+        File.WriteAllBytes(erhist, changes);
+        string his = Path.ChangeExtension(xml, ".his");
+        LogConvertor convertor = new LogConvertor(new Tracelog());
+        convertor.LogToDb(xml, his);
+        using (Dialogs dialogs = new Dialogs())
+        using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + his + "; Version=3;"))
+        {
+            connection.Open();
+            Assert.Equal(0, convertor.ImportParhist(Path.ChangeExtension(xml, ".parhist"), connection));
+            Assert.Equal(-1, convertor.ImportErhist(erhist, connection));
+            Assert.True(connection.AutoCommit);
+            // UpdateLine, the other way to fill erhist, stops on this table too (at its first
+            // row copy) and must leave the connection as free.
+            new ErhistMaster(new Tracelog()).UpdateLine(connection);
+            Assert.True(connection.AutoCommit);
+            // A reader left open on erhistset would make this "database table is locked".
+            new SQLiteCommand("DROP TABLE erhistset", connection).ExecuteNonQuery();
+        }
     }
 }

@@ -174,15 +174,20 @@ class ErhistMaster     {
                     command.Parameters.AddWithValue("@dtime", reader[1].ToString());
                     command.Parameters.AddWithValue("@value", reader[3]);
 
-                    // A failed UPDATE of one row is ignored so that the rest of the changes still
-                    // get applied. The row already appended by NextLineErhist stays in place
-                    // unchanged.
+                    // A failed UPDATE of one row is logged and skipped so that the rest of the
+                    // changes still get applied. The row already appended by NextLineErhist is
+                    // deleted again.
                     try {
                         command.ExecuteNonQuery();
-                    } catch (Exception) {
+                    } catch (Exception err2) {
+                        G_tracelog.trace_err("ErhistMaster", "UpdateLine()", err2.ToString());
+                        command.Parameters.Clear();
+                        command.CommandText = "DELETE FROM erhist WHERE erhist.ID = (SELECT MAX(ID) FROM erhist)";
+                        command.ExecuteNonQuery();
                     }
                 }
             }// конец чтения курсора
+            reader.Close();
 
             // ФИНИШ
             command.Parameters.Clear();
@@ -194,6 +199,12 @@ class ErhistMaster     {
 
             err = err1;
             G_tracelog.trace_err("..\\inc\\ErhistMaster.cpp", 293, "UpdateLine()", err.ToString());
+            if (reader != null) reader.Close();
+            if (command != null && !connection.AutoCommit) {
+                command.Parameters.Clear();
+                command.CommandText = "ROLLBACK";
+                command.ExecuteNonQuery();
+            }
             return -1;
         }
 
@@ -266,7 +277,9 @@ class ErhistMaster     {
 
         //Добавляем первую строку erhist
         row_start[0] = "0";
-        _InsertRow(open_connection, "erhist", row_start);
+        if (_InsertRow(open_connection, "erhist", row_start) != 0) {
+            return -1;
+        }
 
 
         //Выбираем соответвующие строки erhistset
@@ -289,7 +302,7 @@ class ErhistMaster     {
         int ID = 1;
 
         // Every insert in the loop goes through cmd inside one transaction and is committed once.
-        // An early return of -1 inside the loop skips the Commit, so nothing from the loop is
+        // An early return of -1 inside the loop rolls it back, so nothing from the loop is
         // committed.
         SQLiteTransaction transaction = open_connection.BeginTransaction();
         SQLiteCommand cmd = open_connection.CreateCommand();
@@ -301,6 +314,8 @@ class ErhistMaster     {
             //Изменяем row_start
             result = _UpdateRow(ref fields_name, ref row_start, fild_name, reader["NewPar"].ToString(), 1, reader["DTime"].ToString(), ID);
             if (result != 0) {
+                reader.Close();
+                transaction.Rollback();
                 return -1;
             }
 
@@ -308,6 +323,8 @@ class ErhistMaster     {
             result = _InsertRow(cmd, "erhist", row_start);
 
             if (result != 0) {
+                reader.Close();
+                transaction.Rollback();
                 return -1;
             }
 
@@ -366,6 +383,11 @@ class ErhistMaster     {
             return 0;
         } catch (Exception err1) {
             err = err1;
+            G_tracelog.trace_err("ErhistMaster", "_deleteFirstRow()", err.ToString());
+            if (cmd != null && !openconnection.AutoCommit) {
+                cmd.CommandText = "ROLLBACK";
+                cmd.ExecuteNonQuery();
+            }
             return -1;
         }
 

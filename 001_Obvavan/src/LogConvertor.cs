@@ -47,8 +47,8 @@ class LogConvertor
 
         ret = AllDataToDb(pathXML, connection);
 
-        //коммитим
-        trans.Commit();
+        //коммитим только полный импорт
+        if (ret == 0) trans.Commit(); else trans.Rollback();
         //закрываем соединение
         connection.Close();
 
@@ -154,8 +154,6 @@ class LogConvertor
         XmlTextReader reader = null;
         xml_attribute = new string[1] { "" };
         attribute_name = new string[1] { "" };
-        sr = new FileStream(pathLog, FileMode.Open, FileAccess.Read, FileShare.Read);
-        reader = new XmlTextReader(sr);
         string get_sql = "";
 
         mas_sql = new string[0];
@@ -165,6 +163,8 @@ class LogConvertor
         //если считываются не пустые атрибуты
         try
         {
+            sr = new FileStream(pathLog, FileMode.Open, FileAccess.Read, FileShare.Read);
+            reader = new XmlTextReader(sr);
             if (reader.ReadToDescendant(blockName))
             {
 
@@ -204,10 +204,11 @@ class LogConvertor
 				}
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-            reader.Close();
-            sr.Close();
+            G_tracelog.trace_msg("LogConvertor", "DataToDb", ex.ToString());
+            if (reader != null) reader.Close();
+            if (sr != null) sr.Close();
             return -1;
         }
        
@@ -297,6 +298,7 @@ class LogConvertor
         }
         if (HistoryHD.MakeErhistset(fileParhist, connection, "erhistset", erhistset_ary) != 0)
         {
+            HistoryHD.Dispose();
             return -1;
         }
         if (HistoryHD != null) HistoryHD.Dispose();
