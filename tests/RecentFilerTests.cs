@@ -8,7 +8,9 @@ using Xunit;
 // Each test starts from an empty list; the user's stored list is put back afterwards.
 public class RecentFilerTests : IDisposable
 {
-    private readonly RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Info_2014");
+    // Opened afresh for each use: under Mono, once the library closes its own key of this path,
+    // a key opened before throws "marked for deletion".
+    private RegistryKey key { get { return Registry.CurrentUser.CreateSubKey(@"Software\Info_2014"); } }
     private readonly object saved;
     private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
 
@@ -42,6 +44,19 @@ public class RecentFilerTests : IDisposable
         recent.addToRecentFiles(b);
         Assert.Equal(new[] { b, a }, recent.getRecentFiles());
         Assert.Equal(a + "#" + b, key.GetValue("recent"));
+    }
+
+    [Fact]
+    public void KeepsAPathWithHashWhole()
+    {
+        RecentFilesMaster recent = new RecentFilesMaster();
+        string a = NewFile(1);
+        string hash = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "C#")).FullName, "#2.his");
+        File.WriteAllText(hash, "");
+        recent.addToRecentFiles(hash);
+        recent.addToRecentFiles(a);
+        recent.addToRecentFiles(hash);
+        Assert.Equal(new[] { hash, a }, recent.getRecentFiles());
     }
 
     [Fact]

@@ -15,6 +15,7 @@ namespace RecentFiler
         private const string recentVarName = "recent";
         private const char separator = '#';
         private const string pattern = @"((?:[a-zA-Z]\:){0,1}(?:[\\/][\w-.]+){1,})"/*Regex for extraction path to file from file header*/;
+        private const string splitPattern = @"(?<=(?:^|[^#])(?:##)*)#(?!#)"/*A separating '#'; a '#' within a path is stored doubled*/;
         public RecentFilesMaster()
             {
             // Ensures the key and an empty "recent" value exist before any read, since
@@ -28,12 +29,12 @@ namespace RecentFiler
             {
             string recentStr = getRecentString();
             List<string> recentList = new List<string>();
-            string[] files = recentStr.Split('#');
+            string[] files = Regex.Split(recentStr, splitPattern);
             // Reversed so callers get newest first. An empty stored value splits into one empty
             // string, so an empty list returns a single "" element.
             for (int i = files.Length - 1; i >= 0; i--)
                 {
-                recentList.Add(files[i]);
+                recentList.Add(files[i].Replace("##", "#"));
                 }
             return recentList.ToArray();
             }
@@ -61,7 +62,7 @@ namespace RecentFiler
                     }
 
                 // Storage order is oldest first; the newest path is always appended at the end.
-                recentList = recentStr.Split(separator).ToList();
+                recentList = Regex.Split(recentStr, splitPattern).Select(f => f.Replace("##", "#")).ToList();
 
                 // Removing an existing entry first means re-adding moves it to the newest position
                 // instead of duplicating it.
@@ -93,7 +94,7 @@ namespace RecentFiler
                 }
             finally
                 {
-                string newRecentStr = String.Join(separator.ToString(), recentList);
+                string newRecentStr = String.Join(separator.ToString(), recentList.Select(f => f.Replace("#", "##")));
 
                 setValue(newRecentStr);
                 }
@@ -116,7 +117,10 @@ namespace RecentFiler
 
         private string getRecentString()
             {
-            return openNeedKey().GetValue(recentVarName).ToString();
+            using (RegistryKey key = openNeedKey())
+                {
+                return key.GetValue(recentVarName).ToString();
+                }
             }
 
         private void createInfoKey()
@@ -128,11 +132,15 @@ namespace RecentFiler
 
             if (demo != null)
                 {
+                demo.Close();
+                softw.Close();
                 return;
                 }
 
             demo = softw.CreateSubKey(subKeyName);
             demo.SetValue(recentVarName, string.Empty);
+            demo.Close();
+            softw.Close();
             }
 
         private RegistryKey openNeedKey()
@@ -141,13 +149,17 @@ namespace RecentFiler
             RegistryKey softw = rk.OpenSubKey("Software", true);
 
             RegistryKey key = softw.OpenSubKey(subKeyName, true);
+            softw.Close();
 
             return key;
             }
 
         private void setValue(string value)
             {
-            openNeedKey().SetValue(recentVarName, value);
+            using (RegistryKey key = openNeedKey())
+                {
+                key.SetValue(recentVarName, value);
+                }
             }
 
         #endregion

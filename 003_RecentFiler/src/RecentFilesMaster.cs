@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Microsoft.Win32;
 
 namespace RecentFiler
@@ -15,6 +16,7 @@ namespace RecentFiler
         const string subKeyName = "Info_2014";
         const string recentVarName = "recent";
         const char separator = '#';
+        const string splitPattern = @"(?<=(?:^|[^#])(?:##)*)#(?!#)"; // a separating '#'; a '#' within a path is stored doubled
 
         /// <summary>
         /// Initialize your registry key named "Info_2014" if it doesn't exists
@@ -33,7 +35,7 @@ namespace RecentFiler
             string regString = getRecentString();
             // An empty stored value gives a one-item array holding an empty string, not an empty
             // array.
-            return regString.Split(separator);
+            return Regex.Split(regString, splitPattern).Select(f => f.Replace("##", "#")).ToArray();
         }
 
         /// <summary>
@@ -60,7 +62,7 @@ namespace RecentFiler
                     return;
                 }
 
-                regStringList = joinedString.Split(separator).ToList();
+                regStringList = Regex.Split(joinedString, splitPattern).Select(f => f.Replace("##", "#")).ToList();
 
                 // Matching is exact and case-sensitive, so the same path with different casing is
                 // added again.
@@ -88,20 +90,19 @@ namespace RecentFiler
                 // single new path, and for a duplicate it rewrites the unchanged list. If reading
                 // throws, the list is still empty here, so the stored value is overwritten with an
                 // empty string.
-                joinedString = String.Join(separator.ToString(), regStringList);
+                joinedString = String.Join(separator.ToString(), regStringList.Select(f => f.Replace("#", "##")));
                 setValue(joinedString);
             }
         }
 
         /// <summary>
-        /// returns single string with files pathes seporated by Separator = '#'
+        /// returns single string with files pathes seporated by Separator = '#' (a '#' within a path doubled)
         /// </summary>
         /// <returns>string</returns>
         private string getRecentString()
         {
-            RegistryKey infoKey = openNeedKey();
-
-            return infoKey.GetValue(recentVarName).ToString();
+            using (RegistryKey infoKey = openNeedKey())
+                return infoKey.GetValue(recentVarName).ToString();
         }
 
         /// <summary>
@@ -115,12 +116,18 @@ namespace RecentFiler
             RegistryKey infoKey = softwareKey.OpenSubKey(subKeyName, true);
 
             if (infoKey != null)
+            {
+                infoKey.Close();
+                softwareKey.Close();
                 return;
+            }
 
             infoKey = softwareKey.CreateSubKey(subKeyName);
             // Starting with an empty value means GetValue in getRecentString finds the value after
             // the key is first created.
             infoKey.SetValue(recentVarName, String.Empty);
+            infoKey.Close();
+            softwareKey.Close();
         }
 
         private RegistryKey openNeedKey()
@@ -128,13 +135,14 @@ namespace RecentFiler
             RegistryKey localMachine = Registry.CurrentUser;
             RegistryKey softwareKey = localMachine.OpenSubKey("Software", true);
             RegistryKey needKey = softwareKey.OpenSubKey(subKeyName, true);
+            softwareKey.Close();
             return needKey;
         }
 
         private void setValue(string value)
         {
-            RegistryKey infoKey = openNeedKey();
-            infoKey.SetValue(recentVarName, value);
+            using (RegistryKey infoKey = openNeedKey())
+                infoKey.SetValue(recentVarName, value);
         }
     }
 }
