@@ -10,9 +10,9 @@ public class PeriodTests
     /// Opens the sample log, clicks the period link and answers FormPeriod once: the pickers are
     /// set to rows from and to and OK is pressed; if the dialog is still open after that (and
     /// after any message), check looks at it before it is closed. Then the menu item, if any, is
-    /// clicked. Returns the DTime column of the grid afterwards.
+    /// clicked, then after, if any, is run. Returns the DTime column of the grid afterwards.
     /// </summary>
-    private static string[] Pick(int from, int to, Action<Form> check, string menu = null)
+    private static string[] Pick(int from, int to, Action<Form> check, string menu = null, Action<UcontrolParams> after = null)
     {
         using (FormMain main = Ui.NewMain(SampleLog.MakeHis(SampleLog.NewDir())))
         {
@@ -41,6 +41,7 @@ public class PeriodTests
             }
             Assert.True(answered);
             if (menu != null) Ui.Click(main, menu);
+            if (after != null) after(p);
             return grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
                 .Select(r => r.Cells["DTime"].Value.ToString()).ToArray();
         }
@@ -51,6 +52,34 @@ public class PeriodTests
     {
         string[] rows = Pick(4, 7, f => Assert.Equal(DialogResult.OK, f.DialogResult));
         Assert.Equal(Enumerable.Range(4, 4).Select(SampleLog.Time), rows);
+    }
+
+    [Fact]
+    public void CancelKeepsThePeriodAndItsRows()
+    {
+        string begin = null;
+        string[] rows = Pick(4, 7, f => { }, null, p =>
+        {
+            using (new Dialogs()) Ui.Call(Ui.Get<LinkLabel>(p, "labelSetPeriod"), "OnClick", EventArgs.Empty);
+            Ui.Get<Button>(p, "btUpdate").PerformClick();
+            begin = p.G_beginTime;
+        });
+        Assert.Equal(SampleLog.Time(4), begin);
+        Assert.Equal(Enumerable.Range(4, 4).Select(SampleLog.Time), rows);
+    }
+
+    [Fact]
+    public void AStopBeforeTheStartPrintsItsNegativeLength()
+    {
+        using (Period period = new Period())
+        {
+            period.SetAbsStart(DateTime.Parse(SampleLog.Time(7)));
+            period.SetAbsStop(DateTime.Parse(SampleLog.Time(1)));
+            Assert.Equal(-3600, period.IntervalSec());
+            string hour = new DateTime(1, 1, 1, 1, 0, 0).ToLongTimeString();
+            Assert.Equal("-" + hour, period.StopStr());
+            Assert.Equal("-" + hour, period.UserStopStr());
+        }
     }
 
     [Fact]

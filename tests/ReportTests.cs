@@ -45,6 +45,17 @@ public class ReportTests
                 + "2014.03.01 10:20:00\tРабота\t1\tНет\t11.5\t383\t2.53\n", report);
             Assert.DoesNotContain("Page2", report);
             Assert.Equal(3, report.Split('\n').Count(l => l.StartsWith("2014.")));
+
+            // Unchecking the three parameters too leaves a report of the service columns alone.
+            foreach (int i in new[] { 6, 7, 8 })
+            {
+                fields.SelectedIndex = i;
+                Ui.Call(prm, "checkedParams_Click", fields, EventArgs.Empty);
+                fields.SetItemChecked(i, false);
+            }
+            report = print();
+            Assert.Contains("=== Page1 ===\n" + Head + "Дата и время\tСобытие\tКоды КСУ\tКомментарий\n"
+                + "2014.03.01 10:20:00\tРабота\t1\tНет\n", report);
         }
     }
 }

@@ -162,13 +162,13 @@ namespace Obvavan
 		
 		/// <summary>
 		/// Adds the span to the minimum DateTime to print it as a clock time, so spans of a day or
-		/// more wrap, e.g. 25 hours shows as 1:00:00.
+		/// more wrap, e.g. 25 hours shows as 1:00:00; a negative span shows with a minus sign.
 		/// </summary>
 		private string _OnlyTime(TimeSpan ts)
 		{
 			DateTime dateTime = new DateTime(0L);
-			dateTime += ts;
-			return dateTime.ToLongTimeString();
+			dateTime += ts.Duration();
+			return (ts < TimeSpan.Zero ? "-" : "") + dateTime.ToLongTimeString();
 		}
 		
 		private string _OnlyTime(DateTime dt)
@@ -326,8 +326,8 @@ namespace Obvavan
 		{
 			DateTime dateTime = new DateTime(0L);
 			TimeSpan value = this.Stop();
-			dateTime += value;
-			return this._OnlyTime(dateTime);
+			dateTime += value.Duration();
+			return (value < TimeSpan.Zero ? "-" : "") + this._OnlyTime(dateTime);
 		}
 		
 		public TimeSpan Stop()
@@ -386,18 +386,13 @@ namespace Obvavan
 			return result;
 		}
 		
-		/// <summary>
-		/// Returns 0 for any parseable string, even when the inner call rejects the time as out of
-		/// range.
-		/// </summary>
 		public int SetUserAbsStop(string dt)
 		{
 			int result;
 			if (this.ValidDateTime(dt))
 			{
 				DateTime dateTime = Convert.ToDateTime(dt);
-				this.SetUserAbsStop(dateTime);
-				result = 0;
+				result = this.SetUserAbsStop(dateTime);
 			}
 			else
 			{
@@ -427,18 +422,13 @@ namespace Obvavan
 			return result;
 		}
 		
-		/// <summary>
-		/// Returns 0 whenever the string parses, even if the offset exceeded the length and was
-		/// rejected.
-		/// </summary>
 		public int SetUserStart(string dt)
 		{
 			int result;
 			if (this.ValidDateTime(dt))
 			{
 				DateTime dateTime = Convert.ToDateTime(dt);
-				this.SetUserStart(dateTime);
-				result = 0;
+				result = this.SetUserStart(dateTime);
 			}
 			else
 			{
@@ -470,8 +460,7 @@ namespace Obvavan
 			if (this.ValidDateTime(dt))
 			{
 				DateTime dateTime = Convert.ToDateTime(dt);
-				this.SetUserStop(dateTime);
-				result = 0;
+				result = this.SetUserStop(dateTime);
 			}
 			else
 			{

@@ -1621,9 +1621,9 @@ namespace Obvavan
                         k++;
                     }
                 }
-                // Removing the trailing comma throws when no grid-param column is visible, because
-                // the string is then empty.
-                G_sCheckedParamsColumns = G_sCheckedParamsColumns.Remove(G_sCheckedParamsColumns.Length - 1);
+                // The trailing comma is dropped; the string stays empty when no grid-param column
+                // is visible.
+                G_sCheckedParamsColumns = G_sCheckedParamsColumns.TrimEnd(',');
                 SetReportColumns(reportCheckedColumn);
                 SetCheckedEventsAndDefensesColumnsNumber(reportCheckedColumn);
             }
@@ -1669,6 +1669,8 @@ namespace Obvavan
                         i++;
                     }
                 }
+                reader.Close();
+                connection.Close();
             }
 
             private void GridParamsList()
@@ -1710,6 +1712,8 @@ namespace Obvavan
                         i++;
                     }
                 }
+                reader.Close();
+                connection.Close();
             }
 
             private void InitCheckedAry()
@@ -1752,6 +1756,8 @@ namespace Obvavan
                         this.G_endTime = ((object)reader[0]).ToString();
                     }
                 }
+                reader.Close();
+                connection.Close();
             }
 
             private void InitReportString()
@@ -1820,6 +1826,8 @@ namespace Obvavan
                     aryColumsReport[i - 1] = "p" + ((object)reader[0]).ToString();
                     i++;
                 }
+                reader.Close();
+                connection.Close();
 
                 G_ReportString = "SELECT ";
                 for (i = 0; i < aryColumsReport.Length; i++)
@@ -1888,10 +1896,8 @@ namespace Obvavan
                 {
                     for (int i = 0; i < _checkedService.Length; i++)
                     {
-                        if (_checkedService[i] == "DTime ")
+                        if (_checkedService[i] == "DTime")
                         {
-                            // "DTime " is compared with a trailing space, so it matches only a
-                            // name that has that same trailing space.
                             this.G_hasDTime = 1;
                             break;
                         }
@@ -1913,7 +1919,7 @@ namespace Obvavan
                 {
                     for (int i = 0; i < _checkedService.Length; i++)
                     {
-                        if (_checkedService[i] == "DTime ")
+                        if (_checkedService[i] == "KOD_KSU")
                         {
                             this.G_hasCodeKSU = 1;
                             break;
@@ -1936,7 +1942,7 @@ namespace Obvavan
                 {
                     for (int i = 0; i < _checkedService.Length; i++)
                     {
-                        if (_checkedService[i] == "DTime ")
+                        if (_checkedService[i] == "KOD_PUPCH")
                         {
                             this.G_hasCodePUPCH = 1;
                             break;
@@ -2836,7 +2842,6 @@ namespace Obvavan
                 string startStr, stopStr;
                 FormPeriod fmPeriod = null;
                 Pe = null;
-                G_filterDateTime = "";
                 fmPeriod = new FormPeriod();
                 Pe = new Period();
 
@@ -2864,6 +2869,7 @@ namespace Obvavan
                     return;
 
                 }
+                G_filterDateTime = "";
                 realStart = Pe.UserAbsStart();
                 realEnd = Pe.UserAbsStop();
                 startStr = Pe.UserAbsStart().ToString("yyyy.MM.dd HH:mm:ss");
