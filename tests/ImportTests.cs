@@ -1,6 +1,8 @@
+using System.ComponentModel;
 using System.Data;
 using System.Data.SQLite;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using Obvavan;
 using Xunit;
@@ -32,6 +34,39 @@ public class ImportTests
             DataGridView grid = Ui.Get<DataGridView>(Ui.Get<UcontrolParams>(form, "G_fmParams"), "GridHistory");
             Assert.Equal(12, grid.RowCount);
             Assert.Equal("Дата и время", grid.Columns[1].HeaderText);
+        }
+    }
+
+    [Fact]
+    public void ImportOverAnOpenFileClosesItAndOpensTheNewHis()
+    {
+        string xml = SampleLog.Write(SampleLog.NewDir());
+        using (FormMain form = Ui.Open(SampleLog.MakeHis(SampleLog.NewDir(), "first", 20)))
+        using (Dialogs dialogs = new Dialogs(f => Ui.AnswerFileDialog(f, xml)))
+        {
+            // The open file's panels are disposed on the UI thread, not on the import's worker.
+            int closedOn = 0;
+            Ui.Get<UcontrolParams>(form, "G_fmParams").Disposed += delegate { closedOn = Thread.CurrentThread.ManagedThreadId; };
+            Ui.Click(form, "mImport");
+            Assert.True(Ui.WaitFor(() => Ui.Get<object>(form, "G_fmWait") == null && Ui.Get<ToolStripMenuItem>(form, "mPrint").Enabled), dialogs.All);
+            Assert.Equal(Thread.CurrentThread.ManagedThreadId, closedOn);
+            Assert.Equal(12, Ui.Get<DataGridView>(Ui.Get<UcontrolParams>(form, "G_fmParams"), "GridHistory").RowCount);
+        }
+    }
+
+    [Fact]
+    public void ImportWhoseOpenIsCancelledLeavesNoFileOpen()
+    {
+        // A file picked under "Все файлы" that is neither .xml nor .htr: the worker reports 0 at
+        // once (called here directly, as Mono drops an exception in a posted handler), and the
+        // import asks for a .his to open; that dialog is cancelled.
+        using (FormMain form = Ui.NewMain())
+        using (Dialogs dialogs = new Dialogs())
+        {
+            Ui.Call(form, "backgroundWorker_Import_ProgressChanged", null, new ProgressChangedEventArgs(0, null));
+            Assert.Contains("Открыть файлы с историей", dialogs.All);
+            Assert.Null(Ui.Get<UcontrolParams>(form, "G_fmParams"));
+            Assert.True(Ui.Get<MenuStrip>(form, "menuMain").Enabled);
         }
     }
 

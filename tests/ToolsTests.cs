@@ -1,4 +1,5 @@
 using System;
+using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -40,10 +41,18 @@ public class ToolsTests
         }
     }
 
-    /// <summary>Opens the sample log, sets the period, exports to output; returns the messages.</summary>
-    private static string ExportToOis(string output)
+    /// <summary>Opens the sample log (changed by sql if given), sets the period, exports to output; returns the messages.</summary>
+    private static string ExportToOis(string output, string sql = null)
     {
         string his = SampleLog.MakeHis(SampleLog.NewDir());
+        if (sql != null)
+        {
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + his + "; Version=3;"))
+            {
+                connection.Open();
+                new SQLiteCommand(sql, connection).ExecuteNonQuery();
+            }
+        }
         using (FormMain form = Ui.Open(his))
         using (Dialogs dialogs = new Dialogs(f => Ui.AnswerFileDialog(f, output)))
         {
@@ -70,6 +79,14 @@ public class ToolsTests
     {
         string output = Path.Combine(SampleLog.NewDir(), "gone", "ois.xml");
         Assert.Contains("не удается найти указанный путь", ExportToOis(output));
+        Assert.False(File.Exists(output));
+    }
+
+    [Fact]
+    public void OisExportWithoutTheStationSettingsSaysSo()
+    {
+        string output = Path.Combine(SampleLog.NewDir(), "ois.xml");
+        Assert.Contains("несовместимая версия his-файла", ExportToOis(output, "UPDATE oilinfosystem SET dic = 1"));
         Assert.False(File.Exists(output));
     }
 }

@@ -71,15 +71,19 @@ public class TreeTests
     public void SecondFileOpenedOverTheFirstIsInFront()
     {
         string second = SampleLog.MakeHis(SampleLog.NewDir(), "second", 20);
+        string[] names = { "G_fmParams", "G_fmTree", "G_fmNow", "G_fmUstav", "G_fmChart", "G_fmSevChart", "G_fmStats", "G_fmCurr" };
         using (FormMain form = Ui.Open(SampleLog.MakeHis(SampleLog.NewDir(), "first", 12)))
         {
+            Control[] first = names.Select(name => Ui.Get<Control>(form, name)).ToArray();
             Ui.Call(form, "_FileOpen", second);
             Assert.True(Ui.WaitFor(() => Ui.Get<object>(form, "G_fmWait") == null));
-            foreach (string name in new[] { "G_fmParams", "G_fmTree", "G_fmNow", "G_fmUstav", "G_fmChart", "G_fmSevChart", "G_fmStats", "G_fmCurr" })
+            foreach (string name in names)
             {
                 Control panel = Ui.Get<Control>(form, name);
                 Assert.Same(panel, panel.Parent.Controls[0]);
             }
+            // The first file was closed: its panels are disposed, not left under the new ones.
+            Assert.All(first, panel => Assert.True(panel.IsDisposed));
             Assert.Contains("second.his", form.Text);
         }
     }

@@ -1101,14 +1101,14 @@ namespace Obvavan
 			temporaryEndDateChanging = G_fmParams.G_endTime.Replace(' ', '_');
 			temporaryEndDateChanging = temporaryEndDateChanging.Replace(':', '-');
 			outputFilePath = GetOutputOISFileName(G_fmParams.G_endTime);
-			// settings[0] becomes the report folder name. GetOutputOISFileName also uses indexes 2
-			// and 3, so the oilinfosystem dictionary must list at least four entries with dic = 0.
-			settings = GetSettings();
 			// A null result means GetOutputOISFileName has already shown error -7.
 			if (outputFilePath == null)
 			{
 				return;
 			}
+			// settings[0] becomes the report folder name. GetOutputOISFileName also uses indexes 2
+			// and 3, so the oilinfosystem dictionary must list at least four entries with dic = 0.
+			settings = GetSettings();
 			saveFileDialog = new SaveFileDialog();
 			saveFileDialog.FileName = outputFilePath;
 			saveFileDialog.Filter = "XML|*.xml";
@@ -1282,9 +1282,9 @@ namespace Obvavan
 				}
 				G_fileName = openFileDialog.FileName;
 			}
-			// G_fileStatus is 1 after Init and after a successful open, and 0 after a close. On
-			// the very first open, or after an explicit close, no second close is run.
-			if (G_fileStatus != 1)
+			// A file opened before (or imported) is closed first, as the import does; after a
+			// close the path is "" and no second close is run.
+			if (GetFilePath() != "")
 			{
 				_FileClose();
 			}
@@ -1582,7 +1582,7 @@ namespace Obvavan
 
 				if (ParhistResult == -1)
 				{
-					// On this return path the connection opened above is left open.
+					defini.Dispose();
 					backgroundWorker_Import.ReportProgress(-2);
 					return -1;
 				}
@@ -1642,6 +1642,9 @@ namespace Obvavan
 				G_fmParams.SetAmtRowsErhist((uint)erhist);
 			}
 			catch (Exception)
+			{
+			}
+			finally
 			{
 				IDisposable disposable = (object)sqlMaster as IDisposable;
 				if (disposable != null)
@@ -2121,15 +2124,15 @@ namespace Obvavan
 		}
 
 		/// <summary>
-		/// The summary panel is refreshed from the database only when the third tab is chosen and
-		/// the flag is 1.
+		/// The summary panel is refreshed from the database only when its tab (index 3, "Сводные
+		/// данные") is chosen and the flag is 1.
 		/// </summary>
 		private void tabControl_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			SQLiteConnection defini = null;
 			G_fmParams.SetSelectedTabIndex(tabControl.SelectedIndex);
             var tabIndexSelected = tabControl.SelectedIndex;
-             if (tabIndexSelected == 2 && G_readMomentFlag == 1)
+             if (tabIndexSelected == 3 && G_readMomentFlag == 1)
 			{
 				defini = new SQLiteConnection("Data Source = " + GetFilePath() + "; Version = 3");
 				defini.Open();
@@ -2145,10 +2148,10 @@ namespace Obvavan
 		}
 
 		/// <summary>
-		/// Runs on a worker thread, yet it calls _FileClose, Decrypt and MessageBox directly.
-		/// Decrypt also touches mHistoryErhist. All results go back through ReportProgress codes: 0
-		/// means success, -1 means failure with the wait form closed, and -2 means the parameter
-		/// history is damaged.
+		/// Runs on a worker thread, yet it calls Decrypt and MessageBox directly; _FileClose goes
+		/// through Invoke. Decrypt also touches mHistoryErhist. All results go back through
+		/// ReportProgress codes: 0 means success, -1 means failure with the wait form closed, and
+		/// -2 means the parameter history is damaged.
 		/// </summary>
 		private void backgroundWorker_Import_DoWork(object sender, DoWorkEventArgs e)
 		{
@@ -2213,6 +2216,7 @@ namespace Obvavan
 				{
 					backgroundWorker_Import.ReportProgress(-1);
 					MessageBox.Show($"Не удалось импортировать файл {num_after_exit5} {text}");
+					return;
 				}
 				process.Close();
 				process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
@@ -2228,6 +2232,7 @@ namespace Obvavan
 				{
 					backgroundWorker_Import.ReportProgress(-1);
 					MessageBox.Show($"Не удалось импортировать файл {errorCode} {arguments2}");
+					return;
 				}
 				// The XML from the second pass is expected at <temp>\<name>.xml. The check for an
 				// empty path never fires, because the string always contains a separator.
@@ -2239,7 +2244,8 @@ namespace Obvavan
 				}
 				if (GetFilePath() != "")
 				{
-					_FileClose();
+					// The close disposes controls, so it runs on the UI thread; Invoke waits for it.
+					Invoke(new MethodInvoker(_FileClose));
 				}
 				if (Decrypt(pathXmlTemp) == -1)
 				{
@@ -2258,7 +2264,8 @@ namespace Obvavan
 				}
 				if (GetFilePath() != "")
 				{
-					_FileClose();
+					// The close disposes controls, so it runs on the UI thread; Invoke waits for it.
+					Invoke(new MethodInvoker(_FileClose));
 				}
 				if (Decrypt(xml) == -1)
 				{
@@ -2290,7 +2297,7 @@ namespace Obvavan
 				menuMain.Enabled = true;
 				// GetFilePath here is the .his path that Decrypt stored through SetFilePath. It is
 				// not the file the user picked for import.
-				_FileOpenFromImport(GetFilePath());
+				int opened = _FileOpenFromImport(GetFilePath());
 				if (G_fmWait != null)
 				{
 					G_fmWait.ChangeLabel("Открытие файла...");
@@ -2298,6 +2305,12 @@ namespace Obvavan
 					dp.Dispose();
 				}
 				G_fmWait = null;
+				// -1: the new file was closed again, so there is no table to paint and the log
+				// files are kept.
+				if (opened == -1)
+				{
+					return;
+				}
 				G_fmParams.PaintTable();
 				SetDataDimension();
 				// The cleanup is chosen by the original extension. For .htr it deletes the picked
