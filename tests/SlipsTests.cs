@@ -77,6 +77,27 @@ public class SlipsTests
     }
 
     [Fact]
+    public void CriticalStatisticsCountCriticalRecordsBeyondTheParamsCount()
+    {
+        // Three params records and four critical records after the last one (Останов).
+        string xml = SampleLog.Write(SampleLog.NewDir(), "sample", 3);
+        using (BinaryWriter w = new BinaryWriter(File.Create(Path.ChangeExtension(xml, ".erhist"))))
+        {
+            for (int i = 1; i <= 4; i++)
+                foreach (int f in new[] { i, (int)(SampleLog.Start.AddMinutes(20) - new DateTime(1970, 1, 1)).TotalSeconds + i, 1, 150 }) w.Write(f);
+        }
+        using (FormMain form = Ui.NewMain())
+        using (Dialogs dialogs = new Dialogs(f => Ui.AnswerFileDialog(f, xml)))
+        {
+            Ui.Click(form, "mImport");
+            Assert.True(Ui.WaitFor(() => !File.Exists(xml) && Ui.Get<object>(form, "G_fmWait") == null), dialogs.All);
+            Ui.Click(form, "mHistoryErhist");
+            DataGridView events = Ui.Get<DataGridView>(Ui.Get<UcontrolStats>(form, "G_fmStats"), "DataGridEvents");
+            Assert.Equal("Останов=4", events.RowCount > 0 ? events.Rows[0].Cells[1].Value + "=" + events.Rows[0].Cells[2].Value : "");
+        }
+    }
+
+    [Fact]
     public void XmlImportCountsTheCriticalHistorysStatusCodes()
     {
         string xml = SampleLog.Write(SampleLog.NewDir());

@@ -72,8 +72,8 @@ private System.ComponentModel.Container components;
   /// </summary>
   private string G_BeginRow;
   /// <summary>
-  /// Used as the second value of "LIMIT a, b", which caps the number of rows taken. It can also
-  /// hold a subquery, as SetInfoDefault sets.
+  /// Used as the second value of "LIMIT a, b", which caps the number of rows taken. A negative
+  /// value, as SetInfoDefault sets, takes every row.
   /// </summary>
   private string G_EndRow;
   private Tracelog G_tracelog;
@@ -320,9 +320,8 @@ private System.ComponentModel.Container components;
 
           SetTable(table);
 
-          ShowEvents(DataGridEvents);
-          ShowPupch(DataGridPupch);
-          ShowKsu(DataGridKSU);
+          if (ShowEvents(DataGridEvents) + ShowPupch(DataGridPupch) + ShowKsu(DataGridKSU) != 0)
+              return -1;
 
 
       }
@@ -350,9 +349,8 @@ private System.ComponentModel.Container components;
 
           SetInfo(table, begin_row, end_row);
 
-          ShowEvents(DataGridEvents);
-          ShowPupch(DataGridPupch);
-          ShowKsu(DataGridKSU);
+          if (ShowEvents(DataGridEvents) + ShowPupch(DataGridPupch) + ShowKsu(DataGridKSU) != 0)
+              return -1;
 
 
       }
@@ -450,17 +448,19 @@ private System.ComponentModel.Container components;
                   data_grid[j, i].Value = res[i][j];
           }
 
-          sqlite_conn_.Close();
-
-          if(sqlite_conn_!=null)
-              sqlite_conn_.Dispose();
-
       }
       catch (Exception e_)
       {
           e = e_;
           Trace.WriteLine("UcontrolStats::ShowEvents>" + e.ToString());
           return -1;
+      }
+      finally
+      {
+          if (reader_ != null)
+              reader_.Close();
+          if (sqlite_conn_ != null)
+              sqlite_conn_.Dispose();
       }
 
       return 0;
@@ -528,17 +528,19 @@ private System.ComponentModel.Container components;
                   data_grid[j, i].Value = res[i][j];
           }
 
-          sqlite_conn_.Close();
-
-          if (sqlite_conn_ != null)
-              sqlite_conn_.Dispose();
-
       }
       catch (Exception e_)
       {
           e = e_;
           Trace.WriteLine("UcontrolStats::ShowPupch>" + e.ToString());
           return -1;
+      }
+      finally
+      {
+          if (reader_ != null)
+              reader_.Close();
+          if (sqlite_conn_ != null)
+              sqlite_conn_.Dispose();
       }
 
       return 0;
@@ -603,17 +605,19 @@ private System.ComponentModel.Container components;
                   data_grid[j, i].Value = res[i][j];
           }
 
-          sqlite_conn_.Close();
-
-          if (sqlite_conn_ != null)
-              sqlite_conn_.Dispose();
-
       }
       catch (Exception e_)
       {
           e = e_;
           Trace.WriteLine("UcontrolStats::ShowKsu>" + e.ToString());
           return -1;
+      }
+      finally
+      {
+          if (reader_ != null)
+              reader_.Close();
+          if (sqlite_conn_ != null)
+              sqlite_conn_.Dispose();
       }
 
       return 0;
@@ -713,9 +717,9 @@ private System.ComponentModel.Container components;
       return 0;
   }
   /// <summary>
-  /// Default range is the whole params table: an offset of 0 and a count taken from a subquery that
-  /// counts the rows. G_SourseTable is not set here and keeps its field default of 0, which matches
-  /// params.
+  /// Default range is the whole table: an offset of 0 and no upper bound (-1), so it stays whole
+  /// when ShowData(table) switches between params and erhist. G_SourseTable is not set here and
+  /// keeps its field default of 0, which matches params.
   /// </summary>
   public int SetInfoDefault()
   {
@@ -726,7 +730,7 @@ private System.ComponentModel.Container components;
           G_SourseTableName = "params";
 
           G_BeginRow = "0";
-          G_EndRow = "(select count() from "+G_SourseTableName+" as p)";
+          G_EndRow = "-1";
 
 
       }
