@@ -24,6 +24,8 @@ public class TreeTests
             fold.PerformClick();
             Assert.Equal(new[] { "Электрика", "Давление" }, view.Nodes.Cast<TreeNode>().Select(n => n.Text));
             Assert.Equal("Ток фазы A=10.5;Напряжение=381", Rows(now, "DataGridParams"));
+            // Record 1 comes before the first setpoint change.
+            Assert.Equal("Уставка тока=", Rows(now, "DataGridSettings"));
 
             view.SelectedNode = view.Nodes[1];
             UcontrolParams pars = Ui.Get<UcontrolParams>(form, "G_fmParams");

@@ -35,8 +35,8 @@ namespace Obvavan
         public UcontrolCurr(Tracelog tracelog, string _path,
                            int win_height, int win_width)
         {
-            // Stays false if any step below throws, so the finally block disposes the base control
-            // and the exception still propagates.
+            // Stays false if any step below throws, so the finally block disposes the control and
+            // its connection, and the exception still propagates.
             bool initialized = false;
             try
             {
@@ -77,7 +77,7 @@ namespace Obvavan
             {
                 if (!initialized)
                 {
-                    base.Dispose(true);
+                    Dispose(true);
                 }
             }
         }
@@ -85,6 +85,9 @@ namespace Obvavan
         {
             if (components != null) {
                 components.Dispose();
+            }
+            if (G_connection != null) {
+                G_connection.Dispose();
             }
             return;
         }
@@ -551,6 +554,7 @@ namespace Obvavan
             {
                 G_sCurrDate = reader.GetValue(0).ToString();
             }
+            reader.Close();
 
             return;
         }
@@ -660,11 +664,16 @@ namespace Obvavan
             // The grid is hidden during the refill so it is not redrawn after every cell change.
             dataGrid.Visible = false;
             ReadMomentFlag = 0;
-            ShowData(connection, UparmsBox[0], UparmsBox[1], UparmsBox[2]);
-            ReLabel(UparmsBox[3]);
-
-            dataGrid.Visible = true; //Скрываем, потом отображаем
-            connection.Close();
+            try
+            {
+                ShowData(connection, UparmsBox[0], UparmsBox[1], UparmsBox[2]);
+                ReLabel(UparmsBox[3]);
+            }
+            finally
+            {
+                dataGrid.Visible = true; //Скрываем, потом отображаем
+                connection.Close();
+            }
 
             return;
         }
@@ -674,8 +683,8 @@ namespace Obvavan
 
         }
         /// <summary>
-        /// With disposing true, components are released first, and base.Dispose still runs if that
-        /// throws.
+        /// With disposing true, components and the connection are released first, and base.Dispose
+        /// still runs if that throws.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
         protected override void Dispose(bool disposing)

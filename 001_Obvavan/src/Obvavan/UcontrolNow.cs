@@ -336,8 +336,8 @@ namespace Obvavan
         }
 
         /// <summary>
-        /// Returns 0 on success and -1 on any exception, leaving the grid as it was before the
-        /// failure; the caller ignores the result.
+        /// Returns 0 on success and -1 on any exception, which G_tracelog reports, leaving the grid
+        /// as it was before the failure; the caller ignores the result.
         /// </summary>
         private int ShowParams(DataGridView data_grid, int id, string database, string tbtype) {
 
@@ -361,8 +361,7 @@ namespace Obvavan
                      + id + " AND bookmarks.dic = 1 AND bookmarks.id_dictionary =  params_dictionary.id;";
 
 
-                // A fresh connection per call; on an exception it is never closed, because closing
-                // happens only on the success path.
+                // A fresh connection per call, closed in the finally block on every path.
                 sqlCon = new SQLiteConnection((string.Format("Data Source={0}; Version=3;", database)));
                 sqlCon.Open();
                 sqlCmd = new SQLiteCommand(query, sqlCon);
@@ -457,14 +456,19 @@ namespace Obvavan
                     data_grid[1, i].Value = p_str[i];
                 }
 
-                sqlCon.Close();
-                sqlCon.Dispose();
-
                 return 0;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                G_tracelog.trace_err("UcontrolNow", "ShowParams", e.Message);
                 return -1;
+            }
+            finally
+            {
+                if (query_reader != null)
+                    query_reader.Close();
+                if (sqlCon != null)
+                    sqlCon.Dispose();
             }
 
         }
@@ -544,6 +548,9 @@ namespace Obvavan
 
                 for (int h = 0; h < p_str.Length; ++h)
                 {
+                    // A row before the first settings record has none: its value stays empty, not
+                    // the column name.
+                    p_str[h] = "";
                     query = "select settings." + str + " from settings where settings.id = @id";
 
                     sqlCmd.CommandText = query;
@@ -577,14 +584,19 @@ namespace Obvavan
                     data_grid[1, i].Value = p_str[i];
                 }
 
-                sqlCon.Close();
-                sqlCon.Dispose();
-
                 return 0;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                G_tracelog.trace_err("UcontrolNow", "ShowSettings", e.Message);
                 return -1;
+            }
+            finally
+            {
+                if (query_reader != null)
+                    query_reader.Close();
+                if (sqlCon != null)
+                    sqlCon.Dispose();
             }
 
         }
