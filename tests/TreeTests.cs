@@ -70,6 +70,18 @@ public class TreeTests
     }
 
     [Fact]
+    public void LogWhoseSetpointChangesComeAfterItsLastRecordOpens()
+    {
+        // Settings change at records 3 and 7 of a log of two records: the Уставки grid is empty.
+        using (FormMain form = Ui.Open(SampleLog.MakeHis(SampleLog.NewDir(), "sample", 2)))
+        {
+            DataGridView setpoints = Ui.Get<DataGridView>(Ui.Get<UcontrolUstav>(form, "G_fmUstav"), "GridUstavki");
+            Assert.Equal(0, setpoints.RowCount);
+            Assert.Null(setpoints.CurrentCell);
+        }
+    }
+
+    [Fact]
     public void SecondFileOpenedOverTheFirstIsInFront()
     {
         string second = SampleLog.MakeHis(SampleLog.NewDir(), "second", 20);

@@ -169,11 +169,11 @@ namespace Obvavan
 
             i = 0;
             RowCount = (int)amtRowsSethist;
-            // The grid's own row count overrides the stored amount; with zero rows the loop still
-            // reads row 0 and throws.
+            // The grid's own row count overrides the stored amount; with zero rows the loop does
+            // not run and the selection is removed below.
             RowCount = GridUstavki.RowCount;
             flag = false;
-            do
+            while (i < RowCount && !flag)
             {
 
                 id_g = -1;
@@ -189,7 +189,7 @@ namespace Obvavan
                 {
                     flag = true;
                 }
-            } while (i < RowCount && !flag);
+            }
             
 
             // Every ID is above the target, so no history row applies and the selection is
