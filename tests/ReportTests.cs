@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
 using System.Linq;
 using System.Windows.Forms;
 using Obvavan;
@@ -25,8 +27,18 @@ public class ReportTests
                 return Assert.Single(dialogs.Seen).Replace("\r\n", "\n");
             };
 
-            // All 8 columns: 7 on Page1, the last one on Page2.
+            // All 8 columns: 7 on Page1, the last one on Page2. The print closes every connection
+            // it opens.
+            HashSet<object> open = new HashSet<object>();
+            SQLiteConnectionEventHandler track = (sender, e) =>
+            {
+                if (e.EventType == SQLiteConnectionEventType.Opened) open.Add(sender);
+                if (e.EventType == SQLiteConnectionEventType.Closed) open.Remove(sender);
+            };
+            SQLiteConnection.Changed += track;
             string report = print();
+            SQLiteConnection.Changed -= track;
+            Assert.Empty(open);
             Assert.Contains("=== Page1 ===\n" + Head
                 + "Дата и время\tСобытие\tКоды КСУ\tКоды ПУ-ПЧ\tКомментарий\tТок фазы A\tНапряжение\n"
                 + "2014.03.01 10:20:00\tРабота\t1\t0\tНет\t11.5\t383\n"

@@ -109,8 +109,9 @@ internal class ExcelFile
             {
                 Book.SaveAs(path, MissingValue, MissingValue, MissingValue, MissingValue, MissingValue, XlSaveAsAccessMode.xlNoChange, MissingValue, MissingValue, MissingValue, MissingValue, MissingValue);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                G_tracelog.trace_err("..\\inc\\ExcelFile.cpp", 82, "SaveClose()", e.ToString());
                 Book.Close(false, MissingValue, MissingValue);
                 XL1.Quit();
                 return -1;
@@ -189,7 +190,7 @@ internal class ExcelFile
             // extension. For example, "data.db" becomes "data.xls".
             XLSname = Path.ChangeExtension(DBpath, ".xls");
 
-            SaveClose(XLSname);//сохраняет и закрывает Excel
+            if (SaveClose(XLSname) != 0) return -1;//сохраняет и закрывает Excel
 
             MassageBox(XLSname);//информация о проделанной работе
 

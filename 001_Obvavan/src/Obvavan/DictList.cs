@@ -191,6 +191,7 @@ namespace Obvavan
                     G_data[i].Dispose();
             }
             Array.Resize(ref G_data, 0);
+            G_count = 0;
         }
         
         public int  LoadData(System.Data.SQLite.SQLiteConnection connection, string tablename, Obvavan.DictList.dictList_T dic_type)
@@ -267,6 +268,8 @@ namespace Obvavan
             {
                 e = e2;
                 Trace(e.ToString());
+                if (oDataReader != null) oDataReader.Close();
+                connection.Close();
                 return (-1);
             }
             ret = 0;

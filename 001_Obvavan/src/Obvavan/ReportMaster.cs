@@ -299,6 +299,7 @@ namespace Obvavan
                 }
                 sqlDataReader.Close();
             }
+            sqlConnection.Close();
 
             _aryWithOptions[5, 1] = G_beginTime;
             _aryWithOptions[6, 1] = G_endTime;
@@ -645,7 +646,7 @@ namespace Obvavan
                     _retArr[j] = "";
                 }
             }
-           
+            sqlConnection.Close();
             
             return _retArr;
         }
