@@ -183,9 +183,6 @@ internal class ExcelFile
             connection.Close();
             connection_dictionary.Close();
 
-            if (connection != null) { connection.Dispose(); }
-            if (connection_dictionary != null) { connection_dictionary.Dispose(); }
-
             // The workbook is saved next to the database file under the same name with an .xls
             // extension. For example, "data.db" becomes "data.xls".
             XLSname = Path.ChangeExtension(DBpath, ".xls");
@@ -198,7 +195,13 @@ internal class ExcelFile
         catch (Exception e)
         {
             G_tracelog.trace_err("..\\inc\\ExcelFile.cpp", 125, "CreateFull()", e.ToString());
+            if (Book != null) Close();
             return -1;
+        }
+        finally
+        {
+            if (connection != null) { connection.Dispose(); }
+            if (connection_dictionary != null) { connection_dictionary.Dispose(); }
         }
 
         return 0;
@@ -680,6 +683,7 @@ internal class ExcelFile
                 }
                 linecount++;
             }
+            reader.Close();
 
             InsertSheet("История уставок", sheet);
         }
@@ -1015,7 +1019,7 @@ internal class ExcelFile
             {
                 ustav[i] = (reader[i].ToString());
             }
-            
+            reader.Close();
         }
 
         sqlliteBookmarksUstav = "select settings_dictionary.units from bookmarks,settings_dictionary where bookmarks.id_bm_group = @id" +
@@ -1034,6 +1038,7 @@ internal class ExcelFile
             ustavUnits[k] = (reader[0].ToString());
             k++;
         }
+        reader.Close();
 
         // There is one header row "Уставки:" and then one name/value row for each setting,
         // appended after the parameter block by CreateBookmarks.
@@ -1160,6 +1165,7 @@ internal class ExcelFile
             {
                 lastDate = (reader[0].ToString());
             }
+            reader.Close();
 
             lastdate = lastDate;
 

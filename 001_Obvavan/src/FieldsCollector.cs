@@ -81,24 +81,24 @@ class FieldsCollector     {
         sql = "SELECT DISTINCT " + column + " FROM " + tablename;
         //создаём команду
         command = new SQLiteCommand(sql, connection);
-        //выполняем команду
-        reader = command.ExecuteReader();
-        i = 0;
-        // заполнение списка
-        while (reader.Read()) {
-            if (i > 0) {
-                //Это чтобы не было пустого значения впереди
-                Array.Resize(ref result, result.Length + 1);
+        try {
+            //выполняем команду
+            reader = command.ExecuteReader();
+            i = 0;
+            // заполнение списка
+            while (reader.Read()) {
+                if (i > 0) {
+                    //Это чтобы не было пустого значения впереди
+                    Array.Resize(ref result, result.Length + 1);
+                }
+                result[i] = reader[0].ToString();
+                i++;
             }
-            result[i] = reader[0].ToString();
-            i++;
+        } finally {
+            if (reader != null) reader.Close();
+            connection.Close();
+            if (connection is IDisposable) (connection as IDisposable).Dispose();
         }
-
-        reader.Close();
-        connection.Close();
-        // The reader is not closed if ExecuteReader or Read throws, and in that case the
-        // connection is not disposed either.
-        if (connection is IDisposable) (connection as IDisposable).Dispose();
         return result;
     }
 
@@ -125,23 +125,24 @@ class FieldsCollector     {
         sql = "SELECT DISTINCT " + column + " FROM " + tablename;
         //создаём команду
         command = new SQLiteCommand(sql, connection);
-        //выполняем команду
-        reader = command.ExecuteReader();
-        i = 0;
-        // заполнение списка
-        while (reader.Read()) {
-            if (i > 0) {
-                //Это чтобы не было пустого значения впереди
-                Array.Resize(ref result, result.Length + 1);
+        try {
+            //выполняем команду
+            reader = command.ExecuteReader();
+            i = 0;
+            // заполнение списка
+            while (reader.Read()) {
+                if (i > 0) {
+                    //Это чтобы не было пустого значения впереди
+                    Array.Resize(ref result, result.Length + 1);
+                }
+                result[i] = reader[0].ToString();
+                i++;
             }
-            result[i] = reader[0].ToString();
-            i++;
+        } finally {
+            if (reader != null) reader.Close();
+            connection.Close();
+            if (connection is IDisposable) (connection as IDisposable).Dispose();
         }
-
-
-        reader.Close();
-        connection.Close();
-        if (connection is IDisposable) (connection as IDisposable).Dispose();
         return result;
     }
 
@@ -189,6 +190,7 @@ class FieldsCollector     {
             return result;
         } catch (Exception err1) {
             err = err1;
+            if (reader != null) reader.Close();
         }
 
 

@@ -55,28 +55,34 @@ internal class ReadSqlite
 		sqliteConnection = new SQLiteConnection(string.Format("Data Source={0}; Version=3;", database));
 		sqliteCommand = new SQLiteCommand(text, sqliteConnection);
 		sqliteConnection.Open();
-		sqliteDataReader = sqliteCommand.ExecuteReader();
-		int num = 0;
-		this.G_grid.Rows.Clear();
-		this.G_grid.ColumnCount = sqliteDataReader.FieldCount;
-		while (sqliteDataReader.Read())
+		try
 		{
-			// Rows are added one at a time only as needed, since the grid starts empty after
-			// Clear.
-			if (num >= this.G_grid.RowCount)
+			sqliteDataReader = sqliteCommand.ExecuteReader();
+			int num = 0;
+			this.G_grid.Rows.Clear();
+			this.G_grid.ColumnCount = sqliteDataReader.FieldCount;
+			while (sqliteDataReader.Read())
 			{
-				this.G_grid.RowCount++;
+				// Rows are added one at a time only as needed, since the grid starts empty after
+				// Clear.
+				if (num >= this.G_grid.RowCount)
+				{
+					this.G_grid.RowCount++;
+				}
+				for (int i = 0; i < sqliteDataReader.FieldCount; i++)
+				{
+					this.G_grid[i, num].Value = sqliteDataReader[i].ToString();
+				}
+				num++;
 			}
-			for (int i = 0; i < sqliteDataReader.FieldCount; i++)
-			{
-				this.G_grid[i, num].Value = sqliteDataReader[i].ToString();
-			}
-			num++;
 		}
-		sqliteDataReader.Close();
-		sqliteConnection.Close();
-		sqliteCommand.Dispose();
-		sqliteConnection.Dispose();
+		finally
+		{
+			if (sqliteDataReader != null) sqliteDataReader.Close();
+			sqliteConnection.Close();
+			sqliteCommand.Dispose();
+			sqliteConnection.Dispose();
+		}
 		return 0;
 	}
 	
@@ -90,26 +96,32 @@ internal class ReadSqlite
 		sqliteConnection = new SQLiteConnection(string.Format("Data Source={0}; Version=3;", database));
 		sqliteCommand = new SQLiteCommand(text, sqliteConnection);
 		sqliteConnection.Open();
-		sqliteDataReader = sqliteCommand.ExecuteReader();
-		int num = 0;
-		this.G_grid.Rows.Clear();
-		this.G_grid.ColumnCount = sqliteDataReader.FieldCount;
-		while (sqliteDataReader.Read())
+		try
 		{
-			if (num >= this.G_grid.RowCount)
+			sqliteDataReader = sqliteCommand.ExecuteReader();
+			int num = 0;
+			this.G_grid.Rows.Clear();
+			this.G_grid.ColumnCount = sqliteDataReader.FieldCount;
+			while (sqliteDataReader.Read())
 			{
-				this.G_grid.RowCount++;
+				if (num >= this.G_grid.RowCount)
+				{
+					this.G_grid.RowCount++;
+				}
+				for (int i = 0; i < sqliteDataReader.FieldCount; i++)
+				{
+					this.G_grid[i, num].Value = sqliteDataReader[i].ToString();
+				}
+				num++;
 			}
-			for (int i = 0; i < sqliteDataReader.FieldCount; i++)
-			{
-				this.G_grid[i, num].Value = sqliteDataReader[i].ToString();
-			}
-			num++;
 		}
-		sqliteDataReader.Close();
-		sqliteConnection.Close();
-		sqliteCommand.Dispose();
-		sqliteConnection.Dispose();
+		finally
+		{
+			if (sqliteDataReader != null) sqliteDataReader.Close();
+			sqliteConnection.Close();
+			sqliteCommand.Dispose();
+			sqliteConnection.Dispose();
+		}
 		return 0;
 	}
 	
@@ -160,26 +172,32 @@ internal class ReadSqlite
 		sqliteConnection = new SQLiteConnection(string.Format("Data Source={0}; Version=3;", database));
 		sqliteCommand = new SQLiteCommand(text, sqliteConnection);
 		sqliteConnection.Open();
-		sqliteDataReader = sqliteCommand.ExecuteReader();
-		int num = 0;
-		G_grid.ColumnCount = sqliteDataReader.FieldCount;
-		G_grid.RowCount = 2;
-		while (sqliteDataReader.Read())
+		try
 		{
-			int i = 0;
-			
-			while (i < sqliteDataReader.FieldCount)
+			sqliteDataReader = sqliteCommand.ExecuteReader();
+			int num = 0;
+			G_grid.ColumnCount = sqliteDataReader.FieldCount;
+			G_grid.RowCount = 2;
+			while (sqliteDataReader.Read())
 			{
-				G_grid[i, num].Value = sqliteDataReader[i].ToString();
-				++i;
+				int i = 0;
+			
+				while (i < sqliteDataReader.FieldCount)
+				{
+					G_grid[i, num].Value = sqliteDataReader[i].ToString();
+					++i;
+				}
+				G_grid.RowCount++;
+				num++;
 			}
-			G_grid.RowCount++;
-			num++;
 		}
-		sqliteDataReader.Close();
-		sqliteConnection.Close();
-		sqliteCommand.Dispose();
-		sqliteConnection.Dispose();
+		finally
+		{
+			if (sqliteDataReader != null) sqliteDataReader.Close();
+			sqliteConnection.Close();
+			sqliteCommand.Dispose();
+			sqliteConnection.Dispose();
+		}
 		// Names the columns after the data is loaded; the table needs at least as many columns as
 		// the fixed list, or indexing past ColumnCount throws.
 		for (int column = 0; column < array.Length; column++)
@@ -284,11 +302,15 @@ internal class ReadSqlite
 		}
 		catch (Exception)
 		{
+			sqliteDataAdapter.Dispose();
+			sqliteCommand.Dispose();
 			sqliteConnection.Close();
 			sqliteConnection.Dispose();
 			result = table;
 			return result;
 		}
+		sqliteDataAdapter.Dispose();
+		sqliteCommand.Dispose();
 		sqliteConnection.Close();
 		sqliteConnection.Dispose();
 		result = table;
