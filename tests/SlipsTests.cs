@@ -117,4 +117,18 @@ public class SlipsTests
         }
     }
 
+    [Fact]
+    public void DecodingTheCodesFillsTheCriticalHistoryToo()
+    {
+        string his = SampleLog.MakeHis(SampleLog.NewDir());
+        using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + his + "; Version=3;"))
+        {
+            connection.Open();
+            // A critical record with КСУ code 1: bit 0, whose title is "ПЧ: готов".
+            new SQLiteCommand("UPDATE erhist SET KOD_KSU = 1 WHERE ID = 2", connection).ExecuteNonQuery();
+            Assert.Equal(0, new StatusMaker(new Tracelog(), his).FillKodi());
+            Assert.Equal("ПЧ: готов, ", new SQLiteCommand("SELECT KODI_KSU FROM erhist WHERE ID = 2", connection).ExecuteScalar());
+        }
+    }
+
 }

@@ -133,6 +133,7 @@ internal class StatusMaker
         SQLiteCommand command;
         bool havecolumn;
         Exception e;
+        int result = 0;
         SQLiteConnection m_dbConnection = null;
         command = null;
         e = null;
@@ -154,15 +155,17 @@ internal class StatusMaker
 
         try
         {
-            this.PasteTable2(0, 0, "params", "KOD_PUPCH", "KODI_PUPCH");
-            this.PasteTable2(0, 1, "params", "KOD_KSU", "KODI_KSU");
+            // Each table and status type is pasted even when an earlier one failed, and any
+            // failure makes the result -1.
+            result |= this.PasteTable2(0, 0, "params", "KOD_PUPCH", "KODI_PUPCH");
+            result |= this.PasteTable2(0, 1, "params", "KOD_KSU", "KODI_KSU");
 
             // erhist rows are decoded only when the probe above completed without an exception.
             // Params rows are always decoded first.
             if (havecolumn)
             {
-                this.PasteTable2(1, 0, "erhist", "KOD_PUPCH", "KODI_PUPCH");
-                this.PasteTable2(1, 1, "erhist", "KOD_KSU", "KODI_KSU");
+                result |= this.PasteTable2(1, 0, "erhist", "KOD_PUPCH", "KODI_PUPCH");
+                result |= this.PasteTable2(1, 1, "erhist", "KOD_KSU", "KODI_KSU");
             }
 
         }
@@ -173,7 +176,7 @@ internal class StatusMaker
             return -1;
         }
 
-        return 0;
+        return result;
     }
     
     /// <summary>
@@ -234,24 +237,38 @@ internal class StatusMaker
                 // The cast to uint keeps bit 31, so a stored negative number still yields position
                 // 31 among its bits.
                 bit = this.Decode((uint)stor[i][1]);
-                this.InsertToDb2(params_type, status_type, stor[i][0], ref bit, command);
+                if (this.InsertToDb2(params_type, status_type, stor[i][0], ref bit, command) == -1)
+                {
+                    return -1;
+                }
                 ++i;
             }
             // Inserts become visible only at this commit. One transaction covers the whole table
             // and status type.
             transaction.Commit();
-            connection.Close();
-
-            if (connection != null)
-            {
-                connection.Dispose();
-            }
         }
         catch (Exception exception)
         {
             e = exception;
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0x8b, "PasteTable()", e.ToString());
             return -1;
+        }
+        finally
+        {
+            if (reader != null)
+            {
+                reader.Close();
+            }
+
+            if (command != null)
+            {
+                command.Dispose();
+            }
+
+            if (connection != null)
+            {
+                connection.Dispose();
+            }
         }
 
         return 0;
@@ -311,23 +328,39 @@ internal class StatusMaker
             while (i < stor.GetLength(0))
             {
                 bit = this.Decode((uint)stor[i, 1]);
-                this.InsertToDb2(params_type, status_type, stor[i, 0], ref bit, command);
+                // A failed insert returns before the commit, so the disposal below drops the rows
+                // already written for this table and status type.
+                if (this.InsertToDb2(params_type, status_type, stor[i, 0], ref bit, command) == -1)
+                {
+                    return -1;
+                }
                 ++i;
             }
 
             transaction.Commit();
-            m_dbConnection.Close();
-
-            if (m_dbConnection != null)
-            {
-                m_dbConnection.Dispose();
-            }
         }
         catch (Exception exception)
         {
             e = exception;
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0xce, "PasteTable2()", e.ToString());
             return -1;
+        }
+        finally
+        {
+            if (reader != null)
+            {
+                reader.Close();
+            }
+
+            if (command != null)
+            {
+                command.Dispose();
+            }
+
+            if (m_dbConnection != null)
+            {
+                m_dbConnection.Dispose();
+            }
         }
 
         return 0;
@@ -517,6 +550,7 @@ internal class StatusMaker
         command = null;
         bool havecolumn;
         Exception e = null;
+        int result = 0;
 
         m_dbConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3;", this.G_FilePath));
         command = new SQLiteCommand(m_dbConnection);
@@ -532,22 +566,24 @@ internal class StatusMaker
         {
             havecolumn = false;
         }
+        m_dbConnection.Close();
 
         try
         {
             // The titles must be loaded before PasteKodi, because GetKodi indexes the title
-            // arrays. InsertParamsService adds the KODI_PUPCH row that IfDecode looks for.
+            // arrays. InsertParamsService adds the KODI_PUPCH row that IfDecode looks for. As in
+            // FillStatus, a failed step does not stop the others but makes the result -1.
             this.FillTitles();
-            this.InsertParamsService();
-            this.PasteKodi(0, 0, "params", "KOD_PUPCH", "KODI_PUPCH");
-            this.PasteKodi(0, 1, "params", "KOD_KSU", "KODI_KSU");
+            result |= this.InsertParamsService();
+            result |= this.PasteKodi(0, 0, "params", "KOD_PUPCH", "KODI_PUPCH");
+            result |= this.PasteKodi(0, 1, "params", "KOD_KSU", "KODI_KSU");
 
             if (havecolumn)
             {
-                this.PasteKodi(1, 0, "erhist", "KOD_PUPCH", "KODI_PUPCH");
-                this.PasteKodi(1, 1, "erhist", "KOD_KSU", "KODI_KSU");
+                result |= this.PasteKodi(1, 0, "erhist", "KOD_PUPCH", "KODI_PUPCH");
+                result |= this.PasteKodi(1, 1, "erhist", "KOD_KSU", "KODI_KSU");
             }
-            return 0;
+            return result;
         }
         catch (Exception exception)
         {
@@ -612,21 +648,36 @@ internal class StatusMaker
             while (i < stor.GetLength(0))
             {
                 kod = this.Decode((uint)stor[i, 1]);
-                this.UpdateKodi(table, columnkodi, this.GetKodi(kod, status_type), stor[i, 0], command);
+                if (this.UpdateKodi(table, columnkodi, this.GetKodi(kod, status_type), stor[i, 0], command) == -1)
+                {
+                    return -1;
+                }
                 ++i;
             }
             transaction.Commit();
-            m_dbConnection.Close();
-            if (m_dbConnection != null)
-            {
-                m_dbConnection.Dispose();
-            }
         }
         catch (Exception exception)
         {
             e = exception;
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0x17f, "PasteKodi()", e.ToString());
             return -1;
+        }
+        finally
+        {
+            if (reader != null)
+            {
+                reader.Close();
+            }
+
+            if (command != null)
+            {
+                command.Dispose();
+            }
+
+            if (m_dbConnection != null)
+            {
+                m_dbConnection.Dispose();
+            }
         }
 
         return 0;
