@@ -73,11 +73,17 @@ class SqlMaster
         SQLiteCommand command = null;
         connection = new SQLiteConnection(String.Format("Data Source={0}; Version=3;", database));
         command = new SQLiteCommand(sql, connection);
-        // Opens its own connection for this single statement and closes it afterwards. An
-        // exception leaves the connection open.
+        // Opens its own connection for this single statement and closes it afterwards, also when
+        // the statement fails.
         connection.Open();
-        command.ExecuteNonQuery();
-        connection.Close();
+        try
+        {
+            command.ExecuteNonQuery();
+        }
+        finally
+        {
+            connection.Close();
+        }
 
         if (connection != null)
         {
@@ -508,6 +514,17 @@ class SqlMaster
             G_tracelog.trace_err("..\\inc\\SqlMaster.cpp", 312, "ClearDB()", ex.ToString());
             return -1;
         }
+        finally
+        {
+            if (readerTable != null)
+            {
+                readerTable.Close();
+            }
+            if (commandTable != null)
+            {
+                commandTable.Dispose();
+            }
+        }
 
         return 0;
     }
@@ -850,7 +867,8 @@ class SqlMaster
 
                 }
             }
-            return 0;
+            // Six failed tries give -1, so CreateDb does not go on with the old file.
+            return flag ? 0 : -1;
         }
 
     }
@@ -955,35 +973,44 @@ class SqlMaster
         command = new SQLiteCommand(sql, connection);
         connection.Open();
         reader = null;
-        reader = command.ExecuteReader();
-        j = 0;
-        // An empty table gives an empty array, not null. Each row is an array of strings, and NULL
-        // values become empty strings.
-        Array.Resize(ref outputMatrix, 0);
-        while (reader.Read())
+        try
         {
-            n = reader.FieldCount;
-
-            Array.Resize(ref outputMatrix, j + 1);
-
-            Array.Resize(ref outputMatrix[j], n);
-
-            for (i = 0; i < n; ++i)
+            reader = command.ExecuteReader();
+            j = 0;
+            // An empty table gives an empty array, not null. Each row is an array of strings, and
+            // NULL values become empty strings.
+            Array.Resize(ref outputMatrix, 0);
+            while (reader.Read())
             {
-                outputMatrix[j][i] = reader[i].ToString();
-            }
-            ++j;
-        }
-        reader.Close();
+                n = reader.FieldCount;
 
-        connection.Close();
-        if (command != null)
-        {
-            command.Dispose();
+                Array.Resize(ref outputMatrix, j + 1);
+
+                Array.Resize(ref outputMatrix[j], n);
+
+                for (i = 0; i < n; ++i)
+                {
+                    outputMatrix[j][i] = reader[i].ToString();
+                }
+                ++j;
+            }
         }
-        if (connection != null)
+        finally
         {
-            connection.Dispose();
+            if (reader != null)
+            {
+                reader.Close();
+            }
+
+            connection.Close();
+            if (command != null)
+            {
+                command.Dispose();
+            }
+            if (connection != null)
+            {
+                connection.Dispose();
+            }
         }
 
         return outputMatrix;
@@ -1160,7 +1187,8 @@ class SqlMaster
         query = null;
 
         // An empty orderField gives the rows in whatever order SQLite returns them, and
-        // orderDirect is then ignored. Exceptions are not caught here.
+        // orderDirect is then ignored. Exceptions are not caught here; they reach the caller after
+        // the reader and command are released.
         if (orderField != "")
         {
             sql = "SELECT {0} FROM {1} ORDER BY {2} {3};";
@@ -1173,19 +1201,26 @@ class SqlMaster
         }
 
         command = new SQLiteCommand(queryl, open_connection);
-
-        reader = command.ExecuteReader();
-        j = 0;
-        Array.Resize(ref output, 0);
-        while (reader.Read())
+        try
         {
-            Array.Resize(ref output, output.Length + 1);
-            output[j] = reader[0].ToString();
-            ++j;
+            reader = command.ExecuteReader();
+            j = 0;
+            Array.Resize(ref output, 0);
+            while (reader.Read())
+            {
+                Array.Resize(ref output, output.Length + 1);
+                output[j] = reader[0].ToString();
+                ++j;
+            }
         }
-        reader.Close();
-
-
+        finally
+        {
+            if (reader != null)
+            {
+                reader.Close();
+            }
+            command.Dispose();
+        }
 
         return output;
     }
@@ -1235,15 +1270,20 @@ class SqlMaster
                     output[i] = reader[i].ToString();
                 }
             }
-            reader.Close();
-
-
         }
         catch (Exception e)
         {
             ex = e;
             G_tracelog.trace_err("..\\inc\\SqlMaster.cpp", 808, "ReadOneRow() sql=" + query, ex.ToString());
             return null;
+        }
+        finally
+        {
+            if (reader != null)
+            {
+                reader.Close();
+            }
+            command.Dispose();
         }
 
         return output;
@@ -1279,19 +1319,28 @@ class SqlMaster
             command.Parameters.AddWithValue("@v" + i, values[i]);
         }
         connection.Open();
-        reader = command.ExecuteReader();
-        reader.Read();
-        // count(*) always produces exactly one row, so a single Read is enough.
-        result = reader.GetInt32(0);
-        reader.Close();
-        connection.Close();
-        if (command != null)
+        try
         {
-            command.Dispose();
+            reader = command.ExecuteReader();
+            reader.Read();
+            // count(*) always produces exactly one row, so a single Read is enough.
+            result = reader.GetInt32(0);
         }
-        if (connection != null)
+        finally
         {
-            connection.Dispose();
+            if (reader != null)
+            {
+                reader.Close();
+            }
+            connection.Close();
+            if (command != null)
+            {
+                command.Dispose();
+            }
+            if (connection != null)
+            {
+                connection.Dispose();
+            }
         }
 
         return result;
