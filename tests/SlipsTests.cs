@@ -41,6 +41,10 @@ public class SlipsTests
             Ui.Get<RadioButton>(Ui.Get<UcontrolCurr>(form, "G_fmCurr"), "radioButton2").PerformClick();
             Press(prm, "btToStart");
             Assert.Equal("1", Ui.Get<TextBox>(prm, "tbCurNumb").Text);
+            // Chosen again on that row, the summary shows its parameters and no setpoints.
+            Ui.Get<RadioButton>(Ui.Get<UcontrolCurr>(form, "G_fmCurr"), "radioButton2").PerformClick();
+            DataGridView summary = Ui.Get<DataGridView>(Ui.Get<UcontrolCurr>(form, "G_fmCurr"), "dataGrid");
+            Assert.Equal("10.5", summary[1, 2].Value);
         }
     }
 

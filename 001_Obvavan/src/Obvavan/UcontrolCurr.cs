@@ -491,6 +491,10 @@ namespace Obvavan
                 }
                 for (int i = 0; i < settings_parametres.Length; i = i + 1)
                 {
+                    // A row before the first settings record has none (set_id ""): its value stays
+                    // empty, not the column name.
+                    settings_parametres[i] = "";
+                    if (set_id == "") continue;
                     // Settings values always come from the settings table, whatever tbtype is.
                     query = "select settings." + settings_list + " from settings where settings.id = " + set_id;
                     command.CommandText = query;
