@@ -35,6 +35,10 @@ public class TreeTests
             Assert.Equal(SampleLog.Time(7), tree.Controls.OfType<Label>().Single().Text);
             Assert.Equal("Давление на приеме=2.57", Rows(now, "DataGridParams"));
             Assert.Equal("Задержка пуска=7", Rows(now, "DataGridSettings"));
+            // Back on record 1, the setpoints of record 7 are not kept.
+            Ui.Call(pars, "GridHistory_CellMouseClick", null, new DataGridViewCellMouseEventArgs(1, 0, 0, 0,
+                new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
+            Assert.Equal("Задержка пуска=", Rows(now, "DataGridSettings"));
 
             fold.PerformClick();
             Assert.Equal("<", fold.Text);

@@ -2260,9 +2260,10 @@ namespace Obvavan
                 reader = command.ExecuteReader();
                 if (reader.Read())
                 {
-                    this.G_fmNow.SetStrSetNum(((object)reader[0]).ToString());
                     strset = ((object)reader[0]).ToString();
                 }
+                // "" when no settings record precedes the row, so none is shown for it.
+                this.G_fmNow.SetStrSetNum(strset);
 
 
                 tbCurNumb.Text = id;
