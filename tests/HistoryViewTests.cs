@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Obvavan;
 using Xunit;
 
-public class SlipsTests
+public class HistoryViewTests
 {
     private static void Press(UcontrolParams prm, string button)
     {
