@@ -111,8 +111,8 @@ namespace RecentFiler
         /// </summary>
         private void createInfoKey()
         {
-            RegistryKey localMachine = Registry.CurrentUser;
-            RegistryKey softwareKey = localMachine.OpenSubKey("Software", true);
+            RegistryKey currentUser = Registry.CurrentUser;
+            RegistryKey softwareKey = currentUser.OpenSubKey("Software", true);
             RegistryKey infoKey = softwareKey.OpenSubKey(subKeyName, true);
 
             if (infoKey != null)
@@ -132,8 +132,8 @@ namespace RecentFiler
 
         private RegistryKey openNeedKey()
         {
-            RegistryKey localMachine = Registry.CurrentUser;
-            RegistryKey softwareKey = localMachine.OpenSubKey("Software", true);
+            RegistryKey currentUser = Registry.CurrentUser;
+            RegistryKey softwareKey = currentUser.OpenSubKey("Software", true);
             RegistryKey needKey = softwareKey.OpenSubKey(subKeyName, true);
             softwareKey.Close();
             return needKey;

@@ -128,18 +128,18 @@ namespace RecentFiler
             RegistryKey rk = Registry.CurrentUser;
             RegistryKey softw = rk.OpenSubKey("Software", true);
 
-            RegistryKey demo = softw.OpenSubKey(subKeyName, true);
+            RegistryKey infoKey = softw.OpenSubKey(subKeyName, true);
 
-            if (demo != null)
+            if (infoKey != null)
                 {
-                demo.Close();
+                infoKey.Close();
                 softw.Close();
                 return;
                 }
 
-            demo = softw.CreateSubKey(subKeyName);
-            demo.SetValue(recentVarName, string.Empty);
-            demo.Close();
+            infoKey = softw.CreateSubKey(subKeyName);
+            infoKey.SetValue(recentVarName, string.Empty);
+            infoKey.Close();
             softw.Close();
             }
 

@@ -407,15 +407,15 @@ namespace Obvavan
 		/// </summary>
 		public int SetUserStart(DateTime dt)
 		{
-			int num = dt.Hour * 3600 + dt.Minute * 60 + dt.Second;
+			int offsetSec = dt.Hour * 3600 + dt.Minute * 60 + dt.Second;
 			int result;
-			if (num > this.G_timer)
+			if (offsetSec > this.G_timer)
 			{
 				result = -1;
 			}
 			else
 			{
-				DateTime dateTime = this.G_Start.AddSeconds((double)num);
+				DateTime dateTime = this.G_Start.AddSeconds((double)offsetSec);
 				this.G_UserStart = dateTime;
 				result = 0;
 			}
@@ -439,15 +439,15 @@ namespace Obvavan
 		
 		public int SetUserStop(DateTime dt)
 		{
-			long num = dt.Hour * 3600 + dt.Minute * 60 + dt.Second;
+			long offsetSec = dt.Hour * 3600 + dt.Minute * 60 + dt.Second;
 			int result;
-			if (num > this.G_timer)
+			if (offsetSec > this.G_timer)
 			{
 				result = -1;
 			}
 			else
 			{
-				DateTime dateTime = this.G_Start.AddSeconds((double)num);
+				DateTime dateTime = this.G_Start.AddSeconds((double)offsetSec);
 				this.G_UserStop = dateTime;
 				result = 0;
 			}

@@ -160,47 +160,47 @@ namespace Obvavan
             {
                 return;
             }
-            int id_b = -1;
-            int id_g = 0;
+            int lastRow = -1;
+            int rowId = 0;
             int RowCount = 0;
             int i = 0;
-            bool flag = false;
-            int irow = Convert.ToInt32(id);
+            bool passed = false;
+            int targetId = Convert.ToInt32(id);
 
             i = 0;
             RowCount = (int)amtRowsSethist;
             // The grid's own row count overrides the stored amount; with zero rows the loop does
             // not run and the selection is removed below.
             RowCount = GridUstavki.RowCount;
-            flag = false;
-            while (i < RowCount && !flag)
+            passed = false;
+            while (i < RowCount && !passed)
             {
 
-                id_g = -1;
-                id_g = Convert.ToInt32(GridUstavki.Rows[i].Cells["ID"].Value);
+                rowId = -1;
+                rowId = Convert.ToInt32(GridUstavki.Rows[i].Cells["ID"].Value);
                 // Assumes rows are sorted by ascending ID: stops at the first row whose ID exceeds
                 // the target, e.g. IDs 2,5,9 and target 6 select the row with 5.
-                if (id_g <= irow)
+                if (rowId <= targetId)
                 {
-                    id_b = i;
+                    lastRow = i;
                     i++;
                 }
                 else
                 {
-                    flag = true;
+                    passed = true;
                 }
             }
             
 
             // Every ID is above the target, so no history row applies and the selection is
             // removed.
-            if (id_b == -1)
+            if (lastRow == -1)
             {
                 GridUstavki.CurrentCell = null;
                 return;
             }
 
-            GridUstavki.CurrentCell = GridUstavki.Rows[id_b].Cells["ID"];
+            GridUstavki.CurrentCell = GridUstavki.Rows[lastRow].Cells["ID"];
         }
 
         public string GetIdUstav()
@@ -223,19 +223,19 @@ namespace Obvavan
             }
 
             string query = null;
-            string s1 = null;
-            string s2 = null;
+            string columns = null;
+            string tables = null;
             DataTable dataTable = null;
 
             dataTable = null;
             // Replaces the setpoint dictionary id with its title and the user-rights column with
             // the parameter record time, e.g. "u.Id_settings_dic" becomes "d.title".
-            s1 = G_columsName.Replace("u.Id_settings_dic", "d.title");
-            s1 = s1.Replace("u.User_right", "p.DTime");
-            s2 = string.Format("{0} AS u, {1} AS p ", "settings", "params");
+            columns = G_columsName.Replace("u.Id_settings_dic", "d.title");
+            columns = columns.Replace("u.User_right", "p.DTime");
+            tables = string.Format("{0} AS u, {1} AS p ", "settings", "params");
 
             // SQL - запрос к историям пользователей
-            query = "SELECT " + s1 + " FROM " + s2 + " LEFT  OUTER JOIN " + "settings_dictionary" + " AS d ON  (u.Id_settings_dic =d.id) WHERE u.id = p.id ;";
+            query = "SELECT " + columns + " FROM " + tables + " LEFT  OUTER JOIN " + "settings_dictionary" + " AS d ON  (u.Id_settings_dic =d.id) WHERE u.id = p.id ;";
 
             dataTable = G_readSqliteUstav.GetData(GetFilePath(), query);
             G_BindingSource.DataSource = dataTable;
