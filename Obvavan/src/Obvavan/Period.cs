@@ -33,13 +33,10 @@ namespace Obvavan
 			bool success = false;
 			try
 			{
-				DateTime start = p.AbsStart();
-				this.G_Start = start;
+				this.G_Start = p.AbsStart();
 				this.G_timer = p.IntervalSec();
-				DateTime userStart = p.UserAbsStart();
-				this.G_UserStart = userStart;
-				DateTime userStop = p.UserAbsStop();
-				this.G_UserStop = userStop;
+				this.G_UserStart = p.UserAbsStart();
+				this.G_UserStop = p.UserAbsStop();
 				success = true;
 			}
 			finally
@@ -90,8 +87,7 @@ namespace Obvavan
 		{
 			if (this.components != null)
 			{
-				IContainer container = this.components;
-				container.Dispose();
+				this.components.Dispose();
 			}
 		}
 		
@@ -106,25 +102,19 @@ namespace Obvavan
 		[SpecialName]
 		public Period op_Assign(Period p)
 		{
-			DateTime start = p.AbsStart();
-			this.G_Start = start;
+			this.G_Start = p.AbsStart();
 			this.G_timer = p.IntervalSec();
-			DateTime userStart = p.UserAbsStart();
-			this.G_UserStart = userStart;
-			DateTime userStop = p.UserAbsStop();
-			this.G_UserStop = userStop;
+			this.G_UserStart = p.UserAbsStart();
+			this.G_UserStop = p.UserAbsStop();
 			return this;
 		}
 		
 		public void Copy(Period p)
 		{
-			DateTime start = p.AbsStart();
-			this.G_Start = start;
+			this.G_Start = p.AbsStart();
 			this.G_timer = p.IntervalSec();
-			DateTime userStart = p.UserAbsStart();
-			this.G_UserStart = userStart;
-			DateTime userStop = p.UserAbsStop();
-			this.G_UserStop = userStop;
+			this.G_UserStart = p.UserAbsStart();
+			this.G_UserStop = p.UserAbsStop();
 		}
 		
 		/// <summary>
@@ -133,13 +123,10 @@ namespace Obvavan
 		/// </summary>
 		private void _SetDefault()
 		{
-			DateTime dateTime = Convert.ToDateTime("2000-01-01 00:00:00");
-			this.SetAbsStart(dateTime);
+			this.SetAbsStart(Convert.ToDateTime("2000-01-01 00:00:00"));
 			this.G_timer = 0L;
-			DateTime start = this.AbsStart();
-			this.G_UserStart = start;
-			DateTime stop = this.AbsStop();
-			this.G_UserStop = stop;
+			this.G_UserStart = this.AbsStart();
+			this.G_UserStop = this.AbsStop();
 		}
 		
 		/// <summary>
@@ -182,10 +169,8 @@ namespace Obvavan
 		/// </summary>
 		private void _UpdateUserTime()
 		{
-			DateTime start = this.AbsStart();
-			this.G_UserStart = start;
-			DateTime stop = this.AbsStop();
-			this.G_UserStop = stop;
+			this.G_UserStart = this.AbsStart();
+			this.G_UserStop = this.AbsStop();
 		}
 		
 		/// <summary>
@@ -219,8 +204,7 @@ namespace Obvavan
 			int result;
 			if (this.ValidDateTime(dt))
 			{
-				DateTime dateTime = Convert.ToDateTime(dt);
-				this.G_Start = dateTime;
+				this.G_Start = Convert.ToDateTime(dt);
 				this._UpdateUserTime();
 				result = 0;
 			}
@@ -237,9 +221,7 @@ namespace Obvavan
 		/// </summary>
 		public int SetAbsStop(DateTime dt)
 		{
-			DateTime start = this.AbsStart();
-			TimeSpan timeSpan = dt - start;
-			this.SetIntervalSec(this._TimeSpanToSec(timeSpan));
+			this.SetIntervalSec(this._TimeSpanToSec(dt - this.AbsStart()));
 			return 0;
 		}
 		
@@ -248,8 +230,7 @@ namespace Obvavan
 			int result;
 			if (this.ValidDateTime(dt))
 			{
-				DateTime dateTime = Convert.ToDateTime(dt);
-				this.SetAbsStop(dateTime);
+				this.SetAbsStop(Convert.ToDateTime(dt));
 				result = 0;
 			}
 			else
@@ -318,8 +299,7 @@ namespace Obvavan
 		
 		public TimeSpan Start()
 		{
-			TimeSpan timeSpan = new TimeSpan(0, 0, 0);
-			return timeSpan;
+			return new TimeSpan(0, 0, 0);
 		}
 		
 		public string StopStr()
@@ -332,8 +312,7 @@ namespace Obvavan
 		
 		public TimeSpan Stop()
 		{
-			TimeSpan timeSpan = this.G_Start.AddSeconds((double)this.G_timer) - this.G_Start;
-			return timeSpan;
+			return this.G_Start.AddSeconds((double)this.G_timer) - this.G_Start;
 		}
 		
 		/// <summary>
@@ -360,8 +339,7 @@ namespace Obvavan
 			int result;
 			if (this.ValidDateTime(dt))
 			{
-				DateTime dateTime = Convert.ToDateTime(dt);
-				result = this.SetUserAbsStart(dateTime);
+				result = this.SetUserAbsStart(Convert.ToDateTime(dt));
 			}
 			else
 			{
@@ -372,15 +350,14 @@ namespace Obvavan
 		
 		public int SetUserAbsStop(DateTime dt)
 		{
-			DateTime dateTime = Convert.ToDateTime(dt);
 			int result;
-			if (dateTime > this.AbsStop() || dateTime < this.AbsStart())
+			if (dt > this.AbsStop() || dt < this.AbsStart())
 			{
 				result = -1;
 			}
 			else
 			{
-				this.G_UserStop = dateTime;
+				this.G_UserStop = dt;
 				result = 0;
 			}
 			return result;
@@ -391,8 +368,7 @@ namespace Obvavan
 			int result;
 			if (this.ValidDateTime(dt))
 			{
-				DateTime dateTime = Convert.ToDateTime(dt);
-				result = this.SetUserAbsStop(dateTime);
+				result = this.SetUserAbsStop(Convert.ToDateTime(dt));
 			}
 			else
 			{
@@ -415,8 +391,7 @@ namespace Obvavan
 			}
 			else
 			{
-				DateTime dateTime = this.G_Start.AddSeconds((double)offsetSec);
-				this.G_UserStart = dateTime;
+				this.G_UserStart = this.G_Start.AddSeconds((double)offsetSec);
 				result = 0;
 			}
 			return result;
@@ -427,8 +402,7 @@ namespace Obvavan
 			int result;
 			if (this.ValidDateTime(dt))
 			{
-				DateTime dateTime = Convert.ToDateTime(dt);
-				result = this.SetUserStart(dateTime);
+				result = this.SetUserStart(Convert.ToDateTime(dt));
 			}
 			else
 			{
@@ -447,8 +421,7 @@ namespace Obvavan
 			}
 			else
 			{
-				DateTime dateTime = this.G_Start.AddSeconds((double)offsetSec);
-				this.G_UserStop = dateTime;
+				this.G_UserStop = this.G_Start.AddSeconds((double)offsetSec);
 				result = 0;
 			}
 			return result;
@@ -459,8 +432,7 @@ namespace Obvavan
 			int result;
 			if (this.ValidDateTime(dt))
 			{
-				DateTime dateTime = Convert.ToDateTime(dt);
-				result = this.SetUserStop(dateTime);
+				result = this.SetUserStop(Convert.ToDateTime(dt));
 			}
 			else
 			{
@@ -491,38 +463,32 @@ namespace Obvavan
 		
 		public string UserStartStr()
 		{
-			TimeSpan value = this.UserStart();
-			return this._OnlyTime(value);
+			return this._OnlyTime(this.UserStart());
 		}
 		
 		public TimeSpan UserStart()
 		{
-			TimeSpan timeSpan = this.G_UserStart - this.G_Start;
-			return timeSpan;
+			return this.G_UserStart - this.G_Start;
 		}
 		
 		public string UserStopStr()
 		{
-			TimeSpan value = this.UserStop();
-			return this._OnlyTime(value);
+			return this._OnlyTime(this.UserStop());
 		}
 		
 		public TimeSpan UserStop()
 		{
-			TimeSpan timeSpan = this.G_UserStop - this.G_Start;
-			return timeSpan;
+			return this.G_UserStop - this.G_Start;
 		}
 		
 		public long UserTimerStartSec()
 		{
-			TimeSpan value = this.UserStart();
-			return this._TimeSpanToSec(value);
+			return this._TimeSpanToSec(this.UserStart());
 		}
 		
 		public long UserTimerStopSec()
 		{
-			TimeSpan value = this.UserStop();
-			return this._TimeSpanToSec(value);
+			return this._TimeSpanToSec(this.UserStop());
 		}
 		
 		/// <summary>
@@ -544,12 +510,10 @@ namespace Obvavan
 		/// </summary>
 		public string SecToStrF(int sec)
 		{
-			string text = null;
 			long hours = sec / 3600;
 			long minutes = (sec - hours * 3600L) / 60L;
 			long seconds = sec - hours * 3600L - minutes * 60L;
-			text = hours.ToString() + " ч. " + minutes.ToString() + " мин. " + seconds.ToString() + " с.";
-			return text;
+			return hours.ToString() + " ч. " + minutes.ToString() + " мин. " + seconds.ToString() + " с.";
 		}
 		
 		/// <summary>

@@ -205,14 +205,9 @@ namespace Obvavan
 
         public string GetIdUstav()
         {
-            int i = 0;
-            string str = null;
-
             // Throws when there is no current row, e.g. after SetCursor cleared it.
-            i = GridUstavki.CurrentRow.Index;
-            str = GridUstavki.Rows[i].Cells["ID"].Value.ToString();
-
-            return str;
+            int i = GridUstavki.CurrentRow.Index;
+            return GridUstavki.Rows[i].Cells["ID"].Value.ToString();
         }
 
         public void SettingsUstav()
@@ -225,9 +220,7 @@ namespace Obvavan
             string query = null;
             string columns = null;
             string tables = null;
-            DataTable dataTable = null;
 
-            dataTable = null;
             // Replaces the setpoint dictionary id with its title and the user-rights column with
             // the parameter record time, e.g. "u.Id_settings_dic" becomes "d.title".
             columns = G_columsName.Replace("u.Id_settings_dic", "d.title");
@@ -237,8 +230,7 @@ namespace Obvavan
             // SQL - запрос к историям пользователей
             query = "SELECT " + columns + " FROM " + tables + " LEFT  OUTER JOIN " + "settings_dictionary" + " AS d ON  (u.Id_settings_dic =d.id) WHERE u.id = p.id ;";
 
-            dataTable = G_readSqliteUstav.GetData(GetFilePath(), query);
-            G_BindingSource.DataSource = dataTable;
+            G_BindingSource.DataSource = G_readSqliteUstav.GetData(GetFilePath(), query);
             // Drops any earlier filter so the reloaded table shows in full.
             G_BindingSource.RemoveFilter();
             GridUstavki.DataSource = G_BindingSource;
@@ -266,10 +258,9 @@ namespace Obvavan
         {
 
 
-            int i = e.RowIndex;
             // Clicks on the column header row report -1 and are ignored; delegateParams must be
             // set through SetDelegateCursor first.
-            if (i == -1)
+            if (e.RowIndex == -1)
             {
                 return;
             }
