@@ -250,7 +250,7 @@ namespace Obvavan
         private  void InterceptFormClosing(object sender, FormClosingEventArgs e)
         {
 
-            G_location.FormVisible(2, false);
+            G_location.FormVisible(LocationForms.eform_t.eform_ustav, false);
             e.Cancel = true;
         }
 
