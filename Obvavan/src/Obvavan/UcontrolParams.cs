@@ -101,7 +101,7 @@ namespace Obvavan
         String G_filterDateTime;
         String G_filterNumUstav;
         LocationForms G_location;
-        int G_Flag;
+        int G_readMomentFlag;
         #endregion
 
         public UcontrolParams(Tracelog tracelog, LocationForms location, int win_height, int win_width)
@@ -691,7 +691,7 @@ namespace Obvavan
                 this.G_SourceParams = new System.Windows.Forms.BindingSource();
                 
                 this.checkedFields.Click += new EventHandler(this.checkedParams_Click);
-                this.checkedEvents.Click += new EventHandler(this.checkedSettings_Click);
+                this.checkedEvents.Click += new EventHandler(this.checkedEvents_Click);
                 SetRotSpeedNumber();
                 ServiceList();
                 GridParamsList();
@@ -793,12 +793,12 @@ namespace Obvavan
 
             public void SetReadMomentFlag(int _flag)
             {
-                this.G_Flag = _flag;
+                this.G_readMomentFlag = _flag;
             }
 
             public int GetReadMomentFlag()
             {
-                int flag = this.G_Flag;
+                int flag = this.G_readMomentFlag;
                 return flag;
             }
 
@@ -824,9 +824,9 @@ namespace Obvavan
                 string msgErr = "";
                 try
                 {
-                    System.Drawing.Color cGreenYellow = System.Drawing.Color.LemonChiffon;
+                    System.Drawing.Color cLemonChiffonColor = System.Drawing.Color.LemonChiffon;
                     System.Drawing.Color cGreenColor = System.Drawing.Color.LightGreen;
-                    System.Drawing.Color cOrangeColor = System.Drawing.Color.Red;
+                    System.Drawing.Color cRedColor = System.Drawing.Color.Red;
 
                     int k = this.GridHistory.RowCount;
                     for (int i = 0; i < k; i++)
@@ -841,7 +841,7 @@ namespace Obvavan
                         // either with the alarm colour.
                         if (System.Convert.ToInt32(this.GridHistory.Rows[i].Cells[this.G_RotSpeedColNum].Value) == 0)
                         {
-                            this.GridHistory.Rows[i].Cells["ID"].Style.BackColor = cGreenYellow;
+                            this.GridHistory.Rows[i].Cells["ID"].Style.BackColor = cLemonChiffonColor;
                         }
                         if (System.Convert.ToInt32(this.GridHistory.Rows[i].Cells[this.G_RotSpeedColNum].Value) != 0)
                         {
@@ -851,7 +851,7 @@ namespace Obvavan
                         // last, it overrides the speed-based colour for the same row.
                         if (((msgErr == "Срабатывание защиты") || (msgErr == "Стоп по неисправности")) || (msgErr == "Стоп по защите"))
                         {
-                            this.GridHistory.Rows[i].Cells["ID"].Style.BackColor = cOrangeColor;
+                            this.GridHistory.Rows[i].Cells["ID"].Style.BackColor = cRedColor;
                         }
                     }
                     // Fixed widths for the first two columns are reapplied on every repaint, since
@@ -883,7 +883,7 @@ namespace Obvavan
                 rd = null;
                 ex = null;
                 msgErr = "";
-                int id_dic = 0;
+                int idGridParam = 0;
                 int count = 0;
                 msgErr = "SELECT count() FROM params_service;";
                 try
@@ -905,12 +905,12 @@ namespace Obvavan
                     rd = cn.ExecuteReader();
                     if (rd.Read())
                     {
-                        id_dic = Convert.ToInt32(rd[0]);
+                        idGridParam = Convert.ToInt32(rd[0]);
                     }
                     // The grid lists all params_service columns first and then the grid_params
                     // columns, so the index is the service count plus the grid_params ID, minus
                     // one. For example, 6 service columns and ID 3 give column 8.
-                    this.G_RotSpeedColNum = id_dic + count - 1;
+                    this.G_RotSpeedColNum = idGridParam + count - 1;
 
                     num = 0;
                 }
@@ -975,12 +975,12 @@ namespace Obvavan
                 SQLiteDataReader reader;
                 string str;
                 SQLiteCommand command;
-                string msgErr = "";
+                string query = "";
                 SQLiteConnection connection = null;
                 command = null;
                 reader = null;
                 str = null;
-                int idTable = 0;
+                int countService = 0;
                 connection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3;",
                     this.GetFilePath()));
                 connection.Open();
@@ -988,11 +988,11 @@ namespace Obvavan
                 reader = command.ExecuteReader();
                 if (reader.Read())
                 {
-                    idTable = Convert.ToInt32(((object)reader[0]).ToString());
+                    countService = Convert.ToInt32(((object)reader[0]).ToString());
                 }
                 // The first params_service row is left out of the report columns, so the count is
                 // one less than the table size. The read loop below skips that same row.
-                idTable--;
+                countService--;
                 reader.Close();
 
                 command.CommandText = "SELECT Nicname FROM params_service;";
@@ -1025,20 +1025,20 @@ namespace Obvavan
                 }
                 // The array has two columns (name and flag), so Length / 2 is the row count.
                 int countRow = _ary.Length / 2;
-                msgErr = "SELECT ";
+                query = "SELECT ";
                 for (int i = 0; i < countRow; i++)
                 {
                     if (_ary[i, 1] == "1")
                     {
-                        msgErr = msgErr + _ary[i, 0] + ",";
+                        query = query + _ary[i, 0] + ",";
                     }
                 }
                 // This removes the trailing comma. If no column is flagged "1", it removes the
                 // space after SELECT instead.
-                msgErr = msgErr.Remove(msgErr.Length - 1);
+                query = query.Remove(query.Length - 1);
 
-                msgErr = msgErr + " FROM " + G_tableParams;
-                this.G_ReportString = msgErr;
+                query = query + " FROM " + G_tableParams;
+                this.G_ReportString = query;
                 connection.Close();
             }
 
@@ -1145,7 +1145,7 @@ namespace Obvavan
             void checkedParams_Click(object sender, EventArgs e)
             {
                 System.Windows.Forms.CheckedListBox cb = null;
-                int i, idxChecked, cheked_count;
+                int i, idxChecked, uncheked_count;
                 bool bCheked, bItem;
                 int count;
 
@@ -1183,14 +1183,14 @@ namespace Obvavan
                 }
 
                 // количество пунктов, которые находятся в невыбранном состоянии
-                cheked_count = 0;
+                uncheked_count = 0;
                 for (i = 1; i < count; i++)
                 {
                     if (i != idxChecked)
                     {
                         // состояние элемента (cb.Items[i])
                         bItem = cb.GetItemChecked(i);
-                        cheked_count += (bItem == false) ? 1 : 0;
+                        uncheked_count += (bItem == false) ? 1 : 0;
                         // поиск столбца в таблице, для отображения\удаления
                         this.GridHistory.Columns[i].Visible = bItem;
                     }
@@ -1202,7 +1202,7 @@ namespace Obvavan
                 }
 
                 // если все пункты выбраны
-                if ((cheked_count == 0) && (bCheked == false))
+                if ((uncheked_count == 0) && (bCheked == false))
                 {
                     // то разрешается выбор пункта 'Все'
                     cb.SetItemChecked(0, true);
@@ -1213,10 +1213,10 @@ namespace Obvavan
 
 
             #region CheckedListBox для панели событий - пункты "cобытия", "Страница" из меню "Вид"
-            void checkedSettings_Click(object sender, EventArgs e)
+            void checkedEvents_Click(object sender, EventArgs e)
             {
                 System.Windows.Forms.CheckedListBox cb = null;
-                int i, idxChecked, cheked_count;
+                int i, idxChecked, amtAfterFilter;
                 bool bCheked;
                 int count;
 
@@ -1308,13 +1308,13 @@ namespace Obvavan
                     this.SetTable();
                 }
 
-                cheked_count = this.G_pageNavigation.GetAmtAfterFilter();
+                amtAfterFilter = this.G_pageNavigation.GetAmtAfterFilter();
                 int pos = this.G_pageNavigation.GetPosition();
                 // The filtered page may be shorter than before, so the cursor is clamped to the
                 // last remaining row. When the page is empty, the position is left alone.
-                if ((pos >= cheked_count) && (cheked_count != 0))
+                if ((pos >= amtAfterFilter) && (amtAfterFilter != 0))
                 {
-                    pos = cheked_count - 1;
+                    pos = amtAfterFilter - 1;
                     G_pageNavigation.SetPosition(pos);
                 }
                 this.GetNav();
@@ -1401,27 +1401,27 @@ namespace Obvavan
                 SQLiteConnection connect = null;
                 int i;
                 string[] headerParams = null, headerService;
-                string[] id_dictonaryService = null;
+                string[] id_dictonaryParams = null;
 
                 headerParams = null;
                 connect = new SQLiteConnection(string.Format("Data Source={0}; Version=3;",
                     this.GetFilePath()));
                 connect.Open();
-                id_dictonaryService = G_sqlMaster.ReadField(connect,
+                id_dictonaryParams = G_sqlMaster.ReadField(connect,
                     "grid_params",
                     "id_dictionary");
                 G_HeadersParams = G_sqlMaster.ReadField(connect,
                     "params_service",
                     "Title");
                 int countService = G_HeadersParams.Length;
-                int countGridParams = id_dictonaryService.Length;
+                int countGridParams = id_dictonaryParams.Length;
                 // The header array is ordered as service titles followed by grid-param titles,
                 // matching the order of the columns in G_columsName.
                 Array.Resize<string>(ref G_HeadersParams, countService + countGridParams);
                 for (i = 0; i < countGridParams; i++)
                 {
                     G_HeadersParams[countService + i] = G_BigDictionary.PrtRowByID(1,
-                        (uint)(Convert.ToInt32(((id_dictonaryService[i]))))).Title;
+                        (uint)(Convert.ToInt32(((id_dictonaryParams[i]))))).Title;
                 }
                 int tmp = G_HeadersParams.Length - 1;
                 Array.Resize<string>(ref headerParams, tmp);
@@ -1436,7 +1436,7 @@ namespace Obvavan
                 // Service columns are addressed through the alias "p", and grid params by
                 // "p.p<id>". SetTable later replaces p.ID_Events and p.ID_Defenses in this list.
                 G_columsName = "p." + string.Join(",p.", headerService);
-                G_columsName = G_columsName + ",p.p" + string.Join(",p.p", id_dictonaryService);
+                G_columsName = G_columsName + ",p.p" + string.Join(",p.p", id_dictonaryParams);
 
                 connect.Close();
                 IDisposable disposable = connect;
@@ -1454,18 +1454,18 @@ namespace Obvavan
                 int coutRows;
                 string[] eventsName;
                 SQLiteConnection co;
-                string msgErr = "";
+                string query = "";
                 co = null;
                 cn = null;
                 rd = null;
                 eventsName = null;
                 i = 0;
                 coutRows = 0;
-                msgErr = "SELECT count() from(SELECT ID, Title FROM (SELECT DISTINCT ID_Events FROM params) as a ";
-                msgErr += "INNER JOIN events_dictionary ON  a.ID_Events = events_dictionary.ID ORDER BY ID)";
+                query = "SELECT count() from(SELECT ID, Title FROM (SELECT DISTINCT ID_Events FROM params) as a ";
+                query += "INNER JOIN events_dictionary ON  a.ID_Events = events_dictionary.ID ORDER BY ID)";
                 co = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3;",
                     this.GetFilePath()));
-                cn = new SQLiteCommand(msgErr, co);
+                cn = new SQLiteCommand(query, co);
                 co.Open();
                 rd = cn.ExecuteReader();
                 if (rd.Read())
@@ -1501,7 +1501,7 @@ namespace Obvavan
                 int countEvents = checkedEvents.Items.Count;
                 G_filterEvents = "e.ID IN (";
                 // The loop stops one short of the item count, and G_eventList[i] is used for list
-                // item i. This shifts by one against "Все" at index 0, which checkedSettings_Click
+                // item i. This shifts by one against "Все" at index 0, which checkedEvents_Click
                 // treats differently.
                 for (i = 0; i < countEvents - 1; i++)
                 {
@@ -1728,20 +1728,20 @@ namespace Obvavan
                 int i;
                 SQLiteCommand command;
                 SQLiteConnection connection = null;
-                string msgErr = "";
+                string query = "";
 
                 command = null;
                 reader = null;
                 // MIN and MAX IDs return at most two rows. The first row read is treated as the
                 // start and the second as the end, though row order is not guaranteed without
                 // ORDER BY.
-                msgErr = "SELECT  DTime FROM params WHERE ID = (SELECT MIN(ID) FROM params) OR ID = (SELECT MAX(ID) FROM params);";
+                query = "SELECT  DTime FROM params WHERE ID = (SELECT MIN(ID) FROM params) OR ID = (SELECT MAX(ID) FROM params);";
 
                 connection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3;",
                     this.GetFilePath()));
                 connection.Open();
 
-                command = new SQLiteCommand(msgErr, connection);
+                command = new SQLiteCommand(query, connection);
                 reader = command.ExecuteReader();
                 i = 0;
                 while (reader.Read())
@@ -2031,14 +2031,14 @@ namespace Obvavan
 
             private void SettingsTable()
             {
-                string strStart, timeEnd;
+                string timeEnd, timeStart;
                 System.Data.DataTable dataTable;
                 int startTableParams;
                 string date, cmdMsg = null;
                 dataTable = null;
                 startTableParams = 0;
+                timeStart = null;
                 timeEnd = null;
-                strStart = null;
                 int countRows;
                 int amountRecords = 100;
                 // The navigation state is reset to the first row with 100 rows per page before the
@@ -2068,17 +2068,17 @@ namespace Obvavan
                 {
                     // Row 0 and row 1 are the MIN and MAX ID rows in the order SQLite returns
                     // them. Row 0 is used as the start date and row 1 as the stop date.
-                    timeEnd = dataTable.Rows[0][0].ToString();
-                    strStart = dataTable.Rows[1][0].ToString();
-                    date = timeEnd;
+                    timeStart = dataTable.Rows[0][0].ToString();
+                    timeEnd = dataTable.Rows[1][0].ToString();
+                    date = timeStart;
                     this.G_pageNavigation.SetAbsStartDate(date);
-                    date = strStart;
+                    date = timeEnd;
                     this.G_pageNavigation.SetAbsStopDate(date);
-                    this.tbStartTime.Text = timeEnd;
-                    this.tbEndTime.Text = strStart;
+                    this.tbStartTime.Text = timeStart;
+                    this.tbEndTime.Text = timeEnd;
 
-                    G_beginTime = timeEnd;
-                    G_endTime = strStart;
+                    G_beginTime = timeStart;
+                    G_endTime = timeEnd;
 
                     this.SetTable();
                     this.GetNav();
@@ -2101,14 +2101,14 @@ namespace Obvavan
             {
                 string cmdMsg = null;
                 string From;
-                string MinimalRow = null;
+                string countFiltered = null;
                 From = null;
                 string cmdCount;
                 System.Data.DataTable dataTable = null;
                 int userAmtRows, userStart;
                 System.Windows.Forms.DataGridViewColumnCollection gridColumn = null;
                 dataTable = null;
-                MinimalRow = null;
+                countFiltered = null;
                 userStart = this.G_pageNavigation.GetUserStart();
                 userAmtRows = this.G_pageNavigation.GetUserAmtRows();
                 cmdMsg = "SELECT * From(";
@@ -2148,10 +2148,10 @@ namespace Obvavan
                 this.G_readSqlite.SetFieldsDefault();
                 gridColumn = this.GridHistory.Columns;
                 dataTable = this.G_readSqlite.GetData(this.GetFilePath(), cmdCount);
-                MinimalRow = dataTable.Rows[0][0].ToString();
+                countFiltered = dataTable.Rows[0][0].ToString();
                 // AbsAmtRows becomes the filtered total, and AmtAfterFilter becomes the rows on
                 // this page. GetNav uses both to enable the paging buttons.
-                this.G_pageNavigation.SetAbsAmtRows((uint)Convert.ToInt32(MinimalRow));
+                this.G_pageNavigation.SetAbsAmtRows((uint)Convert.ToInt32(countFiltered));
                 int amRows = this.GridHistory.RowCount;
                 this.G_pageNavigation.SetAmtAfterFilter(amRows);
                 this.PaintTable();
@@ -2161,13 +2161,13 @@ namespace Obvavan
             {
                 SQLiteConnection connect = null;
                 int i;
-                string msgErr;
+                string columnsName;
                 string[] Hearders;
                 string[] HearderUstav = null;
                 int HederUstrLen, count;
                 string[] id_dictonaryUstav;
                 HearderUstav = null;
-                msgErr = null;
+                columnsName = null;
                 connect = new SQLiteConnection(string.Format("Data Source={0}; Version=3;",
                     this.GetFilePath()));
                 connect.Open();
@@ -2190,10 +2190,10 @@ namespace Obvavan
                 count = HearderUstav.Length;
                 HederUstrLen = id_dictonaryUstav.Length;
 
-                msgErr = "u." + string.Join(",u.", Hearders);
+                columnsName = "u." + string.Join(",u.", Hearders);
                 // Settings columns follow the same pattern as params: the service names, then
                 // "p<id>" for each grid_settings entry, all under alias "u".
-                msgErr = msgErr + ",u.p" + string.Join(",u.p", id_dictonaryUstav);
+                columnsName = columnsName + ",u.p" + string.Join(",u.p", id_dictonaryUstav);
 
                 Array.Resize<string>(ref HearderUstav, count + HederUstrLen);
                 for (i = 0; i < HederUstrLen; i++)
@@ -2203,7 +2203,7 @@ namespace Obvavan
                     HearderUstav[count + i] = G_BigDictionary.PrtRowByID(0,
                         (uint)(Convert.ToInt32(((id_dictonaryUstav[i]))))).Title;
                 }
-                this.G_fmUstav.SetColumsName(msgErr);
+                this.G_fmUstav.SetColumsName(columnsName);
                 this.G_fmUstav.SettingsUstav();
                 this.G_fmUstav.SetDataGridHeaders(HearderUstav);
             }
@@ -2214,7 +2214,7 @@ namespace Obvavan
                 SQLiteDataReader reader;
                 SQLiteConnection connection = null;
                 string query_maxLimit;
-                string nowID;
+                string nowDTime;
                 System.Data.DataRowView currentRow;
                 string strset = null;
                 System.IDisposable disposable;
@@ -2242,14 +2242,14 @@ namespace Obvavan
                 // It must be less than the page's row count.
                 currentRow = dataView[indxTable];
                 id = currentRow["ID"].ToString();
-                nowID = currentRow["DTime"].ToString();
+                nowDTime = currentRow["DTime"].ToString();
                 // Settings IDs are params IDs. A row of another table (erhist) stands for the last
                 // params row at or before its time.
                 string idParams = id;
                 if (G_tableParams != "params")
                 {
                     command = new SQLiteCommand("select MAX(id) from params where DTime <= @dtime", connection);
-                    command.Parameters.AddWithValue("@dtime", nowID);
+                    command.Parameters.AddWithValue("@dtime", nowDTime);
                     idParams = command.ExecuteScalar().ToString();
                 }
                 // This finds the latest settings record whose ID is at or below the current params
@@ -2267,7 +2267,7 @@ namespace Obvavan
 
 
                 tbCurNumb.Text = id;
-                this.G_fmTree.ReLabel(nowID);
+                this.G_fmTree.ReLabel(nowDTime);
                 this.G_fmNow.SetStringNum(id);
                 this.G_fmNow.ShowData(G_fmTree.GetIDTree(), GetFilePath(), GetTableParams());
                 this.G_fmNow.Text = this.G_fmTree.GetTextForm();
@@ -2277,12 +2277,12 @@ namespace Obvavan
                 G_fmCurr.UparmsBox[0] = GetTableParams();
                 G_fmCurr.UparmsBox[1] = id;
                 G_fmCurr.UparmsBox[2] = strset;
-                G_fmCurr.UparmsBox[3] = nowID;
+                G_fmCurr.UparmsBox[3] = nowDTime;
                 if (((G_fmCurr.ReadMomentFlag != 1) &&
                     (strset != "")) && (this.SelectedTabIndex == 3))
                 {
                     this.G_fmCurr.ShowData(connection, GetTableParams(), id, strset);
-                    this.G_fmCurr.ReLabel(nowID);
+                    this.G_fmCurr.ReLabel(nowDTime);
                 }
                 this.G_fmUstav.SetCursor(id);
                 connection.Close();
@@ -2297,18 +2297,18 @@ namespace Obvavan
             {
                 SQLiteDataReader rd;
                 SQLiteConnection co = null;
-                string msgErr;
+                string queryFiltered;
                 int n;
                 SQLiteCommand cn;
-                string minimaUst;
+                string nextIdUst;
                 System.IDisposable disposable, disposable2, disposable1;
                 string msgMaxID, msgFilterID;
                 string msg_CurRow = null;
                 cn = null;
                 rd = null;
-                minimaUst = null;
+                nextIdUst = null;
                 msgMaxID = null;
-                msgErr = null;
+                queryFiltered = null;
                 msgFilterID = null;
                 int curIdUst = Convert.ToInt32(idUstav);
                 co = new SQLiteConnection(string.Format("Data Source={0}; Version=3;",
@@ -2319,21 +2319,21 @@ namespace Obvavan
                 msgMaxID = "Select id From settings Where id > " + Convert.ToString(curIdUst) + " limit 0,1;";
                 cn = new SQLiteCommand(msgMaxID, co);
                 rd = cn.ExecuteReader();
-                minimaUst = "";
+                nextIdUst = "";
                 if (rd.Read())
                 {
-                    minimaUst = ((object)rd[0]).ToString();
+                    nextIdUst = ((object)rd[0]).ToString();
                 }
                 rd.Close();
 
-                msgErr = "Select p.ID From " + G_tableParams + " as p, events_dictionary as e, defenses_dictionary as d Where p.ID_Events = e.ID and p.ID_Defenses = d.id";
+                queryFiltered = "Select p.ID From " + G_tableParams + " as p, events_dictionary as e, defenses_dictionary as d Where p.ID_Events = e.ID and p.ID_Defenses = d.id";
                 if (this.G_filterDateTime != "")
                 {
-                    msgErr = msgErr + " and " + this.G_filterDateTime;
+                    queryFiltered = queryFiltered + " and " + this.G_filterDateTime;
                 }
                 if (this.G_filterEvents != "")
                 {
-                    msgErr = msgErr + " and " + this.G_filterEvents;
+                    queryFiltered = queryFiltered + " and " + this.G_filterEvents;
                 }
                 // Settings IDs are params IDs. The rows of another table (erhist) are matched by the
                 // time of the params rows with those IDs.
@@ -2345,9 +2345,9 @@ namespace Obvavan
                     to = "(Select DTime From params Where id = @nextUstav)";
                 }
                 cn.Parameters.AddWithValue("@idUstav", curIdUst);
-                cn.Parameters.AddWithValue("@nextUstav", minimaUst);
+                cn.Parameters.AddWithValue("@nextUstav", nextIdUst);
                 msgFilterID = " and " + column + " ";
-                if (minimaUst != "")
+                if (nextIdUst != "")
                 {
                     msgFilterID = msgFilterID + ">= " + from + " and " + column + " < " + to;
                 }
@@ -2357,14 +2357,14 @@ namespace Obvavan
                     // its time) is matched.
                     msgFilterID = msgFilterID + "= " + from;
                 }
-                msgMaxID = msgErr + msgFilterID;
+                msgMaxID = queryFiltered + msgFilterID;
                 cn.CommandText = "Select * From (" + msgMaxID + ") order by id asc;";
                 rd = cn.ExecuteReader();
                 if (rd.Read())
                 {
                     msgFilterID = " and p.ID <= " + ((object)rd[0]).ToString();
                     rd.Close();
-                    msg_CurRow = "Select Count(*) From ( " + msgErr + msgFilterID + ") order by id asc;";
+                    msg_CurRow = "Select Count(*) From ( " + queryFiltered + msgFilterID + ") order by id asc;";
                     cn.CommandText = msg_CurRow;
                     rd = cn.ExecuteReader();
                     if (rd.Read())
