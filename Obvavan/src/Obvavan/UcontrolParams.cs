@@ -988,7 +988,7 @@ namespace Obvavan
                 reader = command.ExecuteReader();
                 if (reader.Read())
                 {
-                    countService = Convert.ToInt32(((object)reader[0]).ToString());
+                    countService = Convert.ToInt32(reader[0].ToString());
                 }
                 // The first params_service row is left out of the report columns, so the count is
                 // one less than the table size. The read loop below skips that same row.
@@ -1007,7 +1007,7 @@ namespace Obvavan
                     }
                     else
                     {
-                        _ary[irow - 1, 0] = ((object)reader[0]).ToString();
+                        _ary[irow - 1, 0] = reader[0].ToString();
                         irow++;
                     }
                 }
@@ -1020,7 +1020,7 @@ namespace Obvavan
                     // irow keeps counting from the service loop, so these grid_params columns
                     // follow the service columns in the same array. Their names carry the "p"
                     // prefix used as column names in the params tables.
-                    _ary[irow - 1, 0] = "p" + ((object)reader[0]).ToString();
+                    _ary[irow - 1, 0] = "p" + reader[0].ToString();
                     irow++;
                 }
                 // The array has two columns (name and flag), so Length / 2 is the row count.
@@ -1470,7 +1470,7 @@ namespace Obvavan
                 rd = cn.ExecuteReader();
                 if (rd.Read())
                 {
-                    coutRows = Convert.ToInt32(((object)rd[0]).ToString());
+                    coutRows = Convert.ToInt32(rd[0].ToString());
                     // Both arrays are sized from the count query. If that query returns no row,
                     // they stay null and the read loop below fails.
                     this.G_eventList = new string[coutRows, 2];
@@ -1481,9 +1481,9 @@ namespace Obvavan
                 rd = cn.ExecuteReader();
                 while (rd.Read())
                 {
-                    eventsName[i] = ((object)rd[1]).ToString();
-                    this.G_eventList[i, 0] = ((object)rd[0]).ToString();
-                    this.G_eventList[i, 1] = ((object)rd[1]).ToString();
+                    eventsName[i] = rd[1].ToString();
+                    this.G_eventList[i, 0] = rd[0].ToString();
+                    this.G_eventList[i, 1] = rd[1].ToString();
                     i++;
                 }
                 this.SetFields(this.checkedEvents, eventsName);
@@ -1646,7 +1646,7 @@ namespace Obvavan
 
                 if (reader.Read())
                 {
-                    G_serviceCount = Convert.ToInt32(((object)reader[0]).ToString());
+                    G_serviceCount = Convert.ToInt32(reader[0].ToString());
                 }
                 reader.Close();
                 // The first params_service row is skipped, so the array holds count - 1 names.
@@ -1664,7 +1664,7 @@ namespace Obvavan
                     }
                     else
                     {
-                        G_aryWithServices[i - 1] = ((object)reader[0]).ToString();
+                        G_aryWithServices[i - 1] = reader[0].ToString();
                         G_sCheckedServiceColumns = G_sCheckedServiceColumns + G_aryWithServices[i - 1] + ",";
                         i++;
                     }
@@ -1690,7 +1690,7 @@ namespace Obvavan
                 reader = command.ExecuteReader();
                 if (reader.Read())
                 {
-                    G_gridParamsCount = Convert.ToInt32(((object)reader[0]).ToString());
+                    G_gridParamsCount = Convert.ToInt32(reader[0].ToString());
                 }
                 reader.Close();
                 G_aryWithGridParams = new string[G_gridParamsCount];
@@ -1700,7 +1700,7 @@ namespace Obvavan
                 reader = command.ExecuteReader();
                 while (reader.Read())
                 {
-                    G_aryWithGridParams[i] = ((object)reader[0]).ToString();
+                    G_aryWithGridParams[i] = reader[0].ToString();
                     if (i == (G_gridParamsCount - 1))
                     {
                         G_sCheckedParamsColumns = G_sCheckedParamsColumns + "p" + G_aryWithGridParams[i] + " ";
@@ -1748,12 +1748,12 @@ namespace Obvavan
                 {
                     if (i == 0)
                     {
-                        this.G_beginTime = ((object)reader[0]).ToString();
+                        this.G_beginTime = reader[0].ToString();
                         i++;
                     }
                     else
                     {
-                        this.G_endTime = ((object)reader[0]).ToString();
+                        this.G_endTime = reader[0].ToString();
                     }
                 }
                 reader.Close();
@@ -1782,7 +1782,7 @@ namespace Obvavan
                 reader = command.ExecuteReader();
                 if (reader.Read())
                 {
-                    columnsCount = Convert.ToInt32(((object)reader[0]).ToString());
+                    columnsCount = Convert.ToInt32(reader[0].ToString());
                 }
                 // Matches SetReportColumns and ServiceList: the first params_service row is not a
                 // report column.
@@ -1793,7 +1793,7 @@ namespace Obvavan
                 reader = command.ExecuteReader();
                 if (reader.Read())
                 {
-                    columnsCount = columnsCount + Convert.ToInt32(((object)reader[0]).ToString());
+                    columnsCount = columnsCount + Convert.ToInt32(reader[0].ToString());
                 }
                 reader.Close();
 
@@ -1811,7 +1811,7 @@ namespace Obvavan
                     }
                     else
                     {
-                        aryColumsReport[i - 1] = ((object)reader[0]).ToString();
+                        aryColumsReport[i - 1] = reader[0].ToString();
                         i++;
                     }
                 }
@@ -1823,7 +1823,7 @@ namespace Obvavan
                 {
                     // i carries over from the service loop, so the grid columns are appended right
                     // after the service names.
-                    aryColumsReport[i - 1] = "p" + ((object)reader[0]).ToString();
+                    aryColumsReport[i - 1] = "p" + reader[0].ToString();
                     i++;
                 }
                 reader.Close();
@@ -2015,7 +2015,7 @@ namespace Obvavan
                 {
                     // The table ID is 1-based and the column number is zero-based, so one is
                     // subtracted. For example, ID 3 gives column 2.
-                    G_eventColumnNumber = Convert.ToInt32(((object)reader[0]).ToString()) - 1;
+                    G_eventColumnNumber = Convert.ToInt32(reader[0].ToString()) - 1;
                 }
                 reader.Close();
 
@@ -2024,7 +2024,7 @@ namespace Obvavan
 
                 if (reader.Read())
                 {
-                    G_defenseColumnNuber = Convert.ToInt32(((object)reader[0]).ToString()) - 1;
+                    G_defenseColumnNuber = Convert.ToInt32(reader[0].ToString()) - 1;
                 }
                 connection.Close();
             }
@@ -2044,7 +2044,7 @@ namespace Obvavan
                 // The navigation state is reset to the first row with 100 rows per page before the
                 // table is loaded.
                 this.G_pageNavigation.SetAbsStart(startTableParams);
-                this.G_pageNavigation.SetAbsAmtRows((uint)this.amtRows_table);
+                this.G_pageNavigation.SetAbsAmtRows(this.amtRows_table);
                 this.G_pageNavigation.SetUserAmtRows(amountRecords);
                 this.G_pageNavigation.SetUserStart(startTableParams);
                 this.G_pageNavigation.SetPosition(startTableParams);
@@ -2260,7 +2260,7 @@ namespace Obvavan
                 reader = command.ExecuteReader();
                 if (reader.Read())
                 {
-                    strset = ((object)reader[0]).ToString();
+                    strset = reader[0].ToString();
                 }
                 // "" when no settings record precedes the row, so none is shown for it.
                 this.G_fmNow.SetStrSetNum(strset);
@@ -2322,7 +2322,7 @@ namespace Obvavan
                 nextIdUst = "";
                 if (rd.Read())
                 {
-                    nextIdUst = ((object)rd[0]).ToString();
+                    nextIdUst = rd[0].ToString();
                 }
                 rd.Close();
 
@@ -2362,7 +2362,7 @@ namespace Obvavan
                 rd = cn.ExecuteReader();
                 if (rd.Read())
                 {
-                    msgFilterID = " and p.ID <= " + ((object)rd[0]).ToString();
+                    msgFilterID = " and p.ID <= " + rd[0].ToString();
                     rd.Close();
                     msg_CurRow = "Select Count(*) From ( " + queryFiltered + msgFilterID + ") order by id asc;";
                     cn.CommandText = msg_CurRow;
@@ -2372,7 +2372,7 @@ namespace Obvavan
                         // The count of filtered rows up to and including the first matching row,
                         // minus one, is that row's zero-based offset. It becomes the page start,
                         // so the row appears at the top.
-                        n = Convert.ToInt32((object)rd[0]) - 1;
+                        n = Convert.ToInt32(rd[0]) - 1;
                         co.Close();
 
                         disposable = co;
@@ -2437,7 +2437,7 @@ namespace Obvavan
                 {
                     a = amtUser;
                 }
-                this.G_pageNavigation.SetUserAmtRows((int)a);
+                this.G_pageNavigation.SetUserAmtRows(a);
                 n = 0;
                 AmtRows = (int)this.G_pageNavigation.GetAbsAmtRows();
 
