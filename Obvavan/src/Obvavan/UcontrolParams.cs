@@ -153,11 +153,7 @@ namespace Obvavan
         {
             if (this.components != null)
             {
-                IDisposable obj = this.components;
-                if (obj != null)
-                {
-                    obj.Dispose();
-                }
+                this.components.Dispose();
             }
 
         }
@@ -709,8 +705,7 @@ namespace Obvavan
 
             public string GetFilePath()
             {
-                string filename = this.G_fileHistory;
-                return filename;
+                return this.G_fileHistory;
             }
 
             public void SetFormTree(UcontrolTree fmTree)
@@ -775,8 +770,7 @@ namespace Obvavan
                         this.amtRows_table = this.amtRowsParhist;
                         break;
                 }
-                uint num = this.amtRows_table;
-                return num;
+                return this.amtRows_table;
             }
 
             public void SetTableParams(string s)
@@ -787,8 +781,7 @@ namespace Obvavan
 
             public string GetTableParams()
             {
-                string tableP = this.G_tableParams;
-                return tableP;
+                return this.G_tableParams;
             }
 
             public void SetReadMomentFlag(int _flag)
@@ -798,8 +791,7 @@ namespace Obvavan
 
             public int GetReadMomentFlag()
             {
-                int flag = this.G_readMomentFlag;
-                return flag;
+                return this.G_readMomentFlag;
             }
 
             public void UpdateColTable()
@@ -947,8 +939,7 @@ namespace Obvavan
 
             public string[,] GetEventsAry()
             {
-                string[,] ary = this.G_EventsAry;
-                return ary;
+                return this.G_EventsAry;
             }
 
             private void SetWinDemension(int win_height, int wi_width)
@@ -973,13 +964,11 @@ namespace Obvavan
             {
                 int irow;
                 SQLiteDataReader reader;
-                string str;
                 SQLiteCommand command;
                 string query = "";
                 SQLiteConnection connection = null;
                 command = null;
                 reader = null;
-                str = null;
                 int countService = 0;
                 connection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3;",
                     this.GetFilePath()));
@@ -1095,18 +1084,16 @@ namespace Obvavan
                     this.GetFilePath()));
                 int num = this.G_BigDictionary.LoadData(connection, "settings_dictionary", "params_dictionary", "events_dictionary");
                 connection.Close();
-                System.IDisposable disposable = connection;
-                if (disposable != null)
+                if (connection != null)
                 {
-                    disposable.Dispose();
+                    connection.Dispose();
                 }
                 return num;
             }
 
             private System.Windows.Forms.SplitContainer GetSplitTop()
             {
-                System.Windows.Forms.SplitContainer topSplit = this.G_topSplit;
-                return topSplit;
+                return this.G_topSplit;
             }
 
 
@@ -1439,10 +1426,9 @@ namespace Obvavan
                 G_columsName = G_columsName + ",p.p" + string.Join(",p.p", id_dictonaryParams);
 
                 connect.Close();
-                IDisposable disposable = connect;
-                if (disposable != null)
+                if (connect != null)
                 {
-                    disposable.Dispose();
+                    connect.Dispose();
                 }
             }
 
@@ -2034,12 +2020,11 @@ namespace Obvavan
                 string timeEnd, timeStart;
                 System.Data.DataTable dataTable;
                 int startTableParams;
-                string date, cmdMsg = null;
+                string cmdMsg = null;
                 dataTable = null;
                 startTableParams = 0;
                 timeStart = null;
                 timeEnd = null;
-                int countRows;
                 int amountRecords = 100;
                 // The navigation state is reset to the first row with 100 rows per page before the
                 // table is loaded.
@@ -2055,10 +2040,9 @@ namespace Obvavan
                     " Where id = (Select MAX(id) From " + G_tableParams +
                     ") or id = (Select MIN(id) From " + G_tableParams + ")";
                 dataTable = this.G_readSqlite.GetData(GetFilePath(), cmdMsg);
-                countRows = dataTable.Rows.Count;
                 // Fewer than two rows means the table is empty, or only the min and max rows
                 // coincide. In either case navigation is disabled and nothing is loaded.
-                if (countRows < 2)
+                if (dataTable.Rows.Count < 2)
                 {
                     this.StopNav();
                     this.G_pageNavigation.SetAmtAfterFilter(0);
@@ -2070,10 +2054,8 @@ namespace Obvavan
                     // them. Row 0 is used as the start date and row 1 as the stop date.
                     timeStart = dataTable.Rows[0][0].ToString();
                     timeEnd = dataTable.Rows[1][0].ToString();
-                    date = timeStart;
-                    this.G_pageNavigation.SetAbsStartDate(date);
-                    date = timeEnd;
-                    this.G_pageNavigation.SetAbsStopDate(date);
+                    this.G_pageNavigation.SetAbsStartDate(timeStart);
+                    this.G_pageNavigation.SetAbsStopDate(timeEnd);
                     this.tbStartTime.Text = timeStart;
                     this.tbEndTime.Text = timeEnd;
 
@@ -2106,7 +2088,6 @@ namespace Obvavan
                 string cmdCount;
                 System.Data.DataTable dataTable = null;
                 int userAmtRows, userStart;
-                System.Windows.Forms.DataGridViewColumnCollection gridColumn = null;
                 dataTable = null;
                 countFiltered = null;
                 userStart = this.G_pageNavigation.GetUserStart();
@@ -2146,14 +2127,12 @@ namespace Obvavan
                 this.GridHistory.Columns["DTime"].Frozen = true;
                 this.G_readSqlite.SetFieldsName(this.G_HeadersParams);
                 this.G_readSqlite.SetFieldsDefault();
-                gridColumn = this.GridHistory.Columns;
                 dataTable = this.G_readSqlite.GetData(this.GetFilePath(), cmdCount);
                 countFiltered = dataTable.Rows[0][0].ToString();
                 // AbsAmtRows becomes the filtered total, and AmtAfterFilter becomes the rows on
                 // this page. GetNav uses both to enable the paging buttons.
                 this.G_pageNavigation.SetAbsAmtRows((uint)Convert.ToInt32(countFiltered));
-                int amRows = this.GridHistory.RowCount;
-                this.G_pageNavigation.SetAmtAfterFilter(amRows);
+                this.G_pageNavigation.SetAmtAfterFilter(this.GridHistory.RowCount);
                 this.PaintTable();
             }
 
@@ -2182,10 +2161,9 @@ namespace Obvavan
                     "grid_settings",
                     "id_dictionary");
                 connect.Close();
-                IDisposable disposable = connect;
-                if (disposable != null)
+                if (connect != null)
                 {
-                    disposable.Dispose();
+                    connect.Dispose();
                 }
                 count = HearderUstav.Length;
                 HederUstrLen = id_dictonaryUstav.Length;
@@ -2213,18 +2191,15 @@ namespace Obvavan
                 string id;
                 SQLiteDataReader reader;
                 SQLiteConnection connection = null;
-                string query_maxLimit;
                 string nowDTime;
                 System.Data.DataRowView currentRow;
                 string strset = null;
-                System.IDisposable disposable;
                 SQLiteCommand command;
                 string query_max;
                 System.Data.DataView dataView = null;
 
                 currentRow = null;
                 id = null;
-                query_maxLimit = null;
                 query_max = null;
                 command = null;
                 reader = null;
@@ -2286,10 +2261,9 @@ namespace Obvavan
                 }
                 this.G_fmUstav.SetCursor(id);
                 connection.Close();
-                disposable = connection;
-                if (disposable != null)
+                if (connection != null)
                 {
-                    disposable.Dispose();
+                    connection.Dispose();
                 }
             }
 
@@ -2301,7 +2275,6 @@ namespace Obvavan
                 int n;
                 SQLiteCommand cn;
                 string nextIdUst;
-                System.IDisposable disposable, disposable2, disposable1;
                 string msgMaxID, msgFilterID;
                 string msg_CurRow = null;
                 cn = null;
@@ -2375,10 +2348,9 @@ namespace Obvavan
                         n = Convert.ToInt32(rd[0]) - 1;
                         co.Close();
 
-                        disposable = co;
-                        if (disposable != null)
+                        if (co != null)
                         {
-                            disposable.Dispose();
+                            co.Dispose();
                         }
                         this.G_pageNavigation.SetUserStart(n); /// вывод курсора на нужную строку
                         this.G_pageNavigation.SetPosition(0);
@@ -2389,10 +2361,9 @@ namespace Obvavan
                     else
                     {
                         co.Close();
-                        disposable1 = co;
-                        if (disposable1 != null)
+                        if (co != null)
                         {
-                            disposable1.Dispose();
+                            co.Dispose();
                         }
                         this.GridHistory.CurrentCell = null;
                     }
@@ -2400,10 +2371,9 @@ namespace Obvavan
                 else
                 {
                     co.Close();
-                    disposable2 = co;
-                    if (disposable2 != null)
+                    if (co != null)
                     {
-                        disposable2.Dispose();
+                        co.Dispose();
                     }
                     this.GridHistory.CurrentCell = null;
                 }
@@ -2687,7 +2657,6 @@ namespace Obvavan
                 // i is the row offset of the last page. For example, 250 rows at 100 per page
                 // gives a start of 200, and 200 rows gives 100.
                 i = ((absAmtRow - 1) / userAmtRows) * userAmtRows;
-                int pos = this.G_pageNavigation.GetUserStart();
 
                 if (m == i)
                 {
@@ -2703,9 +2672,7 @@ namespace Obvavan
             // кнопка "Вперёд"
             void btNext_Click(object sender, EventArgs e)
             {
-                int pos;
-                pos = this.G_pageNavigation.GetPosition();
-                NextRow(pos);
+                NextRow(this.G_pageNavigation.GetPosition());
 
                 if (chBoxChart.Checked == true)
                 {
@@ -2716,9 +2683,7 @@ namespace Obvavan
             // кнопка "Назад"
             void btPrev_Click(object sender, EventArgs e)
             {
-                int pos;
-                pos = this.G_pageNavigation.GetPosition();
-                PrevRow(pos);
+                PrevRow(this.G_pageNavigation.GetPosition());
                 if (chBoxChart.Checked == true)
                 {
                     SyncWithCharts(chBoxChart.Checked);
@@ -2728,9 +2693,7 @@ namespace Obvavan
             // кнопка "Следующая страница"
             void btForward_Click(object sender, EventArgs e)
             {
-                int pos;
-                pos = this.G_pageNavigation.GetPosition();
-                NextPage(pos);
+                NextPage(this.G_pageNavigation.GetPosition());
                 if (chBoxChart.Checked == true)
                 {
                     SyncWithCharts(chBoxChart.Checked);
@@ -2740,9 +2703,7 @@ namespace Obvavan
             // кнопка "Предыдущая страница"
             void btBack_Click(object sender, EventArgs e)
             {
-                int pos;
-                pos = this.G_pageNavigation.GetPosition();
-                PrevPage(pos);
+                PrevPage(this.G_pageNavigation.GetPosition());
                 if (chBoxChart.Checked == true)
                 {
                     SyncWithCharts(chBoxChart.Checked);
@@ -2773,7 +2734,6 @@ namespace Obvavan
             #region Делегат страницы
             private void DoParams()
             {
-                bool b_1 = true;
                 int i;
                 bool bSyncChart = this.G_fmChart.IsSynchronized();
                 bool bSyncSevChart = this.G_fmSevChart.IsSynchronized();
@@ -2787,7 +2747,7 @@ namespace Obvavan
                         // When both charts are synchronised, the event filter is cleared first,
                         // because the charts are driven by the general navigation and not by the
                         // event filter.
-                        if(checkedEvents.GetItemChecked(0) != b_1)
+                        if(checkedEvents.GetItemChecked(0) != true)
                         {
                             this.G_filterEvents = "";
                             flChOk = true;
@@ -2811,7 +2771,7 @@ namespace Obvavan
                         if ((startPage != startGe) ||
                             (amtPage != amtGe) ||
                             (amtAfterFilterPage != amtAfterFilterGe) ||
-                            (flChOk == b_1))
+                            (flChOk == true))
                         {
                             this.SetTable();
                         }
