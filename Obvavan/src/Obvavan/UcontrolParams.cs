@@ -1407,7 +1407,7 @@ namespace Obvavan
                 Array.Resize<string>(ref G_HeadersParams, countService + countGridParams);
                 for (i = 0; i < countGridParams; i++)
                 {
-                    G_HeadersParams[countService + i] = G_BigDictionary.PrtRowByID(1,
+                    G_HeadersParams[countService + i] = G_BigDictionary.PrtRowByID((uint)DictList.dictList_T.type_params,
                         (uint)(Convert.ToInt32(((id_dictonaryParams[i]))))).Title;
                 }
                 int tmp = G_HeadersParams.Length - 1;
@@ -2178,7 +2178,7 @@ namespace Obvavan
                 {
                     // Dictionary 0 holds the settings titles; SetHeadersParams reads the param
                     // titles from dictionary 1.
-                    HearderUstav[count + i] = G_BigDictionary.PrtRowByID(0,
+                    HearderUstav[count + i] = G_BigDictionary.PrtRowByID((uint)DictList.dictList_T.type_settings,
                         (uint)(Convert.ToInt32(((id_dictonaryUstav[i]))))).Title;
                 }
                 this.G_fmUstav.SetColumsName(columnsName);
@@ -2791,7 +2791,7 @@ namespace Obvavan
 
             void InterceptFormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
             {
-                this.G_location.FormVisible(1, false);
+                this.G_location.FormVisible(LocationForms.eform_t.eform_params, false);
                 // Closing is cancelled and the view is hidden instead, so the panel and its state
                 // survive.
                 e.Cancel = true;
