@@ -97,7 +97,7 @@ class FieldsCollector     {
         } finally {
             if (reader != null) reader.Close();
             connection.Close();
-            if (connection is IDisposable) (connection as IDisposable).Dispose();
+            connection.Dispose();
         }
         return result;
     }
@@ -141,7 +141,7 @@ class FieldsCollector     {
         } finally {
             if (reader != null) reader.Close();
             connection.Close();
-            if (connection is IDisposable) (connection as IDisposable).Dispose();
+            connection.Dispose();
         }
         return result;
     }
@@ -161,8 +161,6 @@ class FieldsCollector     {
         int[] result = null;
         SQLiteCommand command = null;
 
-        //для перехвата исключительный ситуаций при подключении к БД
-        Exception err = null;
         string sql = null;
         command = null;
         reader = null;
@@ -188,8 +186,7 @@ class FieldsCollector     {
 
             reader.Close();
             return result;
-        } catch (Exception err1) {
-            err = err1;
+        } catch (Exception) {
             if (reader != null) reader.Close();
         }
 

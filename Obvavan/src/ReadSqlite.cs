@@ -295,7 +295,6 @@ internal class ReadSqlite
 		sqliteCommand = sqliteConnection.CreateCommand();
 		sqliteDataAdapter = new SQLiteDataAdapter(sqlCommand, sqliteConnection);
 		table = new DataTable();
-		DataTable result;
 		try
 		{
 			sqliteDataAdapter.Fill(table);
@@ -306,15 +305,13 @@ internal class ReadSqlite
 			sqliteCommand.Dispose();
 			sqliteConnection.Close();
 			sqliteConnection.Dispose();
-			result = table;
-			return result;
+			return table;
 		}
 		sqliteDataAdapter.Dispose();
 		sqliteCommand.Dispose();
 		sqliteConnection.Close();
 		sqliteConnection.Dispose();
-		result = table;
-		return result;
+		return table;
 	}
 	
 	/// <summary>

@@ -1174,7 +1174,6 @@ class SqlMaster
     public string[] ReadField(SQLiteConnection open_connection, string nameTable, string nameField, string orderField, string orderDirect)
     {
         SQLiteDataReader reader;
-        string query;
         string sql;
         int j;
         string[] output;
@@ -1184,7 +1183,6 @@ class SqlMaster
         output = null;
 
         sql = null;
-        query = null;
 
         // An empty orderField gives the rows in whatever order SQLite returns them, and
         // orderDirect is then ignored. Exceptions are not caught here; they reach the caller after
@@ -1230,8 +1228,7 @@ class SqlMaster
     {
         // Gives an unsorted read through the ordering overload, so errors surface as exceptions
         // instead of a null result.
-        string[] output = ReadField(open_connection, nameTable, nameField, "", "");
-        return output;
+        return ReadField(open_connection, nameTable, nameField, "", "");
     }
 
     //чтение одной строки

@@ -29,9 +29,7 @@ internal class StatusMaker
 
     public string GetFilePath()
     {
-        string path;
-        path = this.G_FilePath;
-        return path;
+        return this.G_FilePath;
     }
 
     /// <summary>
@@ -44,18 +42,12 @@ internal class StatusMaker
         int k;
         int[] bit = null;
         Array.Resize<int>(ref bit, 0);
-        int x;
-        int j = 0;
-        x = 0;
         k = 0;
         i = 0;
 
         while (i < 32)
         {
-            j = (int)(value >> i);
-            x = j & 1;
-
-            if (x == 1)
+            if (((value >> i) & 1) == 1)
             {
                 Array.Resize<int>(ref bit, bit.Length + 1);
 
@@ -66,9 +58,7 @@ internal class StatusMaker
             ++i;
         }
 
-        int[] result = bit;
-
-        return result;
+        return bit;
     }
 
     /// <summary>
@@ -386,8 +376,7 @@ internal class StatusMaker
         }
 
         reader.Close();
-        int k = result;
-        return k;
+        return result;
     }
 
     /// <summary>
@@ -471,8 +460,7 @@ internal class StatusMaker
         }
 
         reader.Close();
-        int j = 0;
-        return j;
+        return 0;
     }
 
     /// <summary>
@@ -511,9 +499,7 @@ internal class StatusMaker
             }
         }
         
-        string result = str;
-
-        return result;
+        return str;
     }
 
     public int UpdateKodi(string table, string column, string kodi, int id, SQLiteCommand command)
@@ -740,8 +726,7 @@ internal class StatusMaker
             connection.Open();
             command = new SQLiteCommand(sql, connection);
             reader = command.ExecuteReader();
-            int hasRows = reader.HasRows ? 1 : 0;
-            x = hasRows;
+            x = reader.HasRows ? 1 : 0;
             return x;
         }
         catch (Exception exception)
@@ -778,9 +763,8 @@ internal class StatusMaker
             connection.Open();
             command = new SQLiteCommand(sql, connection);
             reader = command.ExecuteReader();
-            int hasRows = reader.HasRows ? 1 : 0;
+            x = reader.HasRows ? 1 : 0;
             connection.Close();
-            x = hasRows;
             return x;
         }
         catch (Exception exception)
