@@ -223,7 +223,6 @@ class SqlMaster
         string[] fields = null;
         int i;
         SQLiteCommand command = null;
-        Exception ex = null;
 
         try
         {
@@ -243,9 +242,8 @@ class SqlMaster
             command.ExecuteNonQuery();
 
         }
-        catch (Exception e)
+        catch (Exception ex)
         {
-            ex = e;
             Trace.WriteLine(
                     String.Format("{0}::{1}::{2} > {3} ",
                             "..\\inc\\SqlMaster.cpp",
@@ -306,10 +304,8 @@ class SqlMaster
         SQLiteConnection connection = null;
         bool result;
         SQLiteCommand command;
-        Exception ex;
 
         command = null;
-        ex = null;
 
         if (CreateDb(database) == -1)
         {
@@ -323,9 +319,8 @@ class SqlMaster
             connection = new SQLiteConnection(String.Format("Data Source={0}; Version=3;", database));
             connection.Open();
         }
-        catch (Exception e)
+        catch (Exception ex)
         {
-            ex = e;
             G_tracelog.trace_err("..\\inc\\SqlMaster.cpp", 170, "CreateDbFull()", ex.ToString());
             return -1;
         }
@@ -429,9 +424,8 @@ class SqlMaster
             }
             connection.Close();
         }
-        catch (Exception e)
+        catch (Exception ex)
         {
-            ex = e;
             G_tracelog.trace_err("..\\inc\\SqlMaster.cpp", 233, "CreateDbFull()", ex.ToString());
             // Closes the connection before disposing it, and also disposes the last command
             // created.
@@ -473,7 +467,6 @@ class SqlMaster
         commandTable = null;
         readerTable = null;
         table_list = null;
-        Exception ex = null;
         // Lists only user tables. Names starting with sqlite_ are internal, for example
         // sqlite_sequence used by AUTOINCREMENT, and cannot be dropped this way.
         queryTable = "SELECT name FROM sqlite_master WHERE type='table' AND name NOT LIKE 'sqlite_%'";
@@ -508,9 +501,8 @@ class SqlMaster
             }
 
         }
-        catch (Exception e)
+        catch (Exception ex)
         {
-            ex = e;
             G_tracelog.trace_err("..\\inc\\SqlMaster.cpp", 312, "ClearDB()", ex.ToString());
             return -1;
         }
@@ -534,8 +526,6 @@ class SqlMaster
     {
         SQLiteConnection connection = null;
         int lastError;
-        Exception ex;
-        ex = null;
         lastError = -1;
 
         try
@@ -543,9 +533,8 @@ class SqlMaster
             connection = new SQLiteConnection(String.Format("Data Source={0}; Version=3;", database));
             connection.Open();
         }
-        catch (Exception e)
+        catch (Exception ex)
         {
-            ex = e;
             G_tracelog.trace_err("..\\inc\\SqlMaster.cpp", 262, "ClearDB()", ex.ToString());
             return -1;
         }
@@ -561,9 +550,8 @@ class SqlMaster
                 connection.Dispose();
             }
         }
-        catch (Exception e)
+        catch (Exception ex)
         {
-            ex = e;
             G_tracelog.trace_err("..\\inc\\SqlMaster.cpp", 273, "ClearDB()", ex.ToString());
             connection.Close();
             return -1;
@@ -1066,7 +1054,6 @@ class SqlMaster
         commandl = null;
         SQLiteDataReader reader;
         output = new string[0];
-        Exception ex = null;
 
         // Returns null on failure so callers can tell it apart from a table with no columns, which
         // returns an empty array.
@@ -1086,9 +1073,8 @@ class SqlMaster
             }
             reader.Close();
         }
-        catch (Exception e)
+        catch (Exception ex)
         {
-            ex = e;
             G_tracelog.trace_err("..\\inc\\SqlMaster.cpp", 691, "ReadFieldsName() sql=" + query, ex.ToString());
             return null;
         }
@@ -1110,14 +1096,12 @@ class SqlMaster
         sql = null;
         query = null;
         int j;
-        Exception ex;
         SQLiteCommand command = null;
 
         reader = null;
 
 
 
-        ex = null;
         output = new string[0];
 
         // An empty filter string leaves out the WHERE clause. Anything else is inserted as raw SQL
@@ -1148,9 +1132,8 @@ class SqlMaster
             reader.Close();
 
         }
-        catch (Exception e)
+        catch (Exception ex)
         {
-            ex = e;
             G_tracelog.trace_err("..\\inc\\SqlMaster.cpp", 774, "ReadField() sql=" + query, ex.ToString());
             if (command != null)
             {
@@ -1237,12 +1220,9 @@ class SqlMaster
         SQLiteDataReader reader;
         int i;
         string[] output = null;
-        Exception ex;
         SQLiteCommand command = null;
 
         reader = null;
-
-        ex = null;
 
         output = null;
 
@@ -1268,9 +1248,8 @@ class SqlMaster
                 }
             }
         }
-        catch (Exception e)
+        catch (Exception ex)
         {
-            ex = e;
             G_tracelog.trace_err("..\\inc\\SqlMaster.cpp", 808, "ReadOneRow() sql=" + query, ex.ToString());
             return null;
         }
@@ -1376,7 +1355,6 @@ class SqlMaster
         string sql;
         SQLiteCommand command = null;
 
-        Exception ex = null;
         command = null;
 
         sql = "";
@@ -1388,9 +1366,8 @@ class SqlMaster
             command = new SQLiteCommand(sql, open_connection);
             command.ExecuteNonQuery();
         }
-        catch (Exception e)
+        catch (Exception ex)
         {
-            ex = e;
             G_tracelog.trace_err("..\\inc\\SqlMaster.cpp", 885, "DeleteTable()", ex.ToString());
             return -1;
         }
@@ -1422,7 +1399,6 @@ class SqlMaster
     {
         string sql;
         SQLiteCommand command = null;
-        Exception ex = null;
         command = null;
 
         sql = "";
@@ -1433,9 +1409,8 @@ class SqlMaster
             command = new SQLiteCommand(sql, open_connection);
             command.ExecuteNonQuery();
         }
-        catch (Exception e)
+        catch (Exception ex)
         {
-            ex = e;
             G_tracelog.trace_err("..\\inc\\SqlMaster.cpp", 905, "DeleteTableIfExists()", ex.ToString());
             return -1;
         }

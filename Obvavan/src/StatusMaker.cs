@@ -70,7 +70,6 @@ internal class StatusMaker
     {
         object[] values = null;
         string sql = null;
-        Exception e = null;
 
         try
         {
@@ -86,9 +85,8 @@ internal class StatusMaker
             command.CommandText = sql;
             command.ExecuteNonQuery();
         }
-        catch (Exception exception)
+        catch (Exception e)
         {
-            e = exception;
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0x35, "InsertToDb()", e.ToString());
             return -1;
         }
@@ -122,11 +120,9 @@ internal class StatusMaker
     {
         SQLiteCommand command;
         bool havecolumn;
-        Exception e;
         int result = 0;
         SQLiteConnection m_dbConnection = null;
         command = null;
-        e = null;
         m_dbConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3;", this.G_FilePath));
         command = new SQLiteCommand(m_dbConnection);
         m_dbConnection.Open();
@@ -159,9 +155,8 @@ internal class StatusMaker
             }
 
         }
-        catch (Exception exception)
+        catch (Exception e)
         {
-            e = exception;
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0x5c, "FillStatus()", e.ToString());
             return -1;
         }
@@ -184,7 +179,6 @@ internal class StatusMaker
         SQLiteCommand command = null;
         SQLiteTransaction transaction = null;
         int fieldCount;
-        Exception e = null;
         string sql = null;
         int[] bit = null;
 
@@ -237,9 +231,8 @@ internal class StatusMaker
             // and status type.
             transaction.Commit();
         }
-        catch (Exception exception)
+        catch (Exception e)
         {
-            e = exception;
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0x8b, "PasteTable()", e.ToString());
             return -1;
         }
@@ -276,12 +269,10 @@ internal class StatusMaker
         int row;
         SQLiteTransaction transaction = null;
         stor = null;
-        Exception e;
         int[] bit;
         string sql = null;
         reader = null;
         bit = null;
-        e = null;
 
         try
         {
@@ -329,9 +320,8 @@ internal class StatusMaker
 
             transaction.Commit();
         }
-        catch (Exception exception)
+        catch (Exception e)
         {
-            e = exception;
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0xce, "PasteTable2()", e.ToString());
             return -1;
         }
@@ -387,7 +377,6 @@ internal class StatusMaker
     public int AddColumns(string table)
     {
         SQLiteConnection connection;
-        Exception e;
         SQLiteCommand command;
         string sql;
         string sqlText;
@@ -395,7 +384,6 @@ internal class StatusMaker
         connection = null;
         command = null;
         SQLiteDataReader reader = null;
-        e = null;
         sqlText = "";
 
         try
@@ -406,9 +394,8 @@ internal class StatusMaker
             command = new SQLiteCommand(sql, connection);
             reader = command.ExecuteReader();
         }
-        catch (Exception exception)
+        catch (Exception e)
         {
-            e = exception;
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0xf4, "AddColumns() sql=" + sqlText, e.ToString());
             return -1;
         }
@@ -505,9 +492,7 @@ internal class StatusMaker
     public int UpdateKodi(string table, string column, string kodi, int id, SQLiteCommand command)
     {
         string sql;
-        Exception e;
         sql = null;
-        e = null;
 
         try
         {
@@ -519,9 +504,8 @@ internal class StatusMaker
             command.Parameters.AddWithValue("@kodi", kodi);
             command.ExecuteNonQuery();
         }
-        catch (Exception exception)
+        catch (Exception e)
         {
-            e = exception;
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0x12f, "UpdateKodi()", e.ToString());
             return -1;
         }
@@ -535,7 +519,6 @@ internal class StatusMaker
         SQLiteConnection m_dbConnection = null;
         command = null;
         bool havecolumn;
-        Exception e = null;
         int result = 0;
 
         m_dbConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3;", this.G_FilePath));
@@ -571,9 +554,8 @@ internal class StatusMaker
             }
             return result;
         }
-        catch (Exception exception)
+        catch (Exception e)
         {
-            e = exception;
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0x153, "FillKodi()", e.ToString());
             return -1;
         }
@@ -595,12 +577,10 @@ internal class StatusMaker
         int row;
         SQLiteTransaction transaction = null;
         stor = null;
-        Exception e;
         int[] kod;
         string sql = null;
         reader = null;
         kod = null;
-        e = null;
 
         try
         {
@@ -642,9 +622,8 @@ internal class StatusMaker
             }
             transaction.Commit();
         }
-        catch (Exception exception)
+        catch (Exception e)
         {
-            e = exception;
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0x17f, "PasteKodi()", e.ToString());
             return -1;
         }
@@ -675,14 +654,12 @@ internal class StatusMaker
     public int InsertParamsService()
     {
         SQLiteConnection connection;
-        Exception e;
         SQLiteCommand command;
         string sql;
         sql = null;
         connection = null;
         command = null;
         SQLiteDataReader reader = null;
-        e = null;
 
         try
         {
@@ -692,9 +669,8 @@ internal class StatusMaker
             command = new SQLiteCommand(sql, connection);
             reader = command.ExecuteReader();
         }
-        catch (Exception exception)
+        catch (Exception e)
         {
-            e = exception;
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0x18e, "InsertParamsService()", e.ToString());
             return -1;
         }
@@ -710,14 +686,12 @@ internal class StatusMaker
     {
         int x;
         SQLiteConnection connection;
-        Exception e;
         SQLiteDataReader reader;
         SQLiteCommand command;
         string sql = null;
         connection = null;
         command = null;
         reader = null;
-        e = null;
 
         try
         {
@@ -729,9 +703,8 @@ internal class StatusMaker
             x = reader.HasRows ? 1 : 0;
             return x;
         }
-        catch (Exception exception)
+        catch (Exception e)
         {
-            e = exception;
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0x19f, "IfDecode()", e.ToString());
             x = -1;
         }
@@ -747,14 +720,12 @@ internal class StatusMaker
     {
         SQLiteConnection connection;
         int x;
-        Exception e;
         SQLiteDataReader reader;
         SQLiteCommand command;
         string sql = null;
         connection = null;
         command = null;
         reader = null;
-        e = null;
 
         try
         {
@@ -767,9 +738,8 @@ internal class StatusMaker
             connection.Close();
             return x;
         }
-        catch (Exception exception)
+        catch (Exception e)
         {
-            e = exception;
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0x1b4, "IfStatusEmpty()", e.ToString());
             x = -1;
         }
