@@ -42,38 +42,38 @@ internal class ReadSqlite
 	/// </summary>
 	public int Reader(string database, string nameTable, string[] fieldsName)
 	{
-		string text = null;
+		string sql = null;
 		SQLiteConnection sqliteConnection = null;
 		SQLiteCommand sqliteCommand = null;
 		SQLiteDataReader sqliteDataReader = null;
-		text = "SELECT ";
+		sql = "SELECT ";
 		for (int t = 0; t < fieldsName.Length - 1; t++)
 		{
-			text = text + fieldsName[t].ToString() + ",";
+			sql = sql + fieldsName[t].ToString() + ",";
 		}
-		text = text + fieldsName[fieldsName.Length - 1].ToString() + " FROM " + QuoteName(nameTable) + ";";
+		sql = sql + fieldsName[fieldsName.Length - 1].ToString() + " FROM " + QuoteName(nameTable) + ";";
 		sqliteConnection = new SQLiteConnection(string.Format("Data Source={0}; Version=3;", database));
-		sqliteCommand = new SQLiteCommand(text, sqliteConnection);
+		sqliteCommand = new SQLiteCommand(sql, sqliteConnection);
 		sqliteConnection.Open();
 		try
 		{
 			sqliteDataReader = sqliteCommand.ExecuteReader();
-			int num = 0;
+			int row = 0;
 			this.G_grid.Rows.Clear();
 			this.G_grid.ColumnCount = sqliteDataReader.FieldCount;
 			while (sqliteDataReader.Read())
 			{
 				// Rows are added one at a time only as needed, since the grid starts empty after
 				// Clear.
-				if (num >= this.G_grid.RowCount)
+				if (row >= this.G_grid.RowCount)
 				{
 					this.G_grid.RowCount++;
 				}
 				for (int i = 0; i < sqliteDataReader.FieldCount; i++)
 				{
-					this.G_grid[i, num].Value = sqliteDataReader[i].ToString();
+					this.G_grid[i, row].Value = sqliteDataReader[i].ToString();
 				}
-				num++;
+				row++;
 			}
 		}
 		finally
@@ -89,30 +89,30 @@ internal class ReadSqlite
 	public int Reader(string database, string nameTable)
 	{
 		SQLiteConnection sqliteConnection = null;
-		string text = null;
+		string sql = null;
 		SQLiteCommand sqliteCommand = null;
 		SQLiteDataReader sqliteDataReader = null;
-		text = "SELECT * FROM " + QuoteName(nameTable) + ";";
+		sql = "SELECT * FROM " + QuoteName(nameTable) + ";";
 		sqliteConnection = new SQLiteConnection(string.Format("Data Source={0}; Version=3;", database));
-		sqliteCommand = new SQLiteCommand(text, sqliteConnection);
+		sqliteCommand = new SQLiteCommand(sql, sqliteConnection);
 		sqliteConnection.Open();
 		try
 		{
 			sqliteDataReader = sqliteCommand.ExecuteReader();
-			int num = 0;
+			int row = 0;
 			this.G_grid.Rows.Clear();
 			this.G_grid.ColumnCount = sqliteDataReader.FieldCount;
 			while (sqliteDataReader.Read())
 			{
-				if (num >= this.G_grid.RowCount)
+				if (row >= this.G_grid.RowCount)
 				{
 					this.G_grid.RowCount++;
 				}
 				for (int i = 0; i < sqliteDataReader.FieldCount; i++)
 				{
-					this.G_grid[i, num].Value = sqliteDataReader[i].ToString();
+					this.G_grid[i, row].Value = sqliteDataReader[i].ToString();
 				}
-				num++;
+				row++;
 			}
 		}
 		finally
@@ -129,14 +129,14 @@ internal class ReadSqlite
 	/// Fills the grid passed in, not the stored one, without clearing it first; starts with two
 	/// rows and adds one per record, so a spare empty row always stays at the end.
 	/// </summary>
-	public void Reader(string database, string nameTable, DataGridView G_grid)
+	public void Reader(string database, string nameTable, DataGridView grid)
 	{
-		string[] array = null;
-		string text = null;
+		string[] columnNames = null;
+		string sql = null;
 		SQLiteConnection sqliteConnection = null;
 		SQLiteCommand sqliteCommand = null;
 		SQLiteDataReader sqliteDataReader = null;
-		array = new string[]
+		columnNames = new string[]
 		{
 			"DT",
 			"Status",
@@ -168,27 +168,27 @@ internal class ReadSqlite
 			"IoutB",
 			"IoutC"
 		};
-		text = "SELECT * FROM " + QuoteName(nameTable) + ";";
+		sql = "SELECT * FROM " + QuoteName(nameTable) + ";";
 		sqliteConnection = new SQLiteConnection(string.Format("Data Source={0}; Version=3;", database));
-		sqliteCommand = new SQLiteCommand(text, sqliteConnection);
+		sqliteCommand = new SQLiteCommand(sql, sqliteConnection);
 		sqliteConnection.Open();
 		try
 		{
 			sqliteDataReader = sqliteCommand.ExecuteReader();
-			int num = 0;
-			G_grid.ColumnCount = sqliteDataReader.FieldCount;
-			G_grid.RowCount = 2;
+			int row = 0;
+			grid.ColumnCount = sqliteDataReader.FieldCount;
+			grid.RowCount = 2;
 			while (sqliteDataReader.Read())
 			{
 				int i = 0;
 			
 				while (i < sqliteDataReader.FieldCount)
 				{
-					G_grid[i, num].Value = sqliteDataReader[i].ToString();
+					grid[i, row].Value = sqliteDataReader[i].ToString();
 					++i;
 				}
-				G_grid.RowCount++;
-				num++;
+				grid.RowCount++;
+				row++;
 			}
 		}
 		finally
@@ -200,9 +200,9 @@ internal class ReadSqlite
 		}
 		// Names the columns after the data is loaded; the table needs at least as many columns as
 		// the fixed list, or indexing past ColumnCount throws.
-		for (int column = 0; column < array.Length; column++)
+		for (int column = 0; column < columnNames.Length; column++)
 		{
-			G_grid.Columns[column].Name = array[column];
+			grid.Columns[column].Name = columnNames[column];
 		}
 	}
 	
@@ -269,13 +269,13 @@ internal class ReadSqlite
 	
 	public string[] GetFieldsName()
 	{
-		string[] array = null;
-		array = new string[this.G_grid.ColumnCount];
+		string[] names = null;
+		names = new string[this.G_grid.ColumnCount];
 		for (int i = 0; i < this.G_grid.ColumnCount; i++)
 		{
-			array[i] = this.G_grid.Columns[i].Name;
+			names[i] = this.G_grid.Columns[i].Name;
 		}
-		return array;
+		return names;
 	}
 	
 	/// <summary>

@@ -825,7 +825,7 @@ class SqlMaster
     public int FileDelete(string path)
     {
         int i;
-        bool flag;
+        bool deleted;
 
         // A missing file counts as success, so CreateDb can go on to create a new one.
         if (File.Exists(path) == false)
@@ -838,17 +838,17 @@ class SqlMaster
             // disposed and may still hold the file open. Without this the delete can keep failing
             // with IOException.
             GC.Collect();
-            flag = false;
+            deleted = false;
             // Up to six tries, waiting 100, 200, ..., 600 ms before each one, which adds up to at
             // most 2.1 seconds. The loop stops as soon as a delete succeeds. Only IOException is
             // swallowed, and any other exception propagates to the caller.
-            for (i = 1; i < 7 && flag == false; ++i)
+            for (i = 1; i < 7 && deleted == false; ++i)
             {
                 try
                 {
                     Thread.Sleep(i * 100);
                     File.Delete(path);
-                    flag = true;
+                    deleted = true;
                 }
                 catch (IOException)
                 {
@@ -856,7 +856,7 @@ class SqlMaster
                 }
             }
             // Six failed tries give -1, so CreateDb does not go on with the old file.
-            return flag ? 0 : -1;
+            return deleted ? 0 : -1;
         }
 
     }
@@ -1010,37 +1010,37 @@ class SqlMaster
         SQLiteConnection connection = null;
         SQLiteDataReader reader;
         int j;
-        string[] outputMatrix = null;
+        string[] output = null;
         String query = null;
-        SQLiteCommand commandl = null;
+        SQLiteCommand command = null;
 
         query = "PRAGMA table_info( " + nameTable + ");";
         connection = new SQLiteConnection(String.Format("Data Source={0}; Version=3;", database));
-        commandl = new SQLiteCommand(query, connection);
+        command = new SQLiteCommand(query, connection);
         connection.Open();
-        reader = commandl.ExecuteReader();
+        reader = command.ExecuteReader();
         j = 0;
 
-        Array.Resize(ref outputMatrix, 0);
+        Array.Resize(ref output, 0);
 
         while (reader.Read())
         {
-            Array.Resize(ref outputMatrix, outputMatrix.Length + 1);
-            outputMatrix[j] = reader[1].ToString();
+            Array.Resize(ref output, output.Length + 1);
+            output[j] = reader[1].ToString();
             ++j;
         }
         reader.Close();
 
         connection.Close();
-        if (commandl != null)
+        if (command != null)
         {
-            commandl.Dispose();
+            command.Dispose();
         }
         if (connection != null)
         {
             connection.Dispose();
         }
-        return outputMatrix;
+        return output;
     }
 
 
@@ -1050,8 +1050,8 @@ class SqlMaster
         string[] output = null;
         int j;
         String query = null;
-        SQLiteCommand commandl = null;
-        commandl = null;
+        SQLiteCommand command = null;
+        command = null;
         SQLiteDataReader reader;
         output = new string[0];
 
@@ -1060,8 +1060,8 @@ class SqlMaster
         query = "PRAGMA table_info(" + nameTable + ");";
         try
         {
-            commandl = new SQLiteCommand(query, open_connection);
-            reader = commandl.ExecuteReader();
+            command = new SQLiteCommand(query, open_connection);
+            reader = command.ExecuteReader();
             j = 0;
             Array.Resize(ref output, 0);
 
@@ -1078,9 +1078,9 @@ class SqlMaster
             G_tracelog.trace_err("..\\inc\\SqlMaster.cpp", 691, "ReadFieldsName() sql=" + query, ex.ToString());
             return null;
         }
-        if (commandl != null)
+        if (command != null)
         {
-            commandl.Dispose();
+            command.Dispose();
         }
 
         return output;
@@ -1160,7 +1160,7 @@ class SqlMaster
         string sql;
         int j;
         string[] output;
-        String queryl = null;
+        String query = null;
         SQLiteCommand command = null;
         reader = null;
         output = null;
@@ -1173,15 +1173,15 @@ class SqlMaster
         if (orderField != "")
         {
             sql = "SELECT {0} FROM {1} ORDER BY {2} {3};";
-            queryl = String.Format(sql, nameField, nameTable, orderField, orderDirect);
+            query = String.Format(sql, nameField, nameTable, orderField, orderDirect);
         }
         else
         {
             sql = "SELECT {0} FROM {1};";
-            queryl = String.Format(sql, nameField, nameTable);
+            query = String.Format(sql, nameField, nameTable);
         }
 
-        command = new SQLiteCommand(queryl, open_connection);
+        command = new SQLiteCommand(query, open_connection);
         try
         {
             reader = command.ExecuteReader();

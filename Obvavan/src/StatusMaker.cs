@@ -119,7 +119,7 @@ internal class StatusMaker
     public int FillStatus()
     {
         SQLiteCommand command;
-        bool havecolumn;
+        bool hasErhist;
         int result = 0;
         SQLiteConnection m_dbConnection = null;
         command = null;
@@ -131,11 +131,11 @@ internal class StatusMaker
         try
         {
             command.ExecuteNonQuery();
-            havecolumn = true;
+            hasErhist = true;
         }
         catch (Exception)
         {
-            havecolumn = false;
+            hasErhist = false;
         }
         m_dbConnection.Close();
 
@@ -148,7 +148,7 @@ internal class StatusMaker
 
             // erhist rows are decoded only when the probe above completed without an exception.
             // Params rows are always decoded first.
-            if (havecolumn)
+            if (hasErhist)
             {
                 result |= this.PasteTable2(1, 0, "erhist", "KOD_PUPCH", "KODI_PUPCH");
                 result |= this.PasteTable2(1, 1, "erhist", "KOD_KSU", "KODI_KSU");
@@ -518,7 +518,7 @@ internal class StatusMaker
         SQLiteCommand command;
         SQLiteConnection m_dbConnection = null;
         command = null;
-        bool havecolumn;
+        bool hasErhist;
         int result = 0;
 
         m_dbConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3;", this.G_FilePath));
@@ -529,11 +529,11 @@ internal class StatusMaker
         try
         {
             command.ExecuteNonQuery();
-            havecolumn = true;
+            hasErhist = true;
         }
         catch (Exception)
         {
-            havecolumn = false;
+            hasErhist = false;
         }
         m_dbConnection.Close();
 
@@ -547,7 +547,7 @@ internal class StatusMaker
             result |= this.PasteKodi(0, 0, "params", "KOD_PUPCH", "KODI_PUPCH");
             result |= this.PasteKodi(0, 1, "params", "KOD_KSU", "KODI_KSU");
 
-            if (havecolumn)
+            if (hasErhist)
             {
                 result |= this.PasteKodi(1, 0, "erhist", "KOD_PUPCH", "KODI_PUPCH");
                 result |= this.PasteKodi(1, 1, "erhist", "KOD_KSU", "KODI_KSU");
@@ -684,7 +684,7 @@ internal class StatusMaker
     /// </summary>
     public int IfDecode()
     {
-        int x;
+        int result;
         SQLiteConnection connection;
         SQLiteDataReader reader;
         SQLiteCommand command;
@@ -700,16 +700,16 @@ internal class StatusMaker
             connection.Open();
             command = new SQLiteCommand(sql, connection);
             reader = command.ExecuteReader();
-            x = reader.HasRows ? 1 : 0;
-            return x;
+            result = reader.HasRows ? 1 : 0;
+            return result;
         }
         catch (Exception e)
         {
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0x19f, "IfDecode()", e.ToString());
-            x = -1;
+            result = -1;
         }
 
-        return x;
+        return result;
     }
 
     /// <summary>
@@ -719,7 +719,7 @@ internal class StatusMaker
     public int IfStatusEmpty()
     {
         SQLiteConnection connection;
-        int x;
+        int result;
         SQLiteDataReader reader;
         SQLiteCommand command;
         string sql = null;
@@ -734,16 +734,16 @@ internal class StatusMaker
             connection.Open();
             command = new SQLiteCommand(sql, connection);
             reader = command.ExecuteReader();
-            x = reader.HasRows ? 1 : 0;
+            result = reader.HasRows ? 1 : 0;
             connection.Close();
-            return x;
+            return result;
         }
         catch (Exception e)
         {
             this.G_tracelog.trace_err("..\\inc\\StatusMaker.cpp", 0x1b4, "IfStatusEmpty()", e.ToString());
-            x = -1;
+            result = -1;
         }
 
-        return x;
+        return result;
     }
 }
