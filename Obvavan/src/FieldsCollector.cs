@@ -200,7 +200,7 @@ class FieldsCollector     {
 
 
     /// <summary>
-    /// This field is not read by any method shown here. Each method uses its own local result.
+    /// This field is not read by any method. Each method uses its own local result.
     /// </summary>
     private string[] result;
 }
