@@ -20,7 +20,7 @@ class HistoryHD : IDisposable
     private int G_fieldSize;
     private int G_idField;
     private int G_dateField;
-    private int G_a5, G_a6, G_a7, G_a8;
+    private int G_a5, G_a6, G_a7, G_maxFieldCount;
 
     public HistoryHD(Tracelog tracelog)
     {
@@ -38,9 +38,9 @@ class HistoryHD : IDisposable
     /// <summary>
     /// fieldCount is the number of fields per record, fieldSize the bytes per field (only 4), and
     /// dateField the index of the time field (0 = none). The last four values are kept as given;
-    /// a8 is the largest field count accepted.
+    /// maxFieldCount is the largest field count accepted.
     /// </summary>
-    public void Setup(int fieldCount, int fieldSize, int idField, int dateField, int a5, int a6, int a7, int a8)
+    public void Setup(int fieldCount, int fieldSize, int idField, int dateField, int a5, int a6, int a7, int maxFieldCount)
     {
         G_fieldCount = fieldCount;
         G_fieldSize = fieldSize;
@@ -49,7 +49,7 @@ class HistoryHD : IDisposable
         G_a5 = a5;
         G_a6 = a6;
         G_a7 = a7;
-        G_a8 = a8;
+        G_maxFieldCount = maxFieldCount;
     }
 
     //колонки таблицы params в порядке полей записи .parhist
@@ -187,7 +187,7 @@ class HistoryHD : IDisposable
         SQLiteTransaction trans = null;
         SQLiteCommand command = null;
 
-        if (G_fieldCount < 1 || G_fieldSize != 4 || G_fieldCount > G_a8 || ary == null || ary.Length != G_fieldCount)
+        if (G_fieldCount < 1 || G_fieldSize != 4 || G_fieldCount > G_maxFieldCount || ary == null || ary.Length != G_fieldCount)
         {
             G_tracelog.trace_msg("HistoryHD", "Make", "Неверные параметры для " + table);
             return -1;

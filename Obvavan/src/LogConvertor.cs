@@ -244,7 +244,7 @@ class LogConvertor
             return -1;
         }
 
-        int i = 0;
+        int result = 0;
         try
         {
             G_SqlMaster.DeleteTableIfExists(connection, "params");
@@ -259,18 +259,18 @@ class LogConvertor
         HistoryHD = new HistoryHD(G_tracelog);
         paramhist_ary = HistoryHD.Params_ary(connection, param_count, fileParhist);
         HistoryHD.Setup(param_count + 6, 4, 0, 1, 1, 477, 500, 501);
-        i = HistoryHD.MakeParams(fileParhist, connection, "params", paramhist_ary);
+        result = HistoryHD.MakeParams(fileParhist, connection, "params", paramhist_ary);
         if (HistoryHD != null) HistoryHD.Dispose();
-        return i;
+        return result;
     }
 
-    public int ImportErhist(string fileParhist, SQLiteConnection connection)
+    public int ImportErhist(string fileErhist, SQLiteConnection connection)
     {
         HistoryHD HistoryHD = null;
         ErhistMaster errorhist = null;
         string[] erhistset_ary = null;
 
-        if (!File.Exists(fileParhist))
+        if (!File.Exists(fileErhist))
         {
             G_SqlMaster.CreateTableErhistSet(connection);
             G_SqlMaster.CreateTableErhist(connection);
@@ -296,7 +296,7 @@ class LogConvertor
         catch (Exception)
         {
         }
-        if (HistoryHD.MakeErhistset(fileParhist, connection, "erhistset", erhistset_ary) != 0)
+        if (HistoryHD.MakeErhistset(fileErhist, connection, "erhistset", erhistset_ary) != 0)
         {
             HistoryHD.Dispose();
             return -1;
@@ -314,15 +314,15 @@ class LogConvertor
         return 0;
     }
 
-    public int ImportSethist(string fileParhist, SQLiteConnection connection)
+    public int ImportSethist(string fileSethist, SQLiteConnection connection)
     {
         HistoryHD HistoryHD = null;
         int settings_count;
-        int FIELD_START;
+        int fieldCount;
         string[] settingshist_ary = null;
 
 
-        if (!File.Exists(fileParhist))
+        if (!File.Exists(fileSethist))
         {
             G_SqlMaster.CreateTableSettings(connection);
             return -1;
@@ -338,13 +338,13 @@ class LogConvertor
         }
 
         settings_count = G_SqlMaster.RowCount(connection, "settings_dictionary");
-        FIELD_START = settings_count + 6;
+        fieldCount = settings_count + 6;
         G_SqlMaster.CreateTableSettings(connection);
         //------------------------------------------------------
         HistoryHD = new HistoryHD(G_tracelog);
-        settingshist_ary = HistoryHD.Settings_ary(connection, FIELD_START, fileParhist);
-        HistoryHD.Setup(FIELD_START, 4, 0, 0, 1, 477, 500, 501);
-        HistoryHD.MakeSettings(fileParhist, connection, "settings", settingshist_ary);
+        settingshist_ary = HistoryHD.Settings_ary(connection, fieldCount, fileSethist);
+        HistoryHD.Setup(fieldCount, 4, 0, 0, 1, 477, 500, 501);
+        HistoryHD.MakeSettings(fileSethist, connection, "settings", settingshist_ary);
         if (HistoryHD != null) HistoryHD.Dispose();
 
         return 0;
