@@ -405,8 +405,8 @@ class ErhistMaster     {
     /// </summary>
     private int PointIDReturn(SQLiteConnection connection) {
         SQLiteDataReader reader = null;
-        string[] DTime = null;
-        DTime = null;
+        string[] ids = null;
+        ids = null;
 
 
         uint result = 0;
@@ -417,32 +417,32 @@ class ErhistMaster     {
 
         // ReadField is called twice here. The array allocated by the first call is discarded at
         // once.
-        DTime = new string[master.ReadField(connection, "erhistset", "ID", "ID", "ASC").Length];
-        DTime = master.ReadField(connection, "erhistset", "ID", "ID", "ASC");
+        ids = new string[master.ReadField(connection, "erhistset", "ID", "ID", "ASC").Length];
+        ids = master.ReadField(connection, "erhistset", "ID", "ID", "ASC");
 
 
 
 
-        uint minTime = uint.MaxValue;
-        uint maxTime = 0;
+        uint minId = uint.MaxValue;
+        uint maxId = 0;
 
         //если меньше 200 то берём все данные
-        if (DTime.Length < (System.Convert.ToInt64(200))) {
-            for (i = 0; i < DTime.Length; i++) {
+        if (ids.Length < (System.Convert.ToInt64(200))) {
+            for (i = 0; i < ids.Length; i++) {
                 // The IDs are parsed as Int32 and then cast to uint, so a negative ID would become
                 // a very large value.
-                if ((uint)Convert.ToInt32(DTime[i]) < minTime) {
-                    minTime = (uint)Convert.ToInt32(DTime[i]);
+                if ((uint)Convert.ToInt32(ids[i]) < minId) {
+                    minId = (uint)Convert.ToInt32(ids[i]);
                 }
             }
-            result = minTime;
+            result = minId;
         } else {
-            for (i = 0; i < DTime.Length; i++) {
-                if ((uint)Convert.ToInt32(DTime[i]) > maxTime) {
-                    maxTime = (uint)Convert.ToInt32(DTime[i]);
+            for (i = 0; i < ids.Length; i++) {
+                if ((uint)Convert.ToInt32(ids[i]) > maxId) {
+                    maxId = (uint)Convert.ToInt32(ids[i]);
                 }
             }
-            result = maxTime - 200;
+            result = maxId - 200;
         }
 
         if (master is IDisposable) (master as IDisposable).Dispose();

@@ -282,7 +282,7 @@ internal class ExcelFile
         SQLiteDataReader reader;
 
         string[] Fields = null;///< имена полей
-        string[] IdFields = null;
+        string[] UnitFields = null;
         string[] NameFields = null;///<Название полей 
 
         int i, j;
@@ -328,11 +328,11 @@ internal class ExcelFile
 
 
 
-            Array.Resize(ref IdFields, serviceCount);///< Массив идентификаторов полей в БД 
+            Array.Resize(ref UnitFields, serviceCount);///< Массив единиц измерения полей в БД 
             for (int n = 0; n < alen; n++)
             {
-                Array.Resize(ref IdFields, IdFields.Length + 1);
-                IdFields[IdFields.Length - 1] = paramsdic_date.PrtRowByID((uint)DictList.dictList_T.type_params, (uint)System.Convert.ToInt32(IDDic[n])).Units;
+                Array.Resize(ref UnitFields, UnitFields.Length + 1);
+                UnitFields[UnitFields.Length - 1] = paramsdic_date.PrtRowByID((uint)DictList.dictList_T.type_params, (uint)System.Convert.ToInt32(IDDic[n])).Units;
 
             }
 
@@ -430,7 +430,7 @@ internal class ExcelFile
         SQLiteDataReader reader;
 
         string[] Fields = null;//имена полей
-        string[] IdFields = null;//идентификаторы полей 
+        string[] UnitFields = null;//единицы измерения полей 
         string[] NameFields = null;//Название полей 
 
         int i, j;
@@ -472,11 +472,11 @@ internal class ExcelFile
 
 
 
-            Array.Resize(ref IdFields, serviceCount);///< Массив идентификаторов полей в БД 
+            Array.Resize(ref UnitFields, serviceCount);///< Массив единиц измерения полей в БД 
             for (int n = 0; n < alen; n++)
             {
-                Array.Resize(ref IdFields, IdFields.Length + 1);
-                IdFields[IdFields.Length - 1] = paramsdic_date.PrtRowByID((uint)DictList.dictList_T.type_params, (uint)System.Convert.ToInt32(IDDic[n])).Units;
+                Array.Resize(ref UnitFields, UnitFields.Length + 1);
+                UnitFields[UnitFields.Length - 1] = paramsdic_date.PrtRowByID((uint)DictList.dictList_T.type_params, (uint)System.Convert.ToInt32(IDDic[n])).Units;
 
             }
 
@@ -568,7 +568,7 @@ internal class ExcelFile
         SQLiteDataReader reader;
 
         string[] Fields = null;///< имена полей
-        string[] IdFields = null;
+        string[] UnitFields = null;
         string[] NameFields = null;///<Название полей 
 
         int i, j;
@@ -614,11 +614,11 @@ internal class ExcelFile
             NameFields[2] = "Дата и время";
             NameFields[3] = "Наименование уставки";
 
-            Array.Resize(ref IdFields, serviceCount);///< Массив идентификаторов полей в БД 
+            Array.Resize(ref UnitFields, serviceCount);///< Массив единиц измерения полей в БД 
             for (int n = 0; n < alen; n++)
             {
-                Array.Resize(ref IdFields, IdFields.Length + 1);
-                IdFields[IdFields.Length - 1] = setdic.PrtRowByID((uint)DictList.dictList_T.type_settings, (uint)System.Convert.ToInt32(IDDic[n])).Units;
+                Array.Resize(ref UnitFields, UnitFields.Length + 1);
+                UnitFields[UnitFields.Length - 1] = setdic.PrtRowByID((uint)DictList.dictList_T.type_settings, (uint)System.Convert.ToInt32(IDDic[n])).Units;
 
             }
 
