@@ -50,7 +50,7 @@ class ErhistMaster     {
         try {
             int ID = IDParamsReturn(connection);
             sql = "SELECT * FROM params " +
-              "WHERE params.ID = " + (System.Convert.ToInt64(ID)).ToString();
+              "WHERE params.ID = " + ID.ToString();
 
             command = new SQLiteCommand(sql, connection);
 
@@ -153,7 +153,7 @@ class ErhistMaster     {
                 string d = null;
                 d = reader[1].ToString();
                 DT_CUR = System.Convert.ToDateTime(d);
-                long curDT = System.Convert.ToInt64(DT_CUR.Ticks);
+                long curDT = DT_CUR.Ticks;
 
                 // вставляем строки 
                 if (curDT >= DTParamsReturn(connection)) {
@@ -285,7 +285,7 @@ class ErhistMaster     {
         //Выбираем соответвующие строки erhistset
         string sql = null;
         // Rows are read by ascending ID so that changes are applied in the order they were logged.
-        sql = string.Format("SELECT * FROM {0} WHERE ID>={1} ORDER BY ID ASC;", ("erhistset") as object, id_row_start);
+        sql = string.Format("SELECT * FROM {0} WHERE ID>={1} ORDER BY ID ASC;", "erhistset", id_row_start);
 
         SQLiteCommand command = null;
         SQLiteDataReader reader = null;
@@ -427,7 +427,7 @@ class ErhistMaster     {
         uint maxId = 0;
 
         //если меньше 200 то берём все данные
-        if (ids.Length < (System.Convert.ToInt64(200))) {
+        if (ids.Length < 200) {
             for (i = 0; i < ids.Length; i++) {
                 // The IDs are parsed as Int32 and then cast to uint, so a negative ID would become
                 // a very large value.
@@ -518,7 +518,7 @@ class ErhistMaster     {
 
 
         // берую время у этой точки
-        time_point = (DateTime)Convert.ToDateTime(TimePoint);
+        time_point = Convert.ToDateTime(TimePoint);
         //читаем все строки из Params и преодбираем ближайшую чтобы время ее было
         //меньше TimePoint
 
@@ -528,7 +528,7 @@ class ErhistMaster     {
         // on params being read in time order. The result is an array index that is then used as
         // params.ID, so it matches only if the IDs start at 0 and have no gaps.
         for (i = 0; i < DTime.Length; i++) {
-            DT_cur = (DateTime)Convert.ToDateTime(DTime[i].ToString());
+            DT_cur = Convert.ToDateTime(DTime[i].ToString());
             if (DT_cur <= time_point) {
                 index_min = i;
             }
@@ -539,7 +539,7 @@ class ErhistMaster     {
         // The DTime read back here is discarded. The only effect of this query is that it throws
         // when there is no params row with that ID.
         sql = "SELECT params.DTime FROM params " +
-      "WHERE params.ID = " + (System.Convert.ToInt64(index_min)).ToString();
+      "WHERE params.ID = " + index_min.ToString();
 
         command = new SQLiteCommand(sql, connection);
         reader = command.ExecuteReader();
@@ -605,7 +605,7 @@ class ErhistMaster     {
 
         //заполняем массив значений
         for (i = 0; i < vals.Length; i++) {
-            vals[i] = ((object)reader[i]).ToString();
+            vals[i] = reader[i].ToString();
         }
         reader.Close();
 
@@ -666,7 +666,7 @@ class ErhistMaster     {
         //заполняем массив имён значений
         while (reader.Read()) {
             Array.Resize(ref vals, i + 1);
-            vals[i] = ((object)reader[1]).ToString();
+            vals[i] = reader[1].ToString();
             i++;
         }
 
@@ -739,13 +739,13 @@ class ErhistMaster     {
         TimePoint = TimePointReturn(connection, BeginPointID);
 
         // берую время у этой точки
-        time_point = (DateTime)Convert.ToDateTime(TimePoint);
+        time_point = Convert.ToDateTime(TimePoint);
         //читаем все строки из Params и преодбираем ближайшую чтобы время ее было
         //меньше TimePoint
         DTime = new string[master.ReadField(connection, "params", "DTime").Length];
         DTime = master.ReadField(connection, "params", "DTime");
         for (i = 0; i < DTime.Length; i++) {
-            DT_cur = (DateTime)Convert.ToDateTime(DTime[i].ToString());
+            DT_cur = Convert.ToDateTime(DTime[i].ToString());
             if (DT_cur <= time_point) {
                 index_min = i;
             }
@@ -754,7 +754,7 @@ class ErhistMaster     {
 
         TimePoint = "";
         sql = "SELECT params.DTime FROM params " +
-      "WHERE params.ID = " + (System.Convert.ToInt64(index_min)).ToString();
+      "WHERE params.ID = " + index_min.ToString();
 
         command = new SQLiteCommand(sql, connection);
         reader = command.ExecuteReader();
@@ -763,7 +763,7 @@ class ErhistMaster     {
         // The result is in ticks, which UpdateLine compares with the DTime ticks of each change.
         TimePoint = reader[0].ToString();
         //получили время последней параметризации
-        time_point = (DateTime)Convert.ToDateTime(TimePoint);
+        time_point = Convert.ToDateTime(TimePoint);
         //переобразуем день в тики
         result = time_point.Ticks;
         reader.Close();

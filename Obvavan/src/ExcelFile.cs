@@ -359,7 +359,7 @@ internal class ExcelFile
 
             for (i = 1; i < strLength; i++)
             {
-                String param = (string)Fields[i];
+                String param = Fields[i];
 
                 sqllite = sqllite + " , p." + param;
             }
@@ -502,7 +502,7 @@ internal class ExcelFile
 
             for (i = 1; i < strLength; i++)
             {
-                String param = (string)Fields[i];
+                String param = Fields[i];
 
                 sqllite = sqllite + " , p." + param;
             }
@@ -643,7 +643,7 @@ internal class ExcelFile
 
             for (i = 1; i < strLength; i++)
             {
-                String param = (string)Fields[i];
+                String param = Fields[i];
 
                 sqllite = sqllite + " , s." + param;
             }

@@ -95,14 +95,14 @@ namespace Obvavan
         public float FValue
         {
             // The raw reading is divided by 10^Degree, e.g. Value 1234 with Degree 2 gives 12.34.
-            get { return (float)((double)(float)G_Value / (double)(float)Math.Pow(10, (double)Degree)); }
+            get { return (float)((double)(float)G_Value / (double)(float)Math.Pow(10, Degree)); }
         }
 
         public float ToNormal(uint value)
         {
             // Same scaling as FValue but for a supplied reading, e.g. 500 with Degree 1 gives
             // 50.0.
-            return (float)((float)value / Math.Pow(10, (double)Degree));
+            return (float)((float)value / Math.Pow(10, Degree));
         }
         public void Reset()
         {
