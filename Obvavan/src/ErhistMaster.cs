@@ -43,7 +43,6 @@ class ErhistMaster     {
         fields = null;
 
 
-        Exception err = null;
         SqlMaster master = null;
         master = new SqlMaster(G_tracelog);
 
@@ -92,8 +91,7 @@ class ErhistMaster     {
 
             //освобождаем master
             if (master is IDisposable) (master as IDisposable).Dispose();
-        } catch (Exception err1) {
-            err = err1;
+        } catch (Exception err) {
             G_tracelog.trace_err("..\\inc\\ErhistMaster.cpp", 156, "FirstLineErhist()", err.ToString());
             return -1;
         }
@@ -115,7 +113,6 @@ class ErhistMaster     {
         SQLiteDataReader reader = null;
         string sql = null;
         SQLiteCommand command_get = null;
-        Exception err = null;
 
 
 
@@ -150,9 +147,7 @@ class ErhistMaster     {
             while (reader.Read()) {
 
                 DateTime DT_CUR = new DateTime();
-                string d = null;
-                d = reader[1].ToString();
-                DT_CUR = System.Convert.ToDateTime(d);
+                DT_CUR = System.Convert.ToDateTime(reader[1].ToString());
                 long curDT = DT_CUR.Ticks;
 
                 // вставляем строки 
@@ -195,9 +190,8 @@ class ErhistMaster     {
             command.ExecuteNonQuery();
 
 
-        } catch (Exception err1) {
+        } catch (Exception err) {
 
-            err = err1;
             G_tracelog.trace_err("..\\inc\\ErhistMaster.cpp", 293, "UpdateLine()", err.ToString());
             if (reader != null) reader.Close();
             if (command != null && !connection.AutoCommit) {
@@ -358,7 +352,6 @@ class ErhistMaster     {
 
 
         SQLiteCommand cmd = null;
-        Exception err = null;
 
 
         string sql = null;
@@ -381,8 +374,7 @@ class ErhistMaster     {
             cmd.ExecuteNonQuery();
 
             return 0;
-        } catch (Exception err1) {
-            err = err1;
+        } catch (Exception err) {
             G_tracelog.trace_err("ErhistMaster", "_deleteFirstRow()", err.ToString());
             if (cmd != null && !openconnection.AutoCommit) {
                 cmd.CommandText = "ROLLBACK";
@@ -569,8 +561,7 @@ class ErhistMaster     {
             }
         }
         result = result + _Quote(values[(values.Length - 1)]) + "'" + ");";
-        string temp = result;
-        return temp;
+        return result;
     }
 
 
@@ -589,7 +580,6 @@ class ErhistMaster     {
         vals = null;
         SqlMaster master = null;
         master = new SqlMaster(G_tracelog);
-        string result = null;
 
         // The returned ID is not used, but the call still runs the params lookup and can throw.
         int ID = IDParamsReturn(connection);
@@ -627,8 +617,7 @@ class ErhistMaster     {
 
         if (master is IDisposable) (master as IDisposable).Dispose();
 
-        result = sql;
-        return result;
+        return sql;
 
     }
 
@@ -848,7 +837,6 @@ class ErhistMaster     {
         string[] row = null;
         row = null;
 
-        string[] result = null;
         //Формирую SQL-строку запроса
         sql = "SELECT * FROM {0} WHERE  ID =  (SELECT ID FROM {0} WHERE  DTime<=  '{1}' ORDER BY ID DESC)";
 
@@ -856,8 +844,7 @@ class ErhistMaster     {
         sql = string.Format(sql, tablename, _DateTime);
 
         row = G_sqlMaster.ReadOneRow(openconnection, sql);
-        result = row;
-        return result;
+        return row;
     }
 
     /// <summary>
@@ -874,7 +861,6 @@ class ErhistMaster     {
         Rows_id_query = null;
         id = null;
         int _id;
-        Exception err = null;
         //формулруем запрос
         Rows_id_query = "ID =  (SELECT MAX(ID)+1 FROM {0} WHERE  DTime<=  '{1}' ORDER BY ID DESC)";
 
@@ -895,8 +881,7 @@ class ErhistMaster     {
         _id = -1;
         try {
             _id = System.Convert.ToInt32(id[0].ToString());
-        } catch (Exception err1) {
-            err = err1;
+        } catch (Exception err) {
             G_tracelog.trace_err("..\\inc\\ErhistMaster.cpp", 375, "_GetIdByDate()", err.ToString());
 
             return -1;
@@ -947,8 +932,7 @@ class ErhistMaster     {
         }
 
 
-        int new_i = new_id;
-        row[0] = new_i.ToString();
+        row[0] = new_id.ToString();
         row[index] = field_value;
         row[DTime_FieldID] = DTime;
 
@@ -959,7 +943,6 @@ class ErhistMaster     {
 
     //Вставляет  строку 
     private int _InsertRow(SQLiteCommand command, string tablename, string[] row) {
-        Exception err = null;
 
         string sql = null;
 
@@ -969,8 +952,7 @@ class ErhistMaster     {
         try {
             command.CommandText = sql;
             command.ExecuteNonQuery();
-        } catch (Exception err1) {
-            err = err1;
+        } catch (Exception err) {
             G_tracelog.trace_err("..\\inc\\ErhistMaster.cpp", 443, "_InsertRow() sql=" + sql, err.ToString());
             return -1;
         }
@@ -985,7 +967,6 @@ class ErhistMaster     {
     private int _InsertRow(SQLiteConnection openconnection, string tablename, string[] row) {
         string sql = null;
 
-        Exception err = null;
 
         sql = G_sqlMaster.GetSqlInsert(tablename, row);
 
@@ -993,8 +974,7 @@ class ErhistMaster     {
 
         try {
             G_sqlMaster.DoSQL(openconnection, sql);
-        } catch (Exception err1) {
-            err = err1;
+        } catch (Exception err) {
             G_tracelog.trace_err("..\\inc\\ErhistMaster.cpp", 425, "_InsertRow() sql=" + sql, err.ToString());
 
             return -1;
@@ -1011,8 +991,6 @@ class ErhistMaster     {
 
 
         int i;
-        string[] result = null;
-        result = null;
         string[] new_names = null;
         new_names = null;
 
@@ -1027,9 +1005,7 @@ class ErhistMaster     {
             new_names[i - trim_count] = ary[i];
         }
 
-        result = new_names;
-
-        return result;
+        return new_names;
     }
 
 
