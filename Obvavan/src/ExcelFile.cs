@@ -1107,13 +1107,6 @@ internal class ExcelFile
     /// <param name="XLSpath">путь к файлу Excel</param>
     public void MassageBox(string XLSpath)
     {
-        string s = null;
-        string s1 = null;
-
-        s = "Данные истории записаны в файл " + XLSpath + ". Открыть файл?";
-
-        s1 = "Экспорт в Excel";
-
         DialogResult result;
 
         MessageBoxButtons buttons;
@@ -1121,7 +1114,7 @@ internal class ExcelFile
 
         // The user is asked whether to open the file. Any error while opening is swallowed so that
         // the export is still reported as a success.
-        result = MessageBox.Show(s, s1, buttons);
+        result = MessageBox.Show("Данные истории записаны в файл " + XLSpath + ". Открыть файл?", "Экспорт в Excel", buttons);
 
         if (result == DialogResult.Yes)
         {

@@ -16,10 +16,8 @@ class LogConvertor
 
     public LogConvertor(Tracelog tracelog)
     {
-        SqlMaster sqlm = null;
         G_tracelog = tracelog;
-        sqlm = new SqlMaster(G_tracelog);
-        G_SqlMaster = sqlm;
+        G_SqlMaster = new SqlMaster(G_tracelog);
     }
 
     public int LogToDb(string pathXML, string pathDb)
@@ -27,7 +25,6 @@ class LogConvertor
         SQLiteConnection connection = null;
         SQLiteCommand command = null;
         SQLiteTransaction trans = null;
-        string get_sql = "";
         int ret;
 
         if (G_SqlMaster.CreateDbFull(pathDb) == -1)
@@ -36,7 +33,6 @@ class LogConvertor
         }
 
         //строка подключения
-        get_sql = "data source= " + pathDb;
         //подключаемся к БД
         connection = new SQLiteConnection("Data Source=" + pathDb + "; Version=3;");
         //открываем соединение
@@ -154,7 +150,6 @@ class LogConvertor
         XmlTextReader reader = null;
         xml_attribute = new string[1] { "" };
         attribute_name = new string[1] { "" };
-        string get_sql = "";
 
         mas_sql = new string[0];
         
@@ -193,8 +188,7 @@ class LogConvertor
 
 
                     Array.Resize(ref mas_sql, mas_sql.Length + 1);
-                    get_sql = G_SqlMaster.GetSqlInsert(blockName, attribute_name, xml_attribute);
-                    mas_sql[mas_sql.Length - 1] = get_sql;
+                    mas_sql[mas_sql.Length - 1] = G_SqlMaster.GetSqlInsert(blockName, attribute_name, xml_attribute);
                     i_cnt++;
                 }
 
@@ -228,8 +222,7 @@ class LogConvertor
 
     public string GetDatabasePath()
     {
-        string db_path = this.database_path;
-        return db_path;
+        return this.database_path;
     }
 
     public int ImportParhist(string fileParhist, SQLiteConnection connection)

@@ -124,9 +124,7 @@ namespace Obvavan
         /// </summary>
         public DictCard GetCopy()
         {
-            DictCard object2 = null;
-            object2 = new Obvavan.DictCard(this);
-            return object2;
+            return new Obvavan.DictCard(this);
         }
         protected virtual void Dispose(bool disposing)
         {
@@ -201,11 +199,8 @@ namespace Obvavan
             System.Data.SQLite.SQLiteCommand oSQLCmnd = null;
             DictCard oRow;
             string sqlReq = null;
-            int ret;
-            Exception e;
             oDataReader = null;
             oRow = null;
-            e = null;
             sqlReq = "";
             switch (dic_type)
             {
@@ -264,23 +259,19 @@ namespace Obvavan
                 connection.Close();
 
             }
-            catch (Exception e2)
+            catch (Exception e)
             {
-                e = e2;
                 Trace(e.ToString());
                 if (oDataReader != null) oDataReader.Close();
                 connection.Close();
                 return (-1);
             }
-            ret = 0;
-            return (ret);
+            return 0;
         }
 
         public uint Count()
         {
-            uint ret;
-            ret = G_count;
-            return (ret);
+            return G_count;
         }
 
         public DictCard  PtrDataByID(int id_data)
@@ -443,7 +434,6 @@ namespace Obvavan
         public DictCard PrtRowBySequence(uint id_dic, uint id_sequence)
         {
             DictCard ret;
-            DictCard object2 = null;
             
             if (id_dic >= G_list.Length)
             {
@@ -452,8 +442,7 @@ namespace Obvavan
             }
             else
             {
-                object2 = G_list[id_dic].PtrDataBySequence((int)id_sequence);
-                ret = object2;
+                ret = G_list[id_dic].PtrDataBySequence((int)id_sequence);
             }
             return (ret);
         }   
@@ -462,9 +451,7 @@ namespace Obvavan
 
         public uint CountDict()
         {
-            uint ret;
-            ret = ((uint)G_list.Length);
-            return (ret);
+            return (uint)G_list.Length;
         }
 
         public uint CountRows(uint id_dic)
@@ -529,9 +516,7 @@ namespace Obvavan
         }
         public void trace_msg(string classname, string methodname, string message)
         {
-            string oneMsg = null;
-            oneMsg = string.Format("{0}::{1} >> {2}", classname, methodname, message);
-            trace_msg(oneMsg);
+            trace_msg(string.Format("{0}::{1} >> {2}", classname, methodname, message));
         }
         public void trace_msg(string message)
         {
@@ -541,16 +526,12 @@ namespace Obvavan
 
         public void trace_err(string filename, int str_num, string methodname, string message)
         {
-            string oneMsg = null;
-            oneMsg = string.Format("файл{0}::Строка {1}::{2} >> {3}", filename,str_num, methodname, message);
-            trace_err(oneMsg);
+            trace_err(string.Format("файл{0}::Строка {1}::{2} >> {3}", filename,str_num, methodname, message));
         }
 
         public void trace_err(string classname, string methodname, string message)
         {
-            string oneMsg;
-            oneMsg = string.Format("{0}::{1} >> {2}", classname, methodname, message);
-            trace_err(oneMsg);
+            trace_err(string.Format("{0}::{1} >> {2}", classname, methodname, message));
         }
 
         public void trace_err(string message)
