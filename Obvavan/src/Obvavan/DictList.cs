@@ -390,18 +390,18 @@ namespace Obvavan
             // the new one.
             ClearData();// сброс результатов предыдущей загрузки данных
             int ret;
-            if (G_list[0].LoadData(connection, table_dic_settings, DictList.dictList_T.type_settings) < 0)
+            if (G_list[(int)DictList.dictList_T.type_settings].LoadData(connection, table_dic_settings, DictList.dictList_T.type_settings) < 0)
             {
                 // On any failure all three dictionaries are cleared, so none keeps a partial load.
                 ClearData();
                 ret = (-1);
             }
-            else if (G_list[1].LoadData(connection, table_dic_params, DictList.dictList_T.type_params) < 0)
+            else if (G_list[(int)DictList.dictList_T.type_params].LoadData(connection, table_dic_params, DictList.dictList_T.type_params) < 0)
             {
                 ClearData();
                 ret = (-1);
             }
-            else if (G_list[2].LoadData(connection, table_dic_events, DictList.dictList_T.type_events) < 0)
+            else if (G_list[(int)DictList.dictList_T.type_events].LoadData(connection, table_dic_events, DictList.dictList_T.type_events) < 0)
             {
                 ClearData();
                 ret = (-1);
