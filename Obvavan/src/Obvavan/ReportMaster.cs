@@ -43,7 +43,7 @@ namespace Obvavan
         /// only when it equals 1.
         /// </summary>
         public ReportMaster(string _db, string _serviceCol, string _paramsCol, string _sqlForMain, string _beginTime, string _endTime,
-            string[] _aryWithChEvents, string[] _aryWithChParams, int _hasEvents, int _hasDefenses, int _hasDTime, int _hasKSUCode, int _hasPUPCHCode,
+            string[] _aryWithChService, string[] _aryWithChParams, int _hasEvents, int _hasDefenses, int _hasDTime, int _hasKSUCode, int _hasPUPCHCode,
             int _eventsColumnNumber, int _defensesColumnNumber, int _dtimeColumnNumber, int _codeKSUColumnNumber, int _codePUPCHColumnNumber)
         {
             G_dataBase = _db;
@@ -52,7 +52,7 @@ namespace Obvavan
             G_mainTableSQL = _sqlForMain;
             G_beginTime = _beginTime;
             G_endTime = _endTime;
-            G_aryWithChService = _aryWithChEvents;
+            G_aryWithChService = _aryWithChService;
             G_aryWithChParams = _aryWithChParams;
             G_hasEvents = _hasEvents;
             G_hasDefenses = _hasDefenses;
@@ -89,7 +89,7 @@ namespace Obvavan
             string[] aryDefenses = null;
             string[] aryEvents = null;
             string getCountDef = null;
-            string[] rows = null;
+            string[] row = null;
             SQLiteConnection sqlConnection = null;
             SQLiteCommand sqlCommand = null;
             
@@ -179,7 +179,7 @@ namespace Obvavan
             // One buffer is reused for every row. DataTable.Rows.Add copies the values into a new
             // DataRow, so later rows do not change earlier ones. The reader must return no more
             // fields than MainTable has columns, or Rows.Add throws.
-            rows = new string[fieldCount];
+            row = new string[fieldCount];
 
             //Создаём колонки в таблице MainTable
             for (i = 0; i < G_aryWithChService.Length; i++)
@@ -206,22 +206,22 @@ namespace Obvavan
                     //Событие
                     if ((n == G_eventColumnNumber) && (G_hasEvents == 1))
                     {
-                        rows[n] = aryEvents[j];
+                        row[n] = aryEvents[j];
                         j++;
                     }
                     else
-                    { rows[n] = sqlDataReader[n].ToString(); }
+                    { row[n] = sqlDataReader[n].ToString(); }
 
                     //Защиты
                     if ((n == G_defenseColumnNumber) && (G_hasDefenses == 1))
                     {
-                        rows[n] = aryDefenses[i];
+                        row[n] = aryDefenses[i];
                         i++;
                     }
                     else if (n != G_eventColumnNumber)
-                        { rows[n] = sqlDataReader[n].ToString(); }
+                        { row[n] = sqlDataReader[n].ToString(); }
                 }
-                G_tableMain.Rows.Add(rows);
+                G_tableMain.Rows.Add(row);
             }
 
             sqlConnection.Close();
@@ -243,7 +243,7 @@ namespace Obvavan
 
         public void CreateTableWithOptions()
         {
-            string[] aryWithTables = null;
+            string[] arySettingNames = null;
             SQLiteDataReader sqlDataReader=null;
             string[,] _aryWithOptions = null;            
             int i, j;
@@ -253,7 +253,7 @@ namespace Obvavan
 
             // The first five entries come from the settings names below. Slots 5 and 6 are filled
             // with the report start and end time.
-            aryWithTables = new string[5];
+            arySettingNames = new string[5];
             _aryWithOptions = new string[7,2];
             row = new string[7];
             
@@ -266,19 +266,19 @@ namespace Obvavan
             G_tableWithOptions.Columns.Add("startTime");
             G_tableWithOptions.Columns.Add("endTime");
 
-            aryWithTables[0] = "NBush_";
-            aryWithTables[1] = "NWell_";
-            aryWithTables[2] = "SUNumber_";
-            aryWithTables[3] = "NominalEDPower_";
-            aryWithTables[4] = "ust_ED_INominal";
+            arySettingNames[0] = "NBush_";
+            arySettingNames[1] = "NWell_";
+            arySettingNames[2] = "SUNumber_";
+            arySettingNames[3] = "NominalEDPower_";
+            arySettingNames[4] = "ust_ED_INominal";
 
             sqlConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3;", G_dataBase));
             sqlConnection.Open();
 
             sqlCommand = new SQLiteCommand(sqlConnection);
-            for (i = 0; i < aryWithTables.Length; i++)
+            for (i = 0; i < arySettingNames.Length; i++)
             {
-                sqlCommand.CommandText = "SELECT ID FROM settings_dictionary WHERE Name = '" + aryWithTables[i] + "';";
+                sqlCommand.CommandText = "SELECT ID FROM settings_dictionary WHERE Name = '" + arySettingNames[i] + "';";
                 sqlDataReader = sqlCommand.ExecuteReader();
                 if (sqlDataReader.Read())
                 {
@@ -287,7 +287,7 @@ namespace Obvavan
                 sqlDataReader.Close();
             }                        
 
-            for (i = 0; i < aryWithTables.Length; i++)
+            for (i = 0; i < arySettingNames.Length; i++)
             {
                 // Settings columns are named "p" plus the settings_dictionary ID. The row with the
                 // largest ID is read as the current settings.
@@ -335,22 +335,22 @@ namespace Obvavan
         /// </summary>
         public void SetPageNumber()
         {
-            int countOfCol,col,tmpo;
+            int countOfCol,col,fullPages;
             countOfCol = GetColumnsCount();
             col = 7;
             // Seven columns fit on one page, and a remainder needs one more page. For example, 16
             // columns give 2 full pages plus a remainder of 2, so 3 pages; 14 columns give exactly
             // 2 pages.
-            tmpo = countOfCol / col;
+            fullPages = countOfCol / col;
             //Остаток
             G_residue = countOfCol % col;
             if (G_residue !=0)
             {
-                G_pageNumber = tmpo + 1;
+                G_pageNumber = fullPages + 1;
             }
             else
             {
-                G_pageNumber = tmpo;
+                G_pageNumber = fullPages;
             }
         }
 
@@ -418,7 +418,7 @@ namespace Obvavan
             float pWidth = 0;
             float[] aryWithServiceWidth;
             int i;
-            float j = 0;
+            float width = 0;
 
             aryWithServiceWidth = new float[G_aryWithChService.Length];
             hashWithSPInfo = new Dictionary<string, float>();
@@ -433,8 +433,8 @@ namespace Obvavan
 
             for (i = 0; i < aryWithServiceWidth.Length; i++)
             {
-                hashWithSPInfo.TryGetValue(G_aryWithChService[i], out j);
-                pWidth += j;
+                hashWithSPInfo.TryGetValue(G_aryWithChService[i], out width);
+                pWidth += width;
             }
 
             // Each param column adds 10, plus 20 more. For example, DTime, ID_Events and
@@ -458,13 +458,13 @@ namespace Obvavan
         {
             SQLiteDataReader sqlDataReader = null;
             int i, j;
-            string sqlCommand = null;
-            SQLiteCommand sqlCommandd = null;
+            string query = null;
+            SQLiteCommand sqlCommand = null;
             SQLiteConnection sqlConnection = null;
 
             SetDefenseTitle();
             G_aryWithColumnsTitle = new string[0];
-            sqlCommand = "SELECT Title FROM params_service WHERE Nicname = ";
+            query = "SELECT Title FROM params_service WHERE Nicname = ";
 
             // The WHERE clause needs at least one service name. With an empty G_aryWithChService
             // it ends in "Nicname = " and the query fails.
@@ -472,20 +472,20 @@ namespace Obvavan
             {
                 if (i == (G_aryWithChService.Length - 1))
                 {
-                    sqlCommand += "@nicname" + i;
+                    query += "@nicname" + i;
                 }
-                else { sqlCommand += "@nicname" + i + " OR Nicname = "; }
+                else { query += "@nicname" + i + " OR Nicname = "; }
             }
 
             sqlConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version =3;", G_dataBase));
             sqlConnection.Open();
 
-            sqlCommandd = new SQLiteCommand(sqlCommand, sqlConnection);
+            sqlCommand = new SQLiteCommand(query, sqlConnection);
             for (i = 0; i < G_aryWithChService.Length; i++)
             {
-                sqlCommandd.Parameters.AddWithValue("@nicname" + i, G_aryWithChService[i]);
+                sqlCommand.Parameters.AddWithValue("@nicname" + i, G_aryWithChService[i]);
             }
-            sqlDataReader = sqlCommandd.ExecuteReader();
+            sqlDataReader = sqlCommand.ExecuteReader();
 
             //Получение имён полей с русскими заголовками
             j = 0;
@@ -502,12 +502,12 @@ namespace Obvavan
             //Получение имён полей параметров 
             for (i = 0; i < G_aryWithChParams.Length; i++)
             {                
-                sqlCommandd.CommandText = "SELECT Title FROM params_dictionary WHERE id = @id";
-                sqlCommandd.Parameters.Clear();
+                sqlCommand.CommandText = "SELECT Title FROM params_dictionary WHERE id = @id";
+                sqlCommand.Parameters.Clear();
                 // Param column names are "p" followed by the dictionary ID, for example "p12"
                 // gives the ID "12".
-                sqlCommandd.Parameters.AddWithValue("@id", G_aryWithChParams[i].TrimStart('p'));
-                sqlDataReader = sqlCommandd.ExecuteReader();
+                sqlCommand.Parameters.AddWithValue("@id", G_aryWithChParams[i].TrimStart('p'));
+                sqlDataReader = sqlCommand.ExecuteReader();
                 if (sqlDataReader.Read())
                 {
                     Array.Resize(ref G_aryWithColumnsTitle, G_aryWithColumnsTitle.Length + 1);
@@ -540,8 +540,8 @@ namespace Obvavan
             SQLiteConnection sqlConnection = null;
             SQLiteDataReader sqlDataReader = null;
             SQLiteCommand sqlCommand = null;
-            string[,] x=null;
-            int idEvent=0,count, i=0,countOfColumn=0;
+            string[,] aryWithEventAndId=null;
+            int idEvent=0,settingDicId, i=0,countOfRows=0;
             string outputValueDefenses="";
 
             sqlConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3;", G_dataBase));
@@ -563,9 +563,9 @@ namespace Obvavan
             sqlDataReader=sqlCommand.ExecuteReader();
             if(sqlDataReader.Read())
             {
-                countOfColumn=Convert.ToInt32(sqlDataReader[0]);
+                countOfRows=Convert.ToInt32(sqlDataReader[0]);
             }
-            x=new string[countOfColumn,2];
+            aryWithEventAndId=new string[countOfRows,2];
             sqlDataReader.Close();
 
 
@@ -581,14 +581,14 @@ namespace Obvavan
                 // 0.
                 if (sqlDataReader[1].ToString()==idEvent.ToString())
                 {
-                    x[i, 0] = sqlDataReader[1].ToString();
-                    x[i, 1] = sqlDataReader[0].ToString();
+                    aryWithEventAndId[i, 0] = sqlDataReader[1].ToString();
+                    aryWithEventAndId[i, 1] = sqlDataReader[0].ToString();
                     i++;
                 }
                 else
                 {
-                    x[i, 0] = sqlDataReader[1].ToString();
-                    x[i, 1] = "";
+                    aryWithEventAndId[i, 0] = sqlDataReader[1].ToString();
+                    aryWithEventAndId[i, 1] = "";
                     i++;
                 }
             }
@@ -596,29 +596,29 @@ namespace Obvavan
 
 
             //Получим наименование настройки и её новое и старое значение и запишем в результурующий массив
-            count=0;
-            // x is an [n,2] array, so x.Length / 2 gives n rows. For example, 10 params rows give
-            // Length 20, which leads to 10 result entries.
-            _retArr=new string[x.Length/2];
+            settingDicId=0;
+            // aryWithEventAndId is an [n,2] array, so aryWithEventAndId.Length / 2 gives n rows. For
+            // example, 10 params rows give Length 20, which leads to 10 result entries.
+            _retArr=new string[aryWithEventAndId.Length/2];
 
-            for (int j = 0; j < x.Length/2;j++ )
+            for (int j = 0; j < aryWithEventAndId.Length/2;j++ )
             {
                 outputValueDefenses = "";
-                if (x[j, 0] == idEvent.ToString())
+                if (aryWithEventAndId[j, 0] == idEvent.ToString())
                 {
                     //ID_Settings_Dic
                     sqlCommand.CommandText = "SELECT id_settings_dic FROM settings WHERE id = @id";
                     sqlCommand.Parameters.Clear();
-                    sqlCommand.Parameters.AddWithValue("@id", x[j, 1]);
+                    sqlCommand.Parameters.AddWithValue("@id", aryWithEventAndId[j, 1]);
                     sqlDataReader = sqlCommand.ExecuteReader();
                     if (sqlDataReader.Read())
                     {
-                        count = Convert.ToInt32(sqlDataReader[0]);
+                        settingDicId = Convert.ToInt32(sqlDataReader[0]);
                     }
                     sqlDataReader.Close();
 
                     //Наименование настройки
-                    sqlCommand.CommandText = "SELECT Title FROM settings_dictionary WHERE id = " + count;
+                    sqlCommand.CommandText = "SELECT Title FROM settings_dictionary WHERE id = " + settingDicId;
                     sqlCommand.Parameters.Clear();
                     sqlDataReader = sqlCommand.ExecuteReader();
                     if (sqlDataReader.Read())
@@ -629,7 +629,7 @@ namespace Obvavan
 
                     //Старое и новое значение
                     sqlCommand.CommandText = "SELECT Value_old, Value_new FROM settings WHERE id = @id";
-                    sqlCommand.Parameters.AddWithValue("@id", x[j, 1]);
+                    sqlCommand.Parameters.AddWithValue("@id", aryWithEventAndId[j, 1]);
                     sqlDataReader = sqlCommand.ExecuteReader();
                     if (sqlDataReader.Read())
                     {
