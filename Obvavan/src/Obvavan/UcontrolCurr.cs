@@ -81,7 +81,7 @@ namespace Obvavan
                 }
             }
         }
-        private void en()
+        private void DisposeResources()
         {
             if (components != null) {
                 components.Dispose();
@@ -529,10 +529,10 @@ namespace Obvavan
         {
             // Each column gets half the width less 30. For example, a width of 800 gives two
             // columns of 370.
-            int win_len = (WindowDimensions[1] / 2) - 30;
+            int col_width = (WindowDimensions[1] / 2) - 30;
             dataGrid.ColumnCount = 2;
-            dataGrid.Columns[0].Width = win_len;
-            dataGrid.Columns[1].Width = win_len;
+            dataGrid.Columns[0].Width = col_width;
+            dataGrid.Columns[1].Width = col_width;
             dataGrid.Columns[0].HeaderText = "Параметр / Уставка";
             dataGrid.Columns[1].HeaderText = "Значение";
 
@@ -568,16 +568,16 @@ namespace Obvavan
         /// </summary>
         private void ReadMoment_chbx_Click(object sender, EventArgs e)
         {
-            int idx;
+            int newFlag;
             if (ReadMomentFlag == 0)
             {
-                idx = 1;
+                newFlag = 1;
             }
             else
             {
-                idx = 0;
+                newFlag = 0;
             }
-            ReadMomentFlag = idx;
+            ReadMomentFlag = newFlag;
             if (ReadMomentFlag == 1)
             {
                 ShowData(G_connection, "params", "(select max(id) from params)", "(select max(id) from settings)");
@@ -697,7 +697,7 @@ namespace Obvavan
             {
                 try
                 {
-                    this.en();
+                    this.DisposeResources();
                 }
                 finally
                 {
