@@ -344,7 +344,7 @@ namespace Obvavan
             SQLiteDataReader query_reader = null;
             string[] p_str = null;
             string[] title_str = null;
-            string str = null;
+            string p_list = null;
             string query = null;
             SQLiteConnection sqlCon = null;
             SQLiteCommand sqlCmd = null;
@@ -397,7 +397,7 @@ namespace Obvavan
                 query_reader.Close();
 
 
-                str = "";   //соединить p_str с ,
+                p_list = "";   //соединить p_str с ,
 
                 // Builds the column list, e.g. {"p3","p7"} gives "p3,p7"; with no rows it stays
                 // empty and the next select has no columns, which throws and returns -1.
@@ -405,11 +405,11 @@ namespace Obvavan
                 {
                     if (h != p_str.Length - 1)
                     {
-                        str = str + p_str[h] + ",";
+                        p_list = p_list + p_str[h] + ",";
                     }
                     else
                     {
-                        str = str + p_str[h];
+                        p_list = p_list + p_str[h];
                     }
                 }
 
@@ -420,7 +420,7 @@ namespace Obvavan
                 {
                     // tbtype goes straight into the SQL as a table name, so it must be a real
                     // table holding the p columns.
-                    query = "select " + tbtype + "." + str + " from " + tbtype + " where " + tbtype + ".id = @id";
+                    query = "select " + tbtype + "." + p_list + " from " + tbtype + " where " + tbtype + ".id = @id";
 
                     sqlCmd.CommandText = query;
                     sqlCmd.Parameters.Clear();
@@ -483,7 +483,7 @@ namespace Obvavan
             SQLiteDataReader query_reader = null;
             string[] p_str = null;
             string[] title_str = null;
-            string str = null;
+            string p_list = null;
             string query = null;
             SQLiteConnection sqlCon = null;
             SQLiteCommand sqlCmd = null;
@@ -532,17 +532,17 @@ namespace Obvavan
                 query_reader.Close();
 
 
-                str = "";   //соединить p_str с ,
+                p_list = "";   //соединить p_str с ,
 
                 for (int h = 0; h < p_str.Length; ++h)
                 {
                     if (h != p_str.Length - 1)
                     {
-                        str = str + p_str[h] + ",";
+                        p_list = p_list + p_str[h] + ",";
                     }
                     else
                     {
-                        str = str + p_str[h];
+                        p_list = p_list + p_str[h];
                     }
                 }
 
@@ -551,7 +551,7 @@ namespace Obvavan
                     // A row before the first settings record has none: its value stays empty, not
                     // the column name.
                     p_str[h] = "";
-                    query = "select settings." + str + " from settings where settings.id = @id";
+                    query = "select settings." + p_list + " from settings where settings.id = @id";
 
                     sqlCmd.CommandText = query;
                     sqlCmd.Parameters.Clear();
