@@ -75,7 +75,7 @@ private System.ComponentModel.Container components;
   /// Used as the second value of "LIMIT a, b", which caps the number of rows taken. A negative
   /// value, as SetInfoDefault sets, takes every row.
   /// </summary>
-  private string G_EndRow;
+  private string G_RowCount;
   private Tracelog G_tracelog;
   private LocationForms G_location;
 
@@ -337,7 +337,7 @@ private System.ComponentModel.Container components;
   /// Example: ("erhist", 100, 50) counts over erhist rows 101 to 150, since the third argument is a
   /// row count.
   /// </summary>
-  public int ShowData(string table, int begin_row, int end_row)
+  public int ShowData(string table, int begin_row, int row_count)
     {
       try
       {
@@ -347,7 +347,7 @@ private System.ComponentModel.Container components;
           DataGridPupch.Visible = true;
           DataGridKSU.Visible = true;
 
-          SetInfo(table, begin_row, end_row);
+          SetInfo(table, begin_row, row_count);
 
           if (ShowEvents(DataGridEvents) + ShowPupch(DataGridPupch) + ShowKsu(DataGridKSU) != 0)
               return -1;
@@ -399,7 +399,7 @@ private System.ComponentModel.Container components;
           // Starts with an empty array, so a query with no matches leaves the grid with no rows.
           Array.Resize(ref res, 0);
 
-          query = "SELECT p.id_events, e.title, count() FROM (select * FROM "+G_SourseTableName+" limit "+G_BeginRow+" ,"+G_EndRow+" ) as p, events_dictionary as e WHERE p.id_events=e.id group by e.id;";
+          query = "SELECT p.id_events, e.title, count() FROM (select * FROM "+G_SourseTableName+" limit "+G_BeginRow+" ,"+G_RowCount+" ) as p, events_dictionary as e WHERE p.id_events=e.id group by e.id;";
 
 
 
@@ -484,7 +484,7 @@ private System.ComponentModel.Container components;
 
           // Both s.status_type and sd.status_type are fixed to 0, so id_bit only matches within
           // one status kind.
-          query = "SELECT sd.id, sd.title, count() FROM status as s, status_dictionary as sd, (select * FROM " + G_SourseTableName + " limit " + G_BeginRow + " ," + G_EndRow + " ) as p WHERE s.status_type = 0 AND sd.status_type= 0 AND  s.id_bit = sd.Id_bit AND s.params_type = " + G_SourseTable + " AND s.id_params = p.id group by sd.id;";
+          query = "SELECT sd.id, sd.title, count() FROM status as s, status_dictionary as sd, (select * FROM " + G_SourseTableName + " limit " + G_BeginRow + " ," + G_RowCount + " ) as p WHERE s.status_type = 0 AND sd.status_type= 0 AND  s.id_bit = sd.Id_bit AND s.params_type = " + G_SourseTable + " AND s.id_params = p.id group by sd.id;";
 
           sqlite_conn_ = new SQLiteConnection(string.Format("Data Source={0}; Version=3;", G_sFilePath));
 
@@ -561,7 +561,7 @@ private System.ComponentModel.Container components;
       {
           Array.Resize(ref res, 0);
 
-          query = "SELECT sd.id, sd.title, count() FROM status as s, status_dictionary as sd, (select * FROM " + G_SourseTableName + " limit " + G_BeginRow + " ," + G_EndRow + " ) as p WHERE s.status_type = 1 AND sd.status_type = 1 AND s.id_bit = sd.Id_bit AND s.params_type = " + G_SourseTable + " AND s.id_params = p.id group by sd.id;";
+          query = "SELECT sd.id, sd.title, count() FROM status as s, status_dictionary as sd, (select * FROM " + G_SourseTableName + " limit " + G_BeginRow + " ," + G_RowCount + " ) as p WHERE s.status_type = 1 AND sd.status_type = 1 AND s.id_bit = sd.Id_bit AND s.params_type = " + G_SourseTable + " AND s.id_params = p.id group by sd.id;";
 
           sqlite_conn_ = new SQLiteConnection(string.Format("Data Source={0}; Version=3;", G_sFilePath));
 
@@ -644,7 +644,7 @@ private System.ComponentModel.Container components;
   /// Any name other than "params" selects erhist. Always returns 0 in practice, because plain
   /// assignments and int-to-string conversions do not throw here.
   /// </summary>
-  public int SetInfo(string table, int begin_row, int end_row)
+  public int SetInfo(string table, int begin_row, int row_count)
   {
       try
       {
@@ -660,7 +660,7 @@ private System.ComponentModel.Container components;
           }
         
           G_BeginRow = Convert.ToString(begin_row);
-          G_EndRow = Convert.ToString(end_row);
+          G_RowCount = Convert.ToString(row_count);
       }
       catch (Exception e_)
       {
@@ -730,7 +730,7 @@ private System.ComponentModel.Container components;
           G_SourseTableName = "params";
 
           G_BeginRow = "0";
-          G_EndRow = "-1";
+          G_RowCount = "-1";
 
 
       }
