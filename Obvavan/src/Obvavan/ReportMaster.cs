@@ -235,8 +235,7 @@ namespace Obvavan
             // title array leaves the last cells null.
             for (int i = 0; i < GetColumnsCount(); i++)
             {
-                int j = i;
-                G_tableWithColumnsName.Columns.Add("Title_" + j);
+                G_tableWithColumnsName.Columns.Add("Title_" + i);
             }
             G_tableWithColumnsName.Rows.Add(G_aryWithColumnsTitle);
         }
@@ -448,8 +447,7 @@ namespace Obvavan
         /// <returns>Int - Количество колонок в таблице</returns>
         private int GetColumnsCount()
         {
-            int n = G_aryWithChService.Length + G_aryWithChParams.Length;
-            return n;
+            return G_aryWithChService.Length + G_aryWithChParams.Length;
         }
         /// <summary>
         /// Функция для присвоения названий колонок.
