@@ -106,8 +106,7 @@ namespace Obvavan
             base.SuspendLayout();
             this.splitContainerMain.Dock = System.Windows.Forms.DockStyle.Fill;
             this.splitContainerMain.FixedPanel = System.Windows.Forms.FixedPanel.Panel1;
-            Point point = new Point(0, 0);
-            this.splitContainerMain.Location = point;
+            this.splitContainerMain.Location = new Point(0, 0);
             this.splitContainerMain.Name = "splitContainerMain";
             this.splitContainerMain.Orientation = System.Windows.Forms.Orientation.Horizontal;
             this.splitContainerMain.Panel1.Controls.Add(this.radioButton2);
@@ -115,38 +114,31 @@ namespace Obvavan
             this.splitContainerMain.Panel1.Controls.Add(this.label1);
             this.splitContainerMain.Panel1MinSize = 30;
             this.splitContainerMain.Panel2.Controls.Add(this.dataGrid);
-            Size size = new Size(582, 306);
-            this.splitContainerMain.Size = size;
+            this.splitContainerMain.Size = new Size(582, 306);
             this.splitContainerMain.SplitterDistance = 30;
             this.splitContainerMain.TabIndex = 0;
             this.radioButton2.AutoSize = true;
-            Point point2 = new Point(238, 4);
-            this.radioButton2.Location = point2;
+            this.radioButton2.Location = new Point(238, 4);
             this.radioButton2.Name = "radioButton2";
-            Size size2 = new Size(227, 17);
-            this.radioButton2.Size = size2;
+            this.radioButton2.Size = new Size(227, 17);
             this.radioButton2.TabIndex = 3;
             this.radioButton2.Text = "Данные выбранной строки параметров";
             this.radioButton2.UseVisualStyleBackColor = true;
             this.radioButton2.Click += new EventHandler(this.radioButton2_CheckedChanged);
             this.radioButton1.AutoSize = true;
             this.radioButton1.Checked = true;
-            Point point3 = new Point(3, 4);
-            this.radioButton1.Location = point3;
+            this.radioButton1.Location = new Point(3, 4);
             this.radioButton1.Name = "radioButton1";
-            Size size3 = new Size(228, 17);
-            this.radioButton1.Size = size3;
+            this.radioButton1.Size = new Size(228, 17);
             this.radioButton1.TabIndex = 2;
             this.radioButton1.TabStop = true;
             this.radioButton1.Text = "Данные на момент снятия информации";
             this.radioButton1.UseVisualStyleBackColor = true;
             this.radioButton1.Click += new EventHandler(this.radioButton1_CheckedChanged);
             this.label1.AutoSize = true;
-            Point point4 = new Point(532, 8);
-            this.label1.Location = point4;
+            this.label1.Location = new Point(532, 8);
             this.label1.Name = "label1";
-            Size size4 = new Size(35, 13);
-            this.label1.Size = size4;
+            this.label1.Size = new Size(35, 13);
             this.label1.TabIndex = 1;
             this.label1.Text = "label1";
             this.dataGrid.AllowUserToAddRows = false;
@@ -155,19 +147,16 @@ namespace Obvavan
             this.dataGrid.AllowUserToResizeRows = false;
             this.dataGrid.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.dataGrid.Dock = System.Windows.Forms.DockStyle.Fill;
-            Point point5 = new Point(0, 0);
-            this.dataGrid.Location = point5;
+            this.dataGrid.Location = new Point(0, 0);
             this.dataGrid.Name = "dataGrid";
             this.dataGrid.RowHeadersVisible = false;
-            Size size5 = new Size(582, 272);
-            this.dataGrid.Size = size5;
+            this.dataGrid.Size = new Size(582, 272);
             this.dataGrid.TabIndex = 0;
             this.AutoScaleDimensions = new SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add(this.splitContainerMain);
             this.Name = "UcontrolCurr";
-            Size size6 = new Size(582, 306);
-            this.Size = size6;
+            this.Size = new Size(582, 306);
             this.splitContainerMain.Panel1.ResumeLayout(false);
             this.splitContainerMain.Panel1.PerformLayout();
             this.splitContainerMain.Panel2.ResumeLayout(false);
@@ -204,10 +193,9 @@ namespace Obvavan
             // numbered from 0 up to count - 1.
             for (int i = 0; i < checker_res.Length; i = i + 1)
             {
-                int index = i;
                 command.CommandText = "Select count() From " +
                                 '(' +
-                                    "Select params_dictionary.title From bookmarks,params_dictionary Where bookmarks.id_bm_group = " + index.ToString()
+                                    "Select params_dictionary.title From bookmarks,params_dictionary Where bookmarks.id_bm_group = " + i.ToString()
                                     + " AND bookmarks.dic = 1 AND bookmarks.id_dictionary =  params_dictionary.id" +
                                 ')';
                 reader = command.ExecuteReader();
@@ -252,10 +240,9 @@ namespace Obvavan
             reader.Close();
             for (int i = 0; i < checker_res.Length; i = i + 1)
             {
-                int index = i;
                 command.CommandText = "Select count() From " +
                                 '(' +
-                                    "Select settings_dictionary.title From bookmarks,settings_dictionary Where bookmarks.id_bm_group = " + index.ToString()
+                                    "Select settings_dictionary.title From bookmarks,settings_dictionary Where bookmarks.id_bm_group = " + i.ToString()
                                     + " AND bookmarks.dic = 0 AND bookmarks.id_dictionary =  settings_dictionary.id" +
                                 ')';
                 reader = command.ExecuteReader();
@@ -321,17 +308,14 @@ namespace Obvavan
             for (; i_bm_gr < bm_groups.Length; i_bm_gr = i_bm_gr + 1)
             {
 
-                int index = i_bm_gr;
                 command.CommandText = "select params_dictionary.title from bookmarks,params_dictionary where bookmarks.id_bm_group = "
-                    + index.ToString() + " AND bookmarks.dic = 1 AND bookmarks.id_dictionary =  params_dictionary.id;";
+                    + i_bm_gr.ToString() + " AND bookmarks.dic = 1 AND bookmarks.id_dictionary =  params_dictionary.id;";
                 reader = command.ExecuteReader();
 
                 dataGrid.Rows.Add();
                 dataGrid.Rows[i].Cells[0].Value = bm_groups[i_bm_gr];
-                Color back_color = Color.Bisque;
-                dataGrid.Rows[i].Cells[0].Style.BackColor = back_color;
-                back_color = Color.Bisque;
-                dataGrid.Rows[i].Cells[1].Style.BackColor = back_color;
+                dataGrid.Rows[i].Cells[0].Style.BackColor = Color.Bisque;
+                dataGrid.Rows[i].Cells[1].Style.BackColor = Color.Bisque;
                 i = i + 1;
                 if (G_hasParams[i_bm_gr] == 1)
                 {
@@ -358,9 +342,8 @@ namespace Obvavan
 
                 reader.Close();
 
-                int index_s = i_bm_gr;
                 command.CommandText = "select settings_dictionary.title from bookmarks,settings_dictionary where bookmarks.id_bm_group = "
-                    + index_s.ToString() + " AND bookmarks.dic = 0 AND bookmarks.id_dictionary = settings_dictionary.id;";
+                    + i_bm_gr.ToString() + " AND bookmarks.dic = 0 AND bookmarks.id_dictionary = settings_dictionary.id;";
                 reader = command.ExecuteReader();
                 // Setting name rows are added whether or not the "Уставки" row was added above.
                 while (reader.Read())
@@ -403,9 +386,8 @@ namespace Obvavan
             reader.Close();
             for (int i_bm_group = 0; i_bm_group < groups_size; i_bm_group = i_bm_group + 1)
             {
-                int index = i_bm_group;
                 command.CommandText = "select params_dictionary.ID from bookmarks,params_dictionary where bookmarks.id_bm_group ="
-                    + index.ToString() + " AND bookmarks.dic = 1 AND bookmarks.id_dictionary =  params_dictionary.id;";
+                    + i_bm_group.ToString() + " AND bookmarks.dic = 1 AND bookmarks.id_dictionary =  params_dictionary.id;";
                 reader = command.ExecuteReader();
 
                 params_parametres = new string[0];
@@ -463,9 +445,8 @@ namespace Obvavan
                     i_full = i_full + 1;
                 }
                 // Settings
-                int index_s = i_bm_group;
                 command.CommandText = "select settings_dictionary.ID from bookmarks,settings_dictionary where bookmarks.id_bm_group ="
-                    + index_s.ToString() + " AND bookmarks.dic = 0 AND bookmarks.id_dictionary =  settings_dictionary.id;";
+                    + i_bm_group.ToString() + " AND bookmarks.dic = 0 AND bookmarks.id_dictionary =  settings_dictionary.id;";
                 reader = command.ExecuteReader();
 
                 while (reader.Read())
@@ -611,8 +592,7 @@ namespace Obvavan
             // count, so the rows must not change afterwards.
             G_secondColFinish = new string[dataGrid.RowCount];
 
-            object value = new object();
-            value = null;
+            object value = null;
 
             int i = 0;
             for (; i < dataGrid.RowCount; i = i + 1)
