@@ -100,11 +100,7 @@ private System.ComponentModel.Container components;
   {
       if (components != null)
       {
-          System.IDisposable temp = components;
-          if (temp != null)
-          {
-              temp.Dispose();
-          }
+          components.Dispose();
       }
   }
 
@@ -391,7 +387,6 @@ private System.ComponentModel.Container components;
       SQLiteConnection sqlite_conn_ = null;
       SQLiteCommand sqlite_cmd_ = null;
       SQLiteDataReader reader_ = null;
-      Exception e = null;
       string[][] res = null;
 
       try
@@ -449,9 +444,8 @@ private System.ComponentModel.Container components;
           }
 
       }
-      catch (Exception e_)
+      catch (Exception e)
       {
-          e = e_;
           Trace.WriteLine("UcontrolStats::ShowEvents>" + e.ToString());
           return -1;
       }
@@ -475,7 +469,6 @@ private System.ComponentModel.Container components;
       SQLiteConnection sqlite_conn_ = null;
       SQLiteCommand sqlite_cmd_ = null;
       SQLiteDataReader reader_ = null;
-      Exception e = null;
       string[][] res = null;
 
       try
@@ -529,9 +522,8 @@ private System.ComponentModel.Container components;
           }
 
       }
-      catch (Exception e_)
+      catch (Exception e)
       {
-          e = e_;
           Trace.WriteLine("UcontrolStats::ShowPupch>" + e.ToString());
           return -1;
       }
@@ -554,7 +546,6 @@ private System.ComponentModel.Container components;
       SQLiteConnection sqlite_conn_ = null;
       SQLiteCommand sqlite_cmd_ = null;
       SQLiteDataReader reader_ = null;
-      Exception e = null;
       string[][] res = null;
 
       try
@@ -606,9 +597,8 @@ private System.ComponentModel.Container components;
           }
 
       }
-      catch (Exception e_)
+      catch (Exception e)
       {
-          e = e_;
           Trace.WriteLine("UcontrolStats::ShowKsu>" + e.ToString());
           return -1;
       }
@@ -662,9 +652,8 @@ private System.ComponentModel.Container components;
           G_BeginRow = Convert.ToString(begin_row);
           G_RowCount = Convert.ToString(row_count);
       }
-      catch (Exception e_)
+      catch (Exception e)
       {
-          Exception e = e_;
           Trace.WriteLine("UcontrolStats::SetInfo()>" + e.ToString());
           return -1;
       }
@@ -677,7 +666,6 @@ private System.ComponentModel.Container components;
   /// </summary>
   public int MakeStatus()
     {
-      Exception e = null;
       StatusMaker sm = null;
 
       try
@@ -685,9 +673,8 @@ private System.ComponentModel.Container components;
           sm = new StatusMaker(G_tracelog, G_sFilePath);
           sm.FillStatus();
       }
-      catch (Exception e_)
+      catch (Exception e)
       {
-          e = e_;
           Trace.WriteLine("UcontrolStats::MakeStatus()>" + e.ToString());
           return -1;
       }
@@ -725,7 +712,6 @@ private System.ComponentModel.Container components;
   {
       try
       {
-          Int32 amt_row = 0;
 
           G_SourseTableName = "params";
 
