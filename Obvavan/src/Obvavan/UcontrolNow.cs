@@ -621,7 +621,7 @@ namespace Obvavan
         /// </summary>
         private void FormNow_FormClosing(object sender, FormClosingEventArgs e)
         {
-            G_location.FormVisible(4, false);
+            G_location.FormVisible(LocationForms.eform_t.eform_now, false);
             e.Cancel = true;
         }
         private void splitContainer1_Panel1_Paint(object sender, PaintEventArgs e)
