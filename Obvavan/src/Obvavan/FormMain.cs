@@ -184,18 +184,18 @@ namespace Obvavan
 		/// </summary>
 		public FormMain(string arg)
 		{
-			bool b = false;
+			bool initialized = false;
 			try
 			{
 				InitializeComponent();
 				Init();
 				DefaultOpen(arg);
 				CreateTempFolder();
-				b = true;
+				initialized = true;
 			}
 			finally
 			{
-				if (!b)
+				if (!initialized)
 				{
 					base.Dispose(true);
 				}
@@ -1081,9 +1081,9 @@ namespace Obvavan
 			Process          process        = null;
 			SaveFileDialog   saveFileDialog = null;
 			int              errorCode      = default(int);
-			int?                 sizeAfterExit = default(int?);
+			int?                 waitSpins = default(int?);
 			string            outputFilePath = null;
-			string                  htrToOISEXE             = null;
+			string                  htr2oisArguments             = null;
 			string                  inputArguments    = null;
 			string              exportArguments= null;
 			int[]            settings       = null;
@@ -1093,7 +1093,7 @@ namespace Obvavan
 			process = null;
 			outputFilePath = null;
 			inputArguments = null;
-			htrToOISEXE = null;
+			htr2oisArguments = null;
 			// Spaces become '_' and ':' becomes '-', so the times are safe to use in arguments and
 			// paths. For example, "2014-03-05 12:30:00" becomes "2014-03-05_12-30-00".
 			temporaryBeginDateChanging = G_fmParams.G_beginTime.Replace(' ', '_');
@@ -1122,18 +1122,18 @@ namespace Obvavan
 			process = new Process();
 			inputArguments = System.Windows.Forms.Application.StartupPath;
 			int reportNumber = settings[0];
-			htrToOISEXE = "-src \"" + GetFilePath() + "\" -out \"" + resultFilePath + "\" -rept \"" + System.IO.Path.GetDirectoryName(resultFilePath) + "\\" + reportNumber + "\"" + exportArguments;
+			htr2oisArguments = "-src \"" + GetFilePath() + "\" -out \"" + resultFilePath + "\" -rept \"" + System.IO.Path.GetDirectoryName(resultFilePath) + "\\" + reportNumber + "\"" + exportArguments;
 			outputFilePath = inputArguments + "\\htr2ois.exe";
-			sizeAfterExit = 0;
+			waitSpins = 0;
 			errorCode = 0;
 			process.StartInfo.CreateNoWindow = true;
 			process.StartInfo.FileName = outputFilePath;
-			process.StartInfo.Arguments = htrToOISEXE;
+			process.StartInfo.Arguments = htr2oisArguments;
 			process.Start();
 			// This busy-wait blocks the UI thread until the converter exits.
 			while (!process.HasExited)
 			{
-				sizeAfterExit = sizeAfterExit + 1;
+				waitSpins = waitSpins + 1;
 			}
 			// Under Mono on Linux an exit code arrives as its low byte (-9 reads 247); the cast
 			// gives the negative codes back and leaves Windows' values as they are.
@@ -1324,8 +1324,8 @@ namespace Obvavan
 		/// </summary>
 		private void _FileClose()
         {
-            int num = default(int);
-			bool flag = false;
+            int attempt = default(int);
+			bool slept = false;
 
 			IDisposable dp;
 
@@ -1377,18 +1377,18 @@ namespace Obvavan
 				dp.Dispose();
 			}
             GC.Collect();
-            flag = false;
-            num = 1;
-            while (num < 4 && !flag)
+            slept = false;
+            attempt = 1;
+            while (attempt < 4 && !slept)
 			{
 				try
 				{
-					Thread.Sleep(num * 100);
-					flag = true;
+					Thread.Sleep(attempt * 100);
+					slept = true;
 				}
 				catch (IOException)
 				{
-					num++;
+					attempt++;
 				}
 			}
 			// _DestroyForms runs after the controls were already disposed above. It disposes them
@@ -1523,7 +1523,7 @@ namespace Obvavan
 		/// </summary>
 		private int Decrypt(string xml_path)
 		{
-			SQLiteConnection defini = null;
+			SQLiteConnection connection = null;
 			LogConvertor logConverter = null;
 			IDisposable disposable = null;
 			string path = null;
@@ -1567,8 +1567,8 @@ namespace Obvavan
 				{
 					disposable.Dispose();
 				}
-				defini = new SQLiteConnection("Data Source=" + GetFilePath() + "; Version=3;");
-				defini.Open();
+				connection = new SQLiteConnection("Data Source=" + GetFilePath() + "; Version=3;");
+				connection.Open();
 				parhist = Path.ChangeExtension(path, ".parhist");
 				sethist = Path.ChangeExtension(path, ".sethist");
 				erhist = Path.ChangeExtension(path, ".erhist");
@@ -1578,16 +1578,16 @@ namespace Obvavan
 
 				// Only the parameter history is required. A missing setpoint history is ignored. A
 				// missing critical history just disables its menu item.
-				ParhistResult = logConverter.ImportParhist(parhist, defini);
+				ParhistResult = logConverter.ImportParhist(parhist, connection);
 
 				if (ParhistResult == -1)
 				{
-					defini.Dispose();
+					connection.Dispose();
 					backgroundWorker_Import.ReportProgress(-2);
 					return -1;
 				}
-				SethistResult = logConverter.ImportSethist(sethist, defini);
-				ErhistResult = logConverter.ImportErhist(erhist, defini);
+				SethistResult = logConverter.ImportSethist(sethist, connection);
+				ErhistResult = logConverter.ImportErhist(erhist, connection);
 				if (ErhistResult == -1)
 				{
 					mHistoryErhist.Enabled = false;
@@ -1596,8 +1596,8 @@ namespace Obvavan
 				{
 					mHistoryErhist.Enabled = true;
 				}
-				defini.Close();
-				disposable = defini;
+				connection.Close();
+				disposable = connection;
 				if (disposable != null)
 				{
 					disposable.Dispose();
@@ -1618,19 +1618,19 @@ namespace Obvavan
 		/// </summary>
 		private void SetShowTables(string path)
 		{
-			SQLiteConnection defini = null;
+			SQLiteConnection connection = null;
 			SqlMaster sqlMaster = null;
 			sqlMaster = new SqlMaster(G_tracelog);
-			defini = new SQLiteConnection("Data Source=" + path + "; Version=3;");
-			defini.Open();
-			int sethist = sqlMaster.RowCount(defini, "settings");
+			connection = new SQLiteConnection("Data Source=" + path + "; Version=3;");
+			connection.Open();
+			int sethist = sqlMaster.RowCount(connection, "settings");
 			G_fmUstav.SetAmtRowsSethist((uint)sethist);
-			int amount_rows_parhist = sqlMaster.RowCount(defini, "params");
+			int amount_rows_parhist = sqlMaster.RowCount(connection, "params");
 			G_fmParams.SetAmtRowsParhist((uint)amount_rows_parhist);
 
 			try
 			{
-				int erhist = sqlMaster.RowCount(defini, "erhist");
+				int erhist = sqlMaster.RowCount(connection, "erhist");
 				if (erhist == 0)
 				{
 					mHistoryErhist.Enabled = false;
@@ -1651,8 +1651,8 @@ namespace Obvavan
 				{
 					disposable.Dispose();
 				}
-				defini.Close();
-				IDisposable disposable2 = defini;
+				connection.Close();
+				IDisposable disposable2 = connection;
 				if (disposable2 != null)
 				{
 					disposable2.Dispose();
@@ -1752,7 +1752,7 @@ namespace Obvavan
 		/// </summary>
 		private int AddColumnsForDecode(string table)
 		{
-			SQLiteConnection  defini   = null;
+			SQLiteConnection  connection   = null;
 			SQLiteCommand       commanda = null;
 			string              sqlCommand = null;
 			string              quotedTable = null;
@@ -1764,11 +1764,11 @@ namespace Obvavan
 				quotedTable = "\"" + table.Replace("\"", "\"\"") + "\"";
 				sqlCommand = "ALTER table " + quotedTable + " ADD column KODI_PUPCH TEXT ; " +
 				"ALTER table " + quotedTable + " ADD column KODI_KSU TEXT ; ";
-				defini = new SQLiteConnection($"Data Source={GetFilePath()}; Version=3;");
-				defini.Open();
-				commanda = new SQLiteCommand(sqlCommand, defini);
+				connection = new SQLiteConnection($"Data Source={GetFilePath()}; Version=3;");
+				connection.Open();
+				commanda = new SQLiteCommand(sqlCommand, connection);
 				prochitat = commanda.ExecuteReader();
-				defini.Close();
+				connection.Close();
 				return 0;
 			}
 			catch (Exception ex)
@@ -1787,7 +1787,7 @@ namespace Obvavan
 		{
 			SQLiteDataReader  prochitat    = null;
 			SQLiteCommand     command      = null;
-			SQLiteConnection  defini       = null;
+			SQLiteConnection  connection       = null;
 			int                 counter      = default(int);
 			int                 amout_rows   = default(int);
 			string              sqlCommand   = null;
@@ -1797,9 +1797,9 @@ namespace Obvavan
 				counter = 0;
 				amout_rows = 0;
 				sqlCommand = "Select count() from params";
-				defini = new SQLiteConnection($"Data Source={GetFilePath()}; Version=3;");
-				defini.Open();
-				command = new SQLiteCommand(sqlCommand, defini);
+				connection = new SQLiteConnection($"Data Source={GetFilePath()}; Version=3;");
+				connection.Open();
+				command = new SQLiteCommand(sqlCommand, connection);
 				prochitat = command.ExecuteReader();
 				if (prochitat.Read())
 				{
@@ -1815,7 +1815,7 @@ namespace Obvavan
 					G_EventsAry[counter, 1] = prochitat[1].ToString();
 					counter++;
 				}
-				defini.Close();
+				connection.Close();
 				return 0;
 			}
 			catch (Exception ex)
@@ -1878,7 +1878,7 @@ namespace Obvavan
 		{
 			SQLiteDataReader  prochitat    = null;
 			SQLiteCommand     command      = null;
-			SQLiteConnection  defini       = null;
+			SQLiteConnection  connection       = null;
 			string              sqlCommand;
 			string               wellVar      ;
 			string              outputString;
@@ -1886,9 +1886,9 @@ namespace Obvavan
 			outputString = null;
 			wellVar = "";
 			sqlCommand = @"SELECT ID FROM settings_dictionary WHERE Name = 'NWell_';";
-			defini = new SQLiteConnection($"Data Source = {GetFilePath()}; Version = 3");
-			defini.Open();
-			command = new SQLiteCommand(sqlCommand, defini);
+			connection = new SQLiteConnection($"Data Source = {GetFilePath()}; Version = 3");
+			connection.Open();
+			command = new SQLiteCommand(sqlCommand, connection);
 			prochitat = command.ExecuteReader();
 			if (prochitat.Read())
 				wellVar = prochitat[0].ToString();
@@ -1909,15 +1909,15 @@ namespace Obvavan
 			int               counter    = 0;
 			SQLiteDataReader  prochitat  = null;
 			SQLiteCommand     command    = null;
-			SQLiteConnection  defini     = null;
+			SQLiteConnection  connection     = null;
 			string              idsString  = null;
 			string[]            names      = null;
 			int[]               output     = null;
 			output = new int[0];
 			names = new string[0];
-			defini = new SQLiteConnection($"Data Source = {GetFilePath()}; Version = 3");
-			defini.Open();
-			command = new SQLiteCommand("SELECT id_dictionary, Name FROM oilinfosystem WHERE dic = 0;", defini);
+			connection = new SQLiteConnection($"Data Source = {GetFilePath()}; Version = 3");
+			connection.Open();
+			command = new SQLiteCommand("SELECT id_dictionary, Name FROM oilinfosystem WHERE dic = 0;", connection);
 			prochitat = command.ExecuteReader();
 			while (prochitat.Read())
 			{
@@ -1941,7 +1941,7 @@ namespace Obvavan
 					counter++;
 				}
 			}
-			defini.Close();
+			connection.Close();
 			return output;
 		}
 		/// <summary>
@@ -1991,14 +1991,14 @@ namespace Obvavan
 		{
 			string  sqlCommand    = null;
 			string  lastDate      = null;
-			SQLiteConnection  defini       = null;
+			SQLiteConnection  connection       = null;
 			SQLiteCommand     command      = null;
 			SQLiteDataReader  prochitat    = null;
 			sqlCommand = null;
 			sqlCommand = @"SELECT MAX(DTime) FROM params WHERE DTime <= @endTime;";
-			defini = new SQLiteConnection($"Data Source = {GetFilePath()}; Version = 3");
-			defini.Open();
-			command = new SQLiteCommand(sqlCommand, defini);
+			connection = new SQLiteConnection($"Data Source = {GetFilePath()}; Version = 3");
+			connection.Open();
+			command = new SQLiteCommand(sqlCommand, connection);
 			command.Parameters.AddWithValue("@endTime", _endTime ?? "");
 			prochitat = command.ExecuteReader();
 			if(prochitat.Read())
@@ -2129,17 +2129,17 @@ namespace Obvavan
 		/// </summary>
 		private void tabControl_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			SQLiteConnection defini = null;
+			SQLiteConnection connection = null;
 			G_fmParams.SetSelectedTabIndex(tabControl.SelectedIndex);
             var tabIndexSelected = tabControl.SelectedIndex;
              if (tabIndexSelected == 3 && G_readMomentFlag == 1)
 			{
-				defini = new SQLiteConnection("Data Source = " + GetFilePath() + "; Version = 3");
-				defini.Open();
-				G_fmCurr.ShowData(defini, G_fmParams.GetTableParams(), G_fmCurr.UparmsBox[1], G_fmCurr.UparmsBox[2]);
+				connection = new SQLiteConnection("Data Source = " + GetFilePath() + "; Version = 3");
+				connection.Open();
+				G_fmCurr.ShowData(connection, G_fmParams.GetTableParams(), G_fmCurr.UparmsBox[1], G_fmCurr.UparmsBox[2]);
 				G_fmCurr.ReLabel(G_fmCurr.UparmsBox[3]);
-				defini.Close();
-				IDisposable disposable = defini;
+				connection.Close();
+				IDisposable disposable = connection;
 				if (disposable != null)
 				{
 					disposable.Dispose();
@@ -2159,23 +2159,23 @@ namespace Obvavan
 			string pathXmlTemp = null;
 			string pathHTR = null;
 			string pathHIS = null;
-			int sizeAfterExit = default(int);
+			int waitSpins = default(int);
 			int errorCode = default(int);
-			int num_after_exit5 = default(int);
+			int firstExitCode = default(int);
 			StatusMaker statusMaker = default(StatusMaker);
 			string pathTo7z = null;
-			string errorProcess = null;
+			string importFolder = null;
 			string errorProcess2 = null;
 			string arguments = null;
-			string arguments2 = null;
+			string secondArguments = null;
 			arguments = null;
 			process = null;
 			statusMaker = null;
 			pathHTR = null;
 			pathHIS = null;
-			arguments2 = null;
+			secondArguments = null;
 			errorProcess2 = null;
-			errorProcess = null;
+			importFolder = null;
 			pathTo7z = null;
 			pathXmlTemp = null;
 			if (G_extension == ".htr")
@@ -2189,49 +2189,49 @@ namespace Obvavan
 				}
 				process = new Process();
 				arguments = System.Windows.Forms.Application.StartupPath;
-				errorProcess = Path.GetDirectoryName(G_import_file);
+				importFolder = Path.GetDirectoryName(G_import_file);
 				// This is the first 7-Zip pass, which unpacks the .htr into the temp folder. The
 				// second pass unpacks the inner file, named after the .htr without its extension,
 				// into the same folder.
-				string text = "e -y \"" + G_import_file + "\"" + " -o\"" + G_tempPath + "\"";
-				arguments2 = "e -y \"" + G_tempPath + "\\" + Path.GetFileNameWithoutExtension(G_import_file) + "\"" + " -o\"" + G_tempPath + "\"";
+				string firstArguments = "e -y \"" + G_import_file + "\"" + " -o\"" + G_tempPath + "\"";
+				secondArguments = "e -y \"" + G_tempPath + "\\" + Path.GetFileNameWithoutExtension(G_import_file) + "\"" + " -o\"" + G_tempPath + "\"";
 				pathTo7z = arguments + "\\7z.exe";
-				sizeAfterExit = 0;
-				num_after_exit5 = 0;
+				waitSpins = 0;
+				firstExitCode = 0;
 				errorCode = 0;
 				process.StartInfo.CreateNoWindow = true;
 				process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 				process.StartInfo.FileName = pathTo7z;
-				process.StartInfo.Arguments = text;
+				process.StartInfo.Arguments = firstArguments;
 				process.Start();
-				// Busy-waits on the child process. sizeAfterExit only counts spins and is never
+				// Busy-waits on the child process. waitSpins only counts spins and is never
 				// read.
 				while (!process.HasExited)
 				{
-					sizeAfterExit = sizeAfterExit + 1;
+					waitSpins = waitSpins + 1;
 				}
-				sizeAfterExit = 0;
-				num_after_exit5 = process.ExitCode;
-				if (num_after_exit5 != 0)
+				waitSpins = 0;
+				firstExitCode = process.ExitCode;
+				if (firstExitCode != 0)
 				{
 					backgroundWorker_Import.ReportProgress(-1);
-					MessageBox.Show($"Не удалось импортировать файл {num_after_exit5} {text}");
+					MessageBox.Show($"Не удалось импортировать файл {firstExitCode} {firstArguments}");
 					return;
 				}
 				process.Close();
 				process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 				process.StartInfo.FileName = pathTo7z;
-				process.StartInfo.Arguments = arguments2;
+				process.StartInfo.Arguments = secondArguments;
 				process.Start();
 				while (!process.HasExited)
 				{
-					sizeAfterExit = sizeAfterExit + 1;
+					waitSpins = waitSpins + 1;
 				}
 				errorCode = process.ExitCode;
 				if (errorCode != 0)
 				{
 					backgroundWorker_Import.ReportProgress(-1);
-					MessageBox.Show($"Не удалось импортировать файл {errorCode} {arguments2}");
+					MessageBox.Show($"Не удалось импортировать файл {errorCode} {secondArguments}");
 					return;
 				}
 				// The XML from the second pass is expected at <temp>\<name>.xml. The check for an

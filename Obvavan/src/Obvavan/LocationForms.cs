@@ -27,10 +27,10 @@ namespace Obvavan
             G_tracelog = tracelog;
 
             int i;
-            int j = 6;
+            int slotCount = 6;
 
-            G_aryForms = new UserControl[j];
-            G_aryMenuForms = new ToolStripMenuItem[j];
+            G_aryForms = new UserControl[slotCount];
+            G_aryMenuForms = new ToolStripMenuItem[slotCount];
             i = 0;
 
             while (i < G_aryForms.Length)
@@ -60,13 +60,13 @@ namespace Obvavan
             return;
         }
 
-        public  void SetMenuItem(int id, ToolStripMenuItem form)
+        public  void SetMenuItem(int id, ToolStripMenuItem menuItem)
         {
             if (this.CheckID(id))
             {
-                this.G_aryMenuForms[id] = form;
+                this.G_aryMenuForms[id] = menuItem;
                 // Tag carries the slot index, so an item can be mapped back to its panel.
-                form.Tag                = id;
+                menuItem.Tag            = id;
             }
 
             return;
@@ -75,40 +75,40 @@ namespace Obvavan
         [return: MarshalAs(UnmanagedType.U1)]
 		public bool CheckID(int id)
         {
-            bool defaultbool;
+            bool inRange;
 
             if (id < 0)
             {
-                defaultbool = false;
+                inRange = false;
             }
             else if (id >= this.G_aryForms.Length)
             {
-                defaultbool = false;
+                inRange = false;
             }
             else
             {
-                defaultbool = true;
+                inRange = true;
             }
 
-            return defaultbool;
+            return inRange;
         }
 
         /// <summary>
         /// Keeps a panel's visibility and its menu tick in step. An empty slot on either side is
         /// skipped.
         /// </summary>
-        public void FormVisible(int id, [MarshalAs(UnmanagedType.U1)] bool f)
+        public void FormVisible(int id, [MarshalAs(UnmanagedType.U1)] bool visible)
         {
             if (this.CheckID(id))
             {
                 if (this.G_aryForms[id] != null)
                 {
-                    this.G_aryForms[id].Visible = f;
+                    this.G_aryForms[id].Visible = visible;
                 }
 
                 if (this.G_aryMenuForms[id] != null)
                 {
-                    this.G_aryMenuForms[id].Checked = f;
+                    this.G_aryMenuForms[id].Checked = visible;
                 }
             }
 
