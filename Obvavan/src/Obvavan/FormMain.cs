@@ -1206,7 +1206,7 @@ namespace Obvavan
 			reportMaster.CreateDataSet();
 			reportMaster.SetPageNumber();
 			reportMaster.CreateReport();
-			disposable = (object)reportMaster as IDisposable;
+			disposable = reportMaster as IDisposable;
 			if (disposable != null)
 			{
 				disposable.Dispose();
@@ -1552,7 +1552,7 @@ namespace Obvavan
 				}
 				if (logConverter.LogToDb(path, output) == -1)
 				{
-					disposable = (object)logConverter as IDisposable;
+					disposable = logConverter as IDisposable;
 					if (disposable != null)
 					{
 						disposable.Dispose();
@@ -1562,7 +1562,7 @@ namespace Obvavan
 				// From this point GetFilePath refers to the new .his file. The success path of
 				// import depends on this.
 				SetFilePath(output);
-				disposable = (object)logConverter as IDisposable;
+				disposable = logConverter as IDisposable;
 				if (disposable != null)
 				{
 					disposable.Dispose();
@@ -1646,7 +1646,7 @@ namespace Obvavan
 			}
 			finally
 			{
-				IDisposable disposable = (object)sqlMaster as IDisposable;
+				IDisposable disposable = sqlMaster as IDisposable;
 				if (disposable != null)
 				{
 					disposable.Dispose();
