@@ -43,12 +43,7 @@ namespace Obvavan
         {
             if (this.components != null)
             {
-                IDisposable disposable = this.components;
-
-                if (disposable != null)
-                {
-                    disposable.Dispose();
-                }
+                this.components.Dispose();
             }
             
             return;

@@ -223,10 +223,9 @@ namespace Obvavan
 
 		private void DestroyComponents()
 		{
-			IDisposable disposable = components;
-			if (disposable != null)
+			if (components != null)
 			{
-				disposable.Dispose();
+				components.Dispose();
 			}
 		}
 
@@ -735,8 +734,7 @@ namespace Obvavan
 
 		public string GetFilePath()
 		{
-			string result = G_fileHistory;
-			return result;
+			return G_fileHistory;
 		}
 
 		private void Init()
@@ -829,8 +827,6 @@ namespace Obvavan
 		private void DecodeKodi(object sender, EventArgs e)
 		{
 			StatusMaker            statusMaker    = default(StatusMaker);
-			string              message        = null;
-			string                 caption        = null;
 			statusMaker = new StatusMaker(G_tracelog, GetFilePath());
 			MessageBox.Show("1 шаг ОК");
 			if (statusMaker.IfDecode() == 0)
@@ -844,10 +840,7 @@ namespace Obvavan
 			}
 			else
 			{
-				message = "Коды состояний уже были расшифрованны. Продолжить работу?";
-				caption = "Расшифровать коды";
-				DialogResult dialogResult = default(DialogResult);
-				dialogResult = MessageBox.Show(message, caption);
+				MessageBox.Show("Коды состояний уже были расшифрованны. Продолжить работу?", "Расшифровать коды");
 				РасшифроватьКодыToolStripMenuItem.Enabled = false;
 			}
 		}
@@ -965,54 +958,44 @@ namespace Obvavan
 
 		private void _DestroyForms()
 		{
-			IDisposable dp;
-
-			dp = G_fmTree;
-			if (dp != null)
+			if (G_fmTree != null)
 			{
-				dp.Dispose();
+				G_fmTree.Dispose();
 			}
 
-			dp = G_fmParams;
-			if (dp != null)
+			if (G_fmParams != null)
 			{
-				dp.Dispose();
+				G_fmParams.Dispose();
 			}
 
-			dp = G_fmUstav;
-			if (dp != null)
+			if (G_fmUstav != null)
 			{
-				dp.Dispose();
+				G_fmUstav.Dispose();
 			}
 
-			dp = G_fmChart;
-			if (dp != null)
+			if (G_fmChart != null)
 			{
-				dp.Dispose();
+				G_fmChart.Dispose();
 			}
 
-			dp = G_fmSevChart;
-			if (dp != null)
+			if (G_fmSevChart != null)
 			{
-				dp.Dispose();
+				G_fmSevChart.Dispose();
 			}
 
-			dp = G_fmNow;
-			if (dp != null)
+			if (G_fmNow != null)
 			{
-				dp.Dispose();
+				G_fmNow.Dispose();
 			}
 
-			dp = G_fmStats;
-			if (dp != null)
+			if (G_fmStats != null)
 			{
-				dp.Dispose();
+				G_fmStats.Dispose();
 			}
 
-			dp = G_fmCurr;
-			if (dp != null)
+			if (G_fmCurr != null)
 			{
-				dp.Dispose();
+				G_fmCurr.Dispose();
 			}
 
 			G_fmTree = null;
@@ -1034,16 +1017,7 @@ namespace Obvavan
 			ToolStripMenuItem toolStripMenuItem = null;
 			toolStripMenuItem = (ToolStripMenuItem)sender;
 			int eform = (int)Convert.ToUInt32(toolStripMenuItem.Tag.ToString());
-			byte value;
-			if (!G_location.IsFormVisible(eform))
-			{
-				value = 1;
-			}
-			else
-			{
-				value = 0;
-			}
-			G_location.FormVisible(eform, Convert.ToBoolean(value));
+			G_location.FormVisible(eform, !G_location.IsFormVisible(eform));
 		}
 
 		private void _SetFormsPosition()
@@ -1084,7 +1058,6 @@ namespace Obvavan
 			int?                 waitSpins = default(int?);
 			string            outputFilePath = null;
 			string                  htr2oisArguments             = null;
-			string                  inputArguments    = null;
 			string              exportArguments= null;
 			int[]            settings       = null;
 			saveFileDialog = null;
@@ -1092,7 +1065,6 @@ namespace Obvavan
 			exportArguments = null;
 			process = null;
 			outputFilePath = null;
-			inputArguments = null;
 			htr2oisArguments = null;
 			// Spaces become '_' and ':' becomes '-', so the times are safe to use in arguments and
 			// paths. For example, "2014-03-05 12:30:00" becomes "2014-03-05_12-30-00".
@@ -1120,10 +1092,9 @@ namespace Obvavan
 			resultFilePath = saveFileDialog.FileName;
 			exportArguments = " -dt " + temporaryBeginDateChanging + " -enddt " + temporaryEndDateChanging;
 			process = new Process();
-			inputArguments = System.Windows.Forms.Application.StartupPath;
 			int reportNumber = settings[0];
 			htr2oisArguments = "-src \"" + GetFilePath() + "\" -out \"" + resultFilePath + "\" -rept \"" + System.IO.Path.GetDirectoryName(resultFilePath) + "\\" + reportNumber + "\"" + exportArguments;
-			outputFilePath = inputArguments + "\\htr2ois.exe";
+			outputFilePath = System.Windows.Forms.Application.StartupPath + "\\htr2ois.exe";
 			waitSpins = 0;
 			errorCode = 0;
 			process.StartInfo.CreateNoWindow = true;
@@ -1254,15 +1225,13 @@ namespace Obvavan
 		private void _ShowTitle()
 		{
 			string filePath = null;
-			string value = null;
 			filePath = GetFilePath();
 			if (filePath == "")
 			{
 				base.Text = "Инфо 2014";
 				return;
 			}
-			value = filePath;
-			base.Text = "Инфо 2014" + " - " + value;
+			base.Text = "Инфо 2014" + " - " + filePath;
 		}
 
 		/// <summary>
@@ -1327,54 +1296,44 @@ namespace Obvavan
             int attempt = default(int);
 			bool slept = false;
 
-			IDisposable dp;
-
-			dp = G_fmNow;
-			if (dp != null)
+			if (G_fmNow != null)
 			{
-				dp.Dispose();
+				G_fmNow.Dispose();
 			}
 
-			dp = G_fmTree;
-			if (dp != null)
+			if (G_fmTree != null)
 			{
-				dp.Dispose();
+				G_fmTree.Dispose();
 			}
 
-			dp = G_fmChart;
-			if (dp != null)
+			if (G_fmChart != null)
 			{
-				dp.Dispose();
+				G_fmChart.Dispose();
 			}
 
-			dp = G_fmSevChart;
-			if (dp != null)
+			if (G_fmSevChart != null)
 			{
-				dp.Dispose();
+				G_fmSevChart.Dispose();
 			}
 
-			dp = G_fmUstav;
-			if (dp != null)
+			if (G_fmUstav != null)
 			{
-				dp.Dispose();
+				G_fmUstav.Dispose();
 			}
 
-			dp = G_fmParams;
-			if (dp != null)
+			if (G_fmParams != null)
 			{
-				dp.Dispose();
+				G_fmParams.Dispose();
 			}
 
-			dp = G_fmStats;
-			if (dp != null)
+			if (G_fmStats != null)
 			{
-				dp.Dispose();
+				G_fmStats.Dispose();
 			}
 
-			dp = G_fmCurr;
-			if (dp != null)
+			if (G_fmCurr != null)
 			{
-				dp.Dispose();
+				G_fmCurr.Dispose();
 			}
             GC.Collect();
             slept = false;
@@ -1597,16 +1556,14 @@ namespace Obvavan
 					mHistoryErhist.Enabled = true;
 				}
 				connection.Close();
-				disposable = connection;
-				if (disposable != null)
+				if (connection != null)
 				{
-					disposable.Dispose();
+					connection.Dispose();
 				}
 			}
 			catch (Exception ex)
 			{
-				var exception = ex;
-				G_tracelog.trace_err("FormMain.cpp", 803, "Decrypt()", exception.ToString());
+				G_tracelog.trace_err("FormMain.cpp", 803, "Decrypt()", ex.ToString());
 				return -1;
 			}
 			return 0;
@@ -1652,10 +1609,9 @@ namespace Obvavan
 					disposable.Dispose();
 				}
 				connection.Close();
-				IDisposable disposable2 = connection;
-				if (disposable2 != null)
+				if (connection != null)
 				{
-					disposable2.Dispose();
+					connection.Dispose();
 				}
 			}
 		}
@@ -1757,7 +1713,6 @@ namespace Obvavan
 			string              sqlCommand = null;
 			string              quotedTable = null;
 			SQLiteDataReader  prochitat   = null;
-			Exception            exc      = null;
 			sqlCommand = string.Empty;
 			try
 			{
@@ -1773,8 +1728,7 @@ namespace Obvavan
 			}
 			catch (Exception ex)
 			{
-				exc = ex;
-				G_tracelog.trace_err("FormMain.cpp", 1021, "AddColumns() sql=" + sqlCommand, exc.ToString());
+				G_tracelog.trace_err("FormMain.cpp", 1021, "AddColumns() sql=" + sqlCommand, ex.ToString());
 				return -1;
 			}
 		}
@@ -1791,7 +1745,6 @@ namespace Obvavan
 			int                 counter      = default(int);
 			int                 amout_rows   = default(int);
 			string              sqlCommand   = null;
-			Exception           exc          = null;
 			try
 			{
 				counter = 0;
@@ -1820,8 +1773,7 @@ namespace Obvavan
 			}
 			catch (Exception ex)
 			{
-				exc = ex;
-				G_tracelog.trace_err("FormMain.cpp", 1054, "SetEventsAry()", exc.ToString());
+				G_tracelog.trace_err("FormMain.cpp", 1054, "SetEventsAry()", ex.ToString());
 				return -1;
 			}
 		}
@@ -2131,18 +2083,16 @@ namespace Obvavan
 		{
 			SQLiteConnection connection = null;
 			G_fmParams.SetSelectedTabIndex(tabControl.SelectedIndex);
-            var tabIndexSelected = tabControl.SelectedIndex;
-             if (tabIndexSelected == 3 && G_readMomentFlag == 1)
+             if (tabControl.SelectedIndex == 3 && G_readMomentFlag == 1)
 			{
 				connection = new SQLiteConnection("Data Source = " + GetFilePath() + "; Version = 3");
 				connection.Open();
 				G_fmCurr.ShowData(connection, G_fmParams.GetTableParams(), G_fmCurr.UparmsBox[1], G_fmCurr.UparmsBox[2]);
 				G_fmCurr.ReLabel(G_fmCurr.UparmsBox[3]);
 				connection.Close();
-				IDisposable disposable = connection;
-				if (disposable != null)
+				if (connection != null)
 				{
-					disposable.Dispose();
+					connection.Dispose();
 				}
 			}
 		}
@@ -2166,9 +2116,7 @@ namespace Obvavan
 			string pathTo7z = null;
 			string importFolder = null;
 			string errorProcess2 = null;
-			string arguments = null;
 			string secondArguments = null;
-			arguments = null;
 			process = null;
 			statusMaker = null;
 			pathHTR = null;
@@ -2188,14 +2136,13 @@ namespace Obvavan
 					G_tempPath = Path.GetDirectoryName(G_import_file);
 				}
 				process = new Process();
-				arguments = System.Windows.Forms.Application.StartupPath;
 				importFolder = Path.GetDirectoryName(G_import_file);
 				// This is the first 7-Zip pass, which unpacks the .htr into the temp folder. The
 				// second pass unpacks the inner file, named after the .htr without its extension,
 				// into the same folder.
 				string firstArguments = "e -y \"" + G_import_file + "\"" + " -o\"" + G_tempPath + "\"";
 				secondArguments = "e -y \"" + G_tempPath + "\\" + Path.GetFileNameWithoutExtension(G_import_file) + "\"" + " -o\"" + G_tempPath + "\"";
-				pathTo7z = arguments + "\\7z.exe";
+				pathTo7z = System.Windows.Forms.Application.StartupPath + "\\7z.exe";
 				waitSpins = 0;
 				firstExitCode = 0;
 				errorCode = 0;
@@ -2292,8 +2239,6 @@ namespace Obvavan
 		{
 			if (e.ProgressPercentage == 0)
 			{
-
-				IDisposable dp;
 				menuMain.Enabled = true;
 				// GetFilePath here is the .his path that Decrypt stored through SetFilePath. It is
 				// not the file the user picked for import.
@@ -2301,8 +2246,7 @@ namespace Obvavan
 				if (G_fmWait != null)
 				{
 					G_fmWait.ChangeLabel("Открытие файла...");
-					dp = G_fmWait;
-					dp.Dispose();
+					G_fmWait.Dispose();
 				}
 				G_fmWait = null;
 				// -1: the new file was closed again, so there is no table to paint and the log
@@ -2327,27 +2271,21 @@ namespace Obvavan
 			}
 			if (e.ProgressPercentage == -1)
 			{
-				IDisposable dp;
-
 				menuMain.Enabled = true;
 				backgroundWorker_Import.CancelAsync();
 				if (G_fmWait != null)
 				{
-					dp = G_fmWait;
-					dp.Dispose();
+					G_fmWait.Dispose();
 				}
 				G_fmWait = null;
 			}
 			if (e.ProgressPercentage == -2)
 			{
-				IDisposable dp;
-
 				menuMain.Enabled = true;
 				backgroundWorker_Import.CancelAsync();
 				if (G_fmWait != null)
 				{
-					dp = G_fmWait;
-					dp.Dispose();
+					G_fmWait.Dispose();
 				}
 				G_fmWait = null;
 
@@ -2401,8 +2339,6 @@ namespace Obvavan
 			// first.
 			if (e.ProgressPercentage == 0)
 			{ 
-				IDisposable dp;
-
 				SetShowTables(G_fileHistory);
 				G_fmUstav.Initialization();
 				G_fmUstav.SetFilePath(G_fileHistory);
@@ -2421,8 +2357,7 @@ namespace Obvavan
 				menuMain.Enabled = true;
 				if (G_fmWait != null)
 				{
-					dp = G_fmWait; 
-					dp.Dispose();
+					G_fmWait.Dispose();
 				}
 				G_fmWait = null;
 				G_fmParams.PaintTable();

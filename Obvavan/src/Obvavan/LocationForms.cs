@@ -134,8 +134,7 @@ namespace Obvavan
         [return: MarshalAs(UnmanagedType.U1)]
 		public bool IsFormVisible(int id)
         {
-            bool k = this.G_aryForms[id].Visible;
-            return k;
+            return this.G_aryForms[id].Visible;
         }
 
         /// <summary>
