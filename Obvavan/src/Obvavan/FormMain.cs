@@ -1161,12 +1161,7 @@ namespace Obvavan
 		{
             ReportMaster reportMaster = default(ReportMaster);
             IDisposable disposable = default(IDisposable);
-            string text = null;
-            Process p = null;
-			text = null;
 			reportMaster = null;
-			p = new Process();
-			text = System.Windows.Forms.Application.StartupPath;
 			G_fmParams.ReportSettingsCheckBoxList();
 			reportMaster = new ReportMaster(GetFilePath(), G_fmParams.G_sCheckedServiceColumns, G_fmParams.G_sCheckedParamsColumns, G_fmParams.G_ReportString, G_fmParams.G_beginTime, G_fmParams.G_endTime, G_fmParams.G_aryWithCheckedServices, G_fmParams.G_aryWithCheckedGridParams, G_fmParams.G_hasEvents, G_fmParams.G_hasDefenses, G_fmParams.G_hasDTime, G_fmParams.G_hasCodeKSU, G_fmParams.G_hasCodePUPCH, G_fmParams.G_eventColumnNumber, G_fmParams.G_defenseColumnNuber, G_fmParams.G_dtimeColumnNumber, G_fmParams.G_CodeKSUColumnNumber, G_fmParams.G_CodePUPCHColumnNumber);
 			reportMaster.SetServiceHash();
@@ -2107,22 +2102,16 @@ namespace Obvavan
 		{
 			Process process = null;
 			string pathXmlTemp = null;
-			string pathHTR = null;
-			string pathHIS = null;
 			int waitSpins = default(int);
 			int errorCode = default(int);
 			int firstExitCode = default(int);
 			StatusMaker statusMaker = default(StatusMaker);
 			string pathTo7z = null;
 			string importFolder = null;
-			string errorProcess2 = null;
 			string secondArguments = null;
 			process = null;
 			statusMaker = null;
-			pathHTR = null;
-			pathHIS = null;
 			secondArguments = null;
-			errorProcess2 = null;
 			importFolder = null;
 			pathTo7z = null;
 			pathXmlTemp = null;
