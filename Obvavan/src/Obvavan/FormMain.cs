@@ -1009,8 +1009,8 @@ namespace Obvavan
 		}
 
 		/// <summary>
-		/// The menu item's Tag must hold a LocationForms form index. Tags are never set in this
-		/// file, so a null Tag throws here.
+		/// The menu item's Tag holds the LocationForms form index that LocationForms.SetMenuItem set
+		/// in _InitLocationForms. An item whose Tag was never set would throw here.
 		/// </summary>
 		private void _ShowForm(object sender, EventArgs e)
 		{
