@@ -121,6 +121,31 @@ public class ImportTests
     }
 
     [Fact]
+    public void MenuImportOfADamagedParhistShowsBothMessagesOnTheUiThreadAndLeavesNoHis()
+    {
+        string xml = SampleLog.Write(SampleLog.NewDir());
+        File.WriteAllBytes(Path.ChangeExtension(xml, ".parhist"), new byte[4 * 9 * 2 + 4]);
+        // A message box that the import's worker shows itself is a window of that thread.
+        bool offUiThread = false;
+        using (FormMain form = Ui.Open(SampleLog.MakeHis(SampleLog.NewDir(), "first", 20)))
+        using (Dialogs dialogs = new Dialogs(f =>
+        {
+            if (Ui.AnswerFileDialog(f, xml)) return true;
+            offUiThread |= f.InvokeRequired;
+            return false;
+        }))
+        {
+            Ui.Click(form, "mImport");
+            Assert.True(Ui.WaitFor(() => dialogs.All.Contains("Поврежден файл с историей параметров")
+                && dialogs.All.Contains("Не удалось открыть файл " + xml)
+                && !Ui.Get<BackgroundWorker>(form, "backgroundWorker_Import").IsBusy), dialogs.All);
+            Assert.False(offUiThread);
+            Assert.False(File.Exists(Path.ChangeExtension(xml, ".his")));
+            Assert.True(Ui.Get<MenuStrip>(form, "menuMain").Enabled);
+        }
+    }
+
+    [Fact]
     public void MissingErhistKeepsParamsAndSettings()
     {
         string dir = SampleLog.NewDir();

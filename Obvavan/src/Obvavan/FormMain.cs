@@ -1473,7 +1473,7 @@ namespace Obvavan
 		/// <summary>
 		/// Converts an extracted XML log into a .his SQLite database that sits next to the imported
 		/// file. It returns -1 on a missing path, a failed conversion, a damaged parameter history
-		/// or any exception, and 0 otherwise.
+		/// (after deleting the .his it has just made) or any exception, and 0 otherwise.
 		/// </summary>
 		private int Decrypt(string xml_path)
 		{
@@ -1537,6 +1537,7 @@ namespace Obvavan
 				if (ParhistResult == -1)
 				{
 					connection.Dispose();
+					new SqlMaster(G_tracelog).FileDelete(output);
 					backgroundWorker_Import.ReportProgress(-2);
 					return -1;
 				}
@@ -2093,10 +2094,10 @@ namespace Obvavan
 		}
 
 		/// <summary>
-		/// Runs on a worker thread, yet it calls Decrypt and MessageBox directly; _FileClose goes
-		/// through Invoke. Decrypt also touches mHistoryErhist. All results go back through
-		/// ReportProgress codes: 0 means success, -1 means failure with the wait form closed, and
-		/// -2 means the parameter history is damaged.
+		/// Runs on a worker thread, yet it calls Decrypt directly; its message boxes and _FileClose
+		/// go through Invoke to the UI thread. Decrypt also touches mHistoryErhist. All results go
+		/// back through ReportProgress codes: 0 means success, -1 means failure with the wait form
+		/// closed, and -2 means the parameter history is damaged.
 		/// </summary>
 		private void backgroundWorker_Import_DoWork(object sender, DoWorkEventArgs e)
 		{
@@ -2151,7 +2152,7 @@ namespace Obvavan
 				if (firstExitCode != 0)
 				{
 					backgroundWorker_Import.ReportProgress(-1);
-					MessageBox.Show($"Не удалось импортировать файл {firstExitCode} {firstArguments}");
+					Invoke(new MethodInvoker(delegate { MessageBox.Show($"Не удалось импортировать файл {firstExitCode} {firstArguments}"); }));
 					return;
 				}
 				process.Close();
@@ -2167,7 +2168,7 @@ namespace Obvavan
 				if (errorCode != 0)
 				{
 					backgroundWorker_Import.ReportProgress(-1);
-					MessageBox.Show($"Не удалось импортировать файл {errorCode} {secondArguments}");
+					Invoke(new MethodInvoker(delegate { MessageBox.Show($"Не удалось импортировать файл {errorCode} {secondArguments}"); }));
 					return;
 				}
 				// The XML from the second pass is expected at <temp>\<name>.xml. The check for an
@@ -2185,7 +2186,7 @@ namespace Obvavan
 				}
 				if (Decrypt(pathXmlTemp) == -1)
 				{
-					MessageBox.Show("Не удалось открыть файл " + pathXmlTemp);
+					Invoke(new MethodInvoker(delegate { MessageBox.Show("Не удалось открыть файл " + pathXmlTemp); }));
 					backgroundWorker_Import.ReportProgress(-1);
 					return;
 				}
@@ -2206,7 +2207,7 @@ namespace Obvavan
 				if (Decrypt(xml) == -1)
 				{
 					backgroundWorker_Import.ReportProgress(-1);
-					MessageBox.Show("Не удалось открыть файл " + xml, "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					Invoke(new MethodInvoker(delegate { MessageBox.Show("Не удалось открыть файл " + xml, "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Hand); }));
 					return;
 				}
 				statusMaker = new StatusMaker(G_tracelog, GetFilePath());
